@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour; Start and Update are empty.
+/// </summary>
+public class Teleport : MonoBehaviour {
+
+	void Start () {
+	}
+	
+	void Update () {
+	
+	}
+}
