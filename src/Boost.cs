@@ -7,7 +7,7 @@ public class Boost : MonoBehaviour
     void OnTriggerStay(Collider col)
     {
         // Ignored while editing without a gravity test, and while play is frozen.
-        if (LevelEditor.Instance != null && LevelEditor.Instance.enabled && !LevelEditor.Instance.testingGravity || InGameController.Instance.freezed && InGameController.Instance.gameState == InGameController.GameState.Play)
+        if (LevelEditor.Instance != null && LevelEditor.Instance.enabled && !LevelEditor.Instance.testingGravity || InGameController.Instance.freezed && InGameController.Instance.gameState == InGameController.GameState.Game)
         {
             return;
         }

@@ -76,7 +76,7 @@ public class Breakable : MonoBehaviour
 
     void OnCollisionEnter(Collision col)
     {
-        if (!this.enabled || (InGameController.Instance.gameState == InGameController.GameState.Editor && !LevelEditor.Instance.testingGravity) || (InGameController.Instance.gameState == InGameController.GameState.Play && InGameController.Instance.freezed))
+        if (!this.enabled || (InGameController.Instance.gameState == InGameController.GameState.Editor && !LevelEditor.Instance.testingGravity) || (InGameController.Instance.gameState == InGameController.GameState.Game && InGameController.Instance.freezed))
         {
             return;
         }
@@ -278,7 +278,7 @@ public class Breakable : MonoBehaviour
     /// </summary>
     public void Freeze()
     {
-        if (isTimerSet && InGameController.Instance.gameState == InGameController.GameState.Play)
+        if (isTimerSet && InGameController.Instance.gameState == InGameController.GameState.Game)
         {
             if (!InGameController.Instance.freezed)
             {

@@ -259,7 +259,7 @@ public class CameraFollow : MonoBehaviour {
 	public void SetStartPosition () {
 		// Both RebuildLevel and ToggleGameState land here, but the camera resets only in the Menu
 		// state.
-		if(InGameController.Instance.gameState == GameState.Menu){
+		if(InGameController.Instance.gameState == InGameController.GameState.Menu){
 			Debug.Log ("SetStart");
 			
 			if(zoomCoroutine != null){

@@ -73,7 +73,7 @@ public class CameraZoomArea : MonoBehaviour {
                 triggerMesh.enabled = true;
                 signMesh.enabled = true;
             }
-            else if (InGameController.Instance.gameState == InGameController.GameState.Play)
+            else if (InGameController.Instance.gameState == InGameController.GameState.Game)
             {
                 triggerMesh.enabled = false;
                 signMesh.enabled = false;

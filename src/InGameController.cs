@@ -119,7 +119,8 @@ public class InGameController : MonoBehaviour
     public enum GameState
     {
         Game,
-        Editor
+        Editor,
+        Menu
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ public class LevelFileManager : MonoBehaviour
 
 	public static LevelFileManager Instance;
 
-	private string url = "http://api.levels.example/";
+	public string url = "http://api.levels.example/";
 
 	//////////////////////////////////////////////////////////////////////////////////////
 

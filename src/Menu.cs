@@ -679,14 +679,14 @@ public class Menu : MonoBehaviour {
 			if (StarsScore.Instance.addPanelState == StarsScore.PanelState.Closed) {
 				StarsScore.Instance.AnimateBikeOpenAddPanel();
 				menuAnimator.Play("MainMenu Bike AddPanel");
-			} else if (StarsScore.Instance.addPanelState == StarsScore.PanelState.Open) {
+			} else if (StarsScore.Instance.addPanelState == StarsScore.PanelState.Opened) {
 				StarsScore.Instance.AnimateBikeCloseAddPanel();
 				menuAnimator.Play("MainMenu Bike AddPanel Back");
 			}
 		} else {
 			if (StarsScore.Instance.addPanelState == StarsScore.PanelState.Closed) {
 				StarsScore.Instance.AnimateOpenAddPanel();
-			} else if (StarsScore.Instance.addPanelState == StarsScore.PanelState.Open) {
+			} else if (StarsScore.Instance.addPanelState == StarsScore.PanelState.Opened) {
 				StarsScore.Instance.AnimateCloseAddPanel();
 			}
 		}
@@ -697,7 +697,7 @@ public class Menu : MonoBehaviour {
 		SoundManager.Instance.PlaySfx("UI Click");
 		if (StarsScore.Instance.buyButtonState == StarsScore.PanelState.Closed) {
 			StarsScore.Instance.AnimateBuyButtonShow();
-		} else if (StarsScore.Instance.buyButtonState == StarsScore.PanelState.Open) {
+		} else if (StarsScore.Instance.buyButtonState == StarsScore.PanelState.Opened) {
 			StarsScore.Instance.AnimateBuyButtonHide();
 		}
 	}

@@ -1,0 +1,14 @@
+// Stand-in for Unity's UnityEngine.Audio.AudioMixerGroup: a named output of a mixer; the host makes them.
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object
+    {
+        public AudioMixer audioMixer { get; private set; }
+
+        public AudioMixerGroup(string name, AudioMixer audioMixer)
+        {
+            this.name = name;
+            this.audioMixer = audioMixer;
+        }
+    }
+}
