@@ -57,9 +57,8 @@ public static class Program
                     Host.MouseButton(0, false, at);
                     break;
                 case "hit":
-                    var other = Host.Find(words[2]);
                     Host.Find(words[1]).SendMessage("OnCollisionEnter",
-                        new Collision(other.GetComponent<Collider>(), Vector3.up * (words.Length > 3 ? Number(words[3]) : 1f)),
+                        Contact(Host.Find(words[1]), Host.Find(words[2]), words.Length > 3 ? Number(words[3]) : 1f),
                         SendMessageOptions.DontRequireReceiver);
                     break;
                 case "enter":
@@ -77,6 +76,22 @@ public static class Program
         }
         catch (Exception e) { Console.WriteLine("! " + line + ": " + (e.InnerException ?? e).Message); }
         return 0f;
+    }
+
+    // A contact between two objects as the physics engine would report it to the first one.
+    public static Collision Contact(GameObject self, GameObject other, float speed)
+    {
+        var otherCollider = other.GetComponentInChildren<Collider>();
+        var point = otherCollider.bounds.ClosestPoint(self.transform.position);
+        var normal = (self.transform.position - point).normalized;
+        var body = self.GetComponentInParent<Rigidbody>();
+        return new Collision
+        {
+            collider = otherCollider,
+            relativeVelocity = normal * -speed,
+            impulse = normal * speed * (body != null ? body.mass : 1f),
+            contacts = new[] { new ContactPoint(point, normal, self.GetComponentInChildren<Collider>(), otherCollider) }
+        };
     }
 
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

@@ -50,7 +50,7 @@ namespace UnityEngine
             c.stack.Push(routine);
             running.Add(c);
             Advance(c);
-            return c;
+            return c.done ? null : c;
         }
 
         internal static void Stop(MonoBehaviour owner, Func<Coroutine, bool> match)

@@ -1,0 +1,297 @@
+// Stand-in for the saved "Game" scene (build index 2): the level with its bikes and finish, camera, sound, the run's controller and the in-game HUD.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Make = Build;
+
+public static class GameScene
+{
+    public static void Build()
+    {
+        Make.Go("EventManager", null, typeof(EventManager));
+        Make.Go("EventSystem", null, typeof(EventSystem));
+        // Before the HUD: InGameController finds the finish by the name "Finish", which the HUD's track also uses.
+        var level = BuildLevel();
+
+        var controller = Make.Go("GameController", null, typeof(InGameController), typeof(Objectives), typeof(Timer), typeof(Tutorial));
+        var game = controller.GetComponent<InGameController>();
+        foreach (Transform bike in level.bikes)
+            game.bikes.Add(bike);
+        game.helmetsNames = new List<string>(Prefabs.HelmetNames);
+        game.WSAD = true;
+        game.ragdollLayerMask = 1 << Prefabs.RagdollLayer;
+        // Shown by InGameController.Init on the first level of each difficulty.
+        controller.GetComponent<Tutorial>().enabled = false;
+
+        var camera = BuildCamera(game);
+        BuildSoundManager();
+        Make.Go("AdsController", null, typeof(AdsController));
+        BuildInGame(game, level, camera);
+
+        // Editor-time step that the saved scene already holds.
+        game.GetLevelsList();
+    }
+
+    // "Level" with "LevelObjects" (the pieces Level builds), "Bikes" and "Finish", as the Game and Editor scenes hold it.
+    public static Level BuildLevel()
+    {
+        var go = Make.Go("Level", null, typeof(Level));
+        Make.Go("LevelObjects", go.transform);
+        var level = go.GetComponent<Level>();
+        level.bikes = Object.Instantiate(Prefabs.Bikes, go.transform);
+        level.bikes.name = "Bikes";
+        level.finish = Object.Instantiate(Prefabs.Finish, go.transform);
+        level.finish.name = "Finish";
+        return level;
+    }
+
+    // The main camera follows the chosen bike and holds the pieces (PrefabsHolder) for Level and the editor.
+    public static Camera BuildCamera(InGameController game)
+    {
+        var go = Make.Go("Main Camera", null, typeof(Camera), typeof(CameraFollow), typeof(PrefabsHolder));
+        go.tag = "MainCamera";
+        go.transform.position = new Vector3(10f, 4f, 0f);
+        go.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
+        int chosen = Mathf.Clamp(PlayerPrefs.GetInt("CurrentBike"), 0, game.bikes.Count - 1);
+        go.GetComponent<CameraFollow>().target = game.bikes[chosen].Find("Frame/CamTarget");
+        go.GetComponent<PrefabsHolder>().prefabCategories = new List<PrefabsHolder.PrefabCategory>(Prefabs.Categories);
+        return go.GetComponent<Camera>();
+    }
+
+    public static SoundManager BuildSoundManager()
+    {
+        // The mixers are the project's assets, shared with the other scenes (made at boot).
+        if (BootScene.masterMixer == null)
+            BootScene.MakeMixers();
+        var sound = Make.Go("SoundManager", null, typeof(SoundManager)).GetComponent<SoundManager>();
+        sound.masterMixer = BootScene.masterMixer;
+        sound.engineMixer = BootScene.engineMixer;
+        sound.musicMixerGroup = new AudioMixerGroup("Music", BootScene.masterMixer);
+        sound.sfxMixerGroup = new AudioMixerGroup("SFX", BootScene.masterMixer);
+        foreach (var name in new[] { "Default", "SoundOff", "MusicLowpass", "MusicLowpass2" })
+            sound.snapshots.Add(BootScene.masterMixer.FindSnapshot(name));
+        sound.sfx = Prefabs.GameSfx();
+        sound.SoundManagerInit();
+        return sound;
+    }
+
+    // "InGameCanvas": the run's HUD driven by InGameController (through the animator's states), the objectives,
+    // the finish panel, the user level's rating and the tutorials; plus the blur SetupRT fades in while loading.
+    public static Transform BuildInGame(InGameController game, Level level, Camera mainCamera)
+    {
+        var canvas = Make.UI("InGameCanvas", null, typeof(Canvas), typeof(CanvasScaler)).transform;
+        var inGame = Make.UI("InGame", canvas, typeof(Animator)).transform;
+        var animator = inGame.GetComponent<Animator>();
+        foreach (var state in new[] { "InGame ShowUp", "InGame HideUp", "InGame Pause", "InGame Pause UserCreated", "InGame Pause Test",
+            "InGame UnPause", "InGame UnPause UserCreated", "InGame UnPause Test", "InGame Finished", "InGame Finished UserCreated",
+            "InGame Finished Test", "InGame Loading" })
+            animator.AddState(state, 0.5f);
+        animator.AddState("InGame Crashed", 2f);
+        var panels = ScriptableObject.CreateInstance<PanelAnimation>();
+        panels.inGame = inGame;
+        animator.AddBehaviour(panels);
+        game.inGameAnimator = animator;
+
+        // Always on: pause, timer, track, level name, controls.
+        var hud = Make.UI("InGamePanel", inGame).transform;
+        Button("PauseButton", hud, game.Pause);
+        var timer = game.GetComponent<Timer>();
+        timer.timerText = new[] { Label("Timer", hud, "00:00:00"), null };
+        game.levelNameText = Label("LevelName", hud, "");
+        var track = Make.UI("VisualTrack", hud, typeof(VisualTrack)).transform;
+        var path = Make.UI("Path", track, typeof(Image)).GetComponent<RectTransform>();
+        path.sizeDelta = new Vector2(400f, 10f);
+        foreach (var marker in new[] { "Start", "Finish", "Checkpoint", "Bike" })
+        {
+            var rect = Make.UI(marker, path, typeof(Image)).GetComponent<RectTransform>();
+            rect.anchorMin = rect.anchorMax = new Vector2(0f, 0.5f);
+            rect.sizeDelta = new Vector2(10f, 10f);
+        }
+        // Pressed: Accelerate / Brake / LeanBack / LeanForward; released: ButtonUp(0 / 1 / 3 / 2).
+        foreach (var side in new[] { "RightHanded", "LeftHanded" })
+        {
+            var set = Make.UI("ControlButtons/" + side, hud);
+            foreach (var control in new[] { "Accelerate", "Brake", "LeanBack", "LeanForward" })
+                Button(control, set.transform, null);
+        }
+        game.RightHanded = hud.Find("ControlButtons/RightHanded").gameObject;
+        game.LeftHanded = hud.Find("ControlButtons/LeftHanded").gameObject;
+
+        // The star balance, always awake for the finish panel's purchases.
+        var stars = Make.UI("StarsScore", inGame, typeof(Animator), typeof(StarsScore));
+        foreach (var state in new[] { "StarsScore UpdateValue", "StarsScore CantUpdateValue", "StarsScore ShowUp", "StarsScore Hide" })
+            stars.GetComponent<Animator>().AddState(state, 0.5f);
+        var starsScore = stars.GetComponent<StarsScore>();
+        starsScore.starsText = Label("StarsText", stars.transform, "0");
+        starsScore.starsImage = Make.UI("StarImage", stars.transform, typeof(Image)).GetComponent<Image>();
+
+        var pause = Make.UI("PausePanel", inGame).transform;
+        Label("Title", pause, "Pause", "Pause");
+        Button("ContinueButton", pause, game.Continue, "Continue");
+        Button("RetryButton", pause, game.Retry, "Retry");
+        Button("QuitButton", pause, game.Quit, "Menu");
+
+        var objectives = Make.UI("ObjectivesPanel", inGame).transform;
+        level.objectivesText = new[] { Label("Objective1", objectives, ""), Label("Objective2", objectives, ""), Label("Objective3", objectives, "") };
+
+        var crashed = Make.UI("CrashedPanel", inGame, typeof(ClipEnd)).transform;
+        crashed.GetComponent<ClipEnd>().animator = animator;
+        Label("Message", crashed, "BrokenBones", "BrokenBones");
+
+        var finished = Make.UI("FinishedPanel", inGame).transform;
+        Label("Title", finished, "LevelComplete", "LevelComplete");
+        timer.timerText[1] = Label("Time", finished, "00:00:00");
+        var starAnimators = new List<Animator>();
+        for (int i = 1; i <= 3; i++)
+        {
+            var star = Make.UI("Stars/Star" + i, finished, typeof(Image), typeof(Animator)).GetComponent<Animator>();
+            star.AddState("Star ShowUp", 0.5f);
+            starAnimators.Add(star);
+        }
+        game.starAnimator = starAnimators.ToArray();
+        Button("RetryButton", finished, game.Retry, "Retry");
+        Button("QuitButton", finished, game.Quit, "Menu");
+        game.nextButton = Button("NextButton", finished, game.Next);
+        game.nextText = Label("NextButton/NextText", finished, "Next", "Next").gameObject;
+        game.unlockText = Label("UnlockText", finished, "Unlock", "Unlock").gameObject;
+        game.adsUnlock = Button("AdsUnlock", finished, game.UnlockLevelWithAds).gameObject;
+        game.buyUnlock = Button("BuyUnlock", finished, game.PurchaseLevel).gameObject;
+        Label("UnlockText", game.buyUnlock.transform, "");
+
+        // A user level's finish: its name, average vote and the rating buttons.
+        var rate = Make.UI("RatePanel", inGame).transform;
+        var fill = Make.UI("Rating/StarsFill", rate, typeof(Image)).GetComponent<RectTransform>();
+        fill.anchorMin = Vector2.zero;
+        fill.anchorMax = Vector2.one;
+        fill.sizeDelta = Vector2.zero;
+        game.starsFill = fill;
+        var rateButtons = new List<Button>();
+        for (int i = 1; i <= 5; i++)
+        {
+            int vote = i;
+            var button = Button("RateButtons/Rate" + i, rate, () => game.RateLevel(vote));
+            Make.UI("StarFill", button.transform, typeof(Image)).GetComponent<Image>().enabled = false;
+            rateButtons.Add(button);
+        }
+        game.rateButtons = rateButtons.ToArray();
+        game.rateTip = Label("RateTip", rate, "RateLevel", "RateLevel");
+        game.rateStatus = Label("RateStatus", rate, "ThanksForRating", "ThanksForRating");
+        game.rateStatus.enabled = false;
+        game.rateLoading = Make.UI("RateLoading", rate, typeof(Image));
+        game.rateLoading.SetActive(false);
+
+        var loading = Make.UI("LoadingPanel", inGame, typeof(Tips)).transform;
+        Label("Title", loading, "Loading", "Loading");
+        var tips = loading.GetComponent<Tips>();
+        foreach (var tip in new[] { "Tip1", "Tip2" })
+        {
+            var text = Label(tip, loading, tip, tip);
+            text.gameObject.SetActive(false);
+            tips.tips.Add(text.gameObject);
+        }
+
+        // Tutorial popups, each closed by its button (Tutorial.ContinueTutorial with the popup).
+        var tutorial = game.GetComponent<Tutorial>();
+        if (tutorial != null)
+        {
+            tutorial.easyTutorials = new List<GameObject> { Popup(tutorial, inGame, "Easy1", "TutorialControls"), Popup(tutorial, inGame, "Easy2", "TutorialLean") };
+            tutorial.mediumTutorials = new List<GameObject> { Popup(tutorial, inGame, "Medium1", "TutorialMedium") };
+            tutorial.hardTutorials = new List<GameObject> { Popup(tutorial, inGame, "Hard1", "TutorialHard") };
+        }
+
+        foreach (var overlay in PanelAnimation.Overlays)
+            inGame.Find(overlay).gameObject.SetActive(false);
+
+        // SetupRT fades this blur in while InGameController loads the next scene.
+        var blur = Make.UI("Blur", canvas, typeof(RawImage)).GetComponent<RawImage>();
+        blur.enabled = false;
+        var blurCamera = Make.Go("BlurCamera", null, typeof(Camera), typeof(SetupRT));
+        var setup = blurCamera.GetComponent<SetupRT>();
+        setup.renderCamera = blurCamera.GetComponent<Camera>();
+        setup.renderCamera.enabled = false;
+        setup.mainCamera = mainCamera;
+        setup.rawImage = blur;
+        setup.updateRenderCamera = true;
+        return canvas;
+    }
+
+    static Button Button(string path, Transform parent, UnityAction onClick, string key = null)
+    {
+        var button = Make.UI(path, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
+        if (onClick != null)
+            button.onClick.AddListener(onClick);
+        if (key != null)
+            Label("Text", button.transform, key, key);
+        return button;
+    }
+
+    // A text; with a key, LocalizatronCall sets it from the localisation table on Start.
+    static Text Label(string path, Transform parent, string text, string key = null)
+    {
+        var label = Make.UI(path, parent, typeof(Text)).GetComponent<Text>();
+        label.text = text;
+        if (key != null)
+            Make.Add<LocalizatronCall>(label.gameObject).key = key;
+        return label;
+    }
+
+    static GameObject Popup(Tutorial tutorial, Transform parent, string name, string key)
+    {
+        var popup = Make.UI("Tutorials/" + name, parent).gameObject;
+        Label("Text", popup.transform, key, key);
+        Button("ContinueButton", popup.transform, () => tutorial.ContinueTutorial(popup), "Continue");
+        popup.SetActive(false);
+        return popup;
+    }
+
+    // The crash message's clip hides it again when it ends.
+    class ClipEnd : MonoBehaviour
+    {
+        public Animator animator;
+
+        void Update()
+        {
+            if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+                gameObject.SetActive(false);
+        }
+    }
+
+    // What the HUD's animation clips do: each InGame state shows its panels over the always-on InGamePanel.
+    class PanelAnimation : StateMachineBehaviour
+    {
+        public static readonly string[] Overlays = { "PausePanel", "ObjectivesPanel", "CrashedPanel", "FinishedPanel", "RatePanel", "LoadingPanel" };
+
+        public Transform inGame;
+
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            string state = animator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
+            if (state == "InGame HideUp")
+            {
+                inGame.Find("InGamePanel").gameObject.SetActive(false);
+            }
+            else if (state == "InGame ShowUp")
+            {
+                inGame.Find("InGamePanel").gameObject.SetActive(true);
+            }
+            foreach (var overlay in Overlays)
+                inGame.Find(overlay).gameObject.SetActive(Shows(state, overlay));
+        }
+
+        static bool Shows(string state, string overlay)
+        {
+            switch (overlay)
+            {
+                case "PausePanel": return state.StartsWith("InGame Pause");
+                case "ObjectivesPanel": return state == "InGame Pause" || state == "InGame Finished";
+                case "CrashedPanel": return state == "InGame Crashed";
+                case "FinishedPanel": return state == "InGame Finished" || state == "InGame Finished Test";
+                case "RatePanel": return state == "InGame Finished UserCreated";
+                default: return state == "InGame Loading";
+            }
+        }
+    }
+}

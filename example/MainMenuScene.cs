@@ -1,0 +1,412 @@
+// Stands in for Unity's saved scene 1 "MainMenu": canvas, panels, level lists and their element prefabs, camera, logo, customisation items, sound, stars and ads.
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using B = Build;
+
+public static class MainMenuScene
+{
+    // What a control's inspector event holds (a persistent call): the target, its handler and the argument.
+    // Its listener is added when the control wakes, so copies of a prefab call it too.
+    public class PersistentCall : MonoBehaviour
+    {
+        public Component target;
+        public string method;
+        public UnityEngine.Object argument;
+
+        void Awake()
+        {
+            var handler = target.GetType().GetMethod(method);
+            var args = handler.GetParameters().Length == 0 ? null : new object[] { argument };
+            UnityEngine.Events.UnityAction call = () => handler.Invoke(target, args);
+            var button = GetComponent<Button>();
+            if (button != null) button.onClick.AddListener(call);
+            var toggle = GetComponent<Toggle>();
+            if (toggle != null) toggle.onValueChanged.AddListener(value => call());
+            var scrollbar = GetComponent<Scrollbar>();
+            if (scrollbar != null) scrollbar.onValueChanged.AddListener(value => call());
+        }
+    }
+
+    static Menu menu;
+
+    public static void Build()
+    {
+        if (BootScene.masterMixer == null) BootScene.MakeMixers();
+        Sound();
+        B.Go("AdsController", null, typeof(AdsController));
+
+        var canvas = B.UI("MainCanvas", null, typeof(Canvas), typeof(Animator), typeof(Menu));
+        menu = canvas.GetComponent<Menu>();
+        menu.menuAnimator = States(canvas, "MainMenu ShowIn", "MainMenu Loading", "MainMenu Exit", "MainMenu Exit Back",
+            "MainMenu Play", "MainMenu Play Back", "MainMenu Editor", "MainMenu Editor Back", "MainMenu Editor F",
+            "MainMenu Editor Delete", "MainMenu Editor Delete Back", "MainMenu Settings", "MainMenu Settings Back",
+            "MainMenu About", "MainMenu About Back", "MainMenu Reset", "MainMenu Reset Back",
+            "MainMenu Bike", "MainMenu Bike Back", "MainMenu Bike AddPanel", "MainMenu Bike AddPanel Back",
+            "MainMenu Levels", "MainMenu Levels Back", "MainMenu UserCreated", "MainMenu UserCreated Back", "MainMenu UserCreated F",
+            "MainMenu Easy", "MainMenu Easy Back", "MainMenu Easy F", "MainMenu Medium", "MainMenu Medium Back", "MainMenu Medium F",
+            "MainMenu Hard", "MainMenu Hard Back", "MainMenu Hard F");
+        menu.songTimes = new float[] { 0f, 30f };
+
+        var camera = B.Go("Main Camera", null, typeof(Camera), typeof(Animator), typeof(SetupRT));
+        camera.tag = "MainCamera";
+        menu.camAnimator = States(camera, "MenuCamera Idle", "MenuCamera BikeIdle", "MenuCamera HelmetIdle");
+        var setupRT = camera.GetComponent<SetupRT>();
+        setupRT.mainCamera = camera.GetComponent<Camera>();
+        setupRT.renderCamera = B.Go("RenderCamera", camera.transform, typeof(Camera)).GetComponent<Camera>();
+        setupRT.renderCamera.enabled = false;
+
+        Logo();
+        Customization();
+        Panels(canvas.transform);
+        setupRT.rawImage = B.UI("BlurImage", canvas.transform, typeof(RawImage)).GetComponent<RawImage>();
+        setupRT.rawImage.enabled = false;
+    }
+
+    static void Sound()
+    {
+        var sound = B.Go("SoundManager", null, typeof(SoundManager)).GetComponent<SoundManager>();
+        sound.masterMixer = BootScene.masterMixer;
+        sound.engineMixer = BootScene.engineMixer;
+        sound.musicMixerGroup = new AudioMixerGroup("Music", BootScene.masterMixer);
+        sound.sfxMixerGroup = new AudioMixerGroup("SFX", BootScene.masterMixer);
+        foreach (var name in new[] { "Default", "SoundOff", "MusicLowpass", "MusicLowpass2" })
+            sound.snapshots.Add(BootScene.masterMixer.FindSnapshot(name));
+        sound.music.Add(Clip("Menu Theme", 120f));
+        sound.music.Add(Clip("Menu Theme 2", 120f));
+        foreach (var name in new[] { "UI Click", "UI Click Back", "UI Click Toggle", "UI Purchase", "UI CantPurchase", "BuyBike" })
+            sound.sfx.Add(Clip(name, 0.5f));
+        sound.SoundManagerInit();
+    }
+
+    static void Logo()
+    {
+        var go = B.Go("Logo", null, typeof(Animator), typeof(Logo));
+        menu.logoAnimator = States(go, "Logo Intro", "LogoOff");
+        menu.logoAnimator.Play("Logo Intro");  // the entry state; its closing event calls CallFunction, i.e. Menu.ShowMenu
+        var logo = go.GetComponent<Logo>();
+        logo.targetCall = menu.gameObject;
+        logo.functionCall = "ShowMenu";
+        logo.material = Mat("Logo");
+        logo.fade = B.Go("Fade", go.transform).transform;
+        logo.shadow = B.Go("Shadow", go.transform).transform;
+        logo.brainTriangles = B.Go("BrainTriangles", go.transform).transform;
+        logo.overloadPlane = B.Go("OverloadPlane", go.transform).transform;
+        logo.background = B.Go("Background", go.transform).transform;
+        logo.overloadASource = B.Go("OverloadSound", go.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+        logo.overloadASource.clip = Clip("Overload", 1f);
+        logo.chipsASource = B.Go("ChipsSound", go.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+        logo.chipsASource.clip = Clip("Chips", 1f);
+    }
+
+    // Three bikes and three helmets (the Game scene's InGameController indexes its own lists by the same numbers).
+    static void Customization()
+    {
+        var root = B.Go("Customization").transform;
+        int[] bikeCosts = { 0, 10, 20 }, helmetCosts = { 0, 5, 10 };
+        for (int i = 0; i < 3; i++)
+        {
+            var bike = B.Go("Bikes/Bike" + i, root);
+            bike.SetActive(false);
+            menu.bikes.Add(new Menu.Item { item = bike.transform, itemCost = bikeCosts[i] });
+            var helmet = B.Go("Rider/Helmets/Helmet" + i, root);
+            helmet.SetActive(false);
+            menu.helmets.Add(new Menu.Item { item = helmet.transform, itemCost = helmetCosts[i] });
+        }
+        var ik = menu.ikPositions = new Menu.IKPositions();
+        ik.Hand_L = B.Go("Rider/IK/Hand_L", root).transform;
+        ik.Hand_R = B.Go("Rider/IK/Hand_R", root).transform;
+        ik.Foot_L = B.Go("Rider/IK/Foot_L", root).transform;
+        ik.Foot_R = B.Go("Rider/IK/Foot_R", root).transform;
+        for (int i = 0; i < 3; i++)
+        {
+            ik.Hand_L_Pos[i] = new Vector3(-0.25f, 1f + 0.05f * i, 0.5f);
+            ik.Hand_R_Pos[i] = new Vector3(0.25f, 1f + 0.05f * i, 0.5f);
+            ik.Foot_L_Pos[i] = new Vector3(-0.2f, 0.4f, 0.05f * i);
+            ik.Foot_R_Pos[i] = new Vector3(0.2f, 0.4f, 0.05f * i);
+        }
+        menu.bikeMaterial = Mat("Bike");
+        menu.helmetMaterial = Mat("Helmet");
+        menu.charMaterial = Mat("Character");
+    }
+
+    static void Panels(Transform canvas)
+    {
+        var home = B.UI("HomePanel", canvas).transform;
+        Btn(home, "PlayButton", "Play", "Play");
+        Btn(home, "EditorButton", "Editor", "Editor");
+        Btn(home, "SettingsButton", "Settings", "Settings");
+        Btn(home, "ExitButton", "Back", "Exit");
+        var exit = B.UI("ExitPanel", canvas).transform;
+        Btn(exit, "YesButton", "Exit", "Yes");
+        Btn(exit, "NoButton", "Back", "No");
+
+        var play = B.UI("PlayPanel", canvas).transform;
+        Btn(play, "LevelsButton", "Levels", "Levels");
+        Btn(play, "UserCreatedButton", "UserCreated", "UserCreated");
+        Btn(play, "CustomizeButton", "Customization", "Customize");
+        Btn(play, "BackButton", "Back", "Back");
+
+        var levels = B.UI("LevelsPanel", canvas).transform;
+        Btn(levels, "EasyButton", "Easy", "Easy");
+        Btn(levels, "MediumButton", "Medium", "Medium");
+        Btn(levels, "HardButton", "Hard", "Hard");
+        Btn(levels, "BackButton", "Back", "Back");
+        var levelElement = LevelElement();
+        menu.levelLists.Add(LevelList(canvas, "EasyPanel", LevelsList.LevelDifficulty.Easy, 1, levelElement));
+        menu.levelLists.Add(LevelList(canvas, "MediumPanel", LevelsList.LevelDifficulty.Medium, 3, levelElement));
+        menu.levelLists.Add(LevelList(canvas, "HardPanel", LevelsList.LevelDifficulty.Hard, 5, levelElement));
+
+        var editor = B.UI("EditorPanel", canvas).transform;
+        var editorList = B.UI("List", editor, typeof(LevelsEditorList)).GetComponent<LevelsEditorList>();
+        var editorContent = B.UI("Viewport/Content", editorList.transform).transform;
+        Btn(editorContent, "NewLevelElement/AddLevelButton", "AddLevel", "NewLevel");
+        editorList.elementPrefab = EditorLevelElement();
+        menu.levelsEditorList = editorList;
+        Btn(editor, "BackButton", "Back", "Back");
+        var delete = B.UI("DeletePanel", canvas).transform;
+        Btn(delete, "YesButton", "DeleteYes", "Yes");
+        Btn(delete, "NoButton", "DeleteNo", "No");
+
+        var settings = B.UI("SettingsPanel", canvas).transform;
+        SettingsToggle(settings, "HandToggle", "ToogleHand", "LeftOrRight", true);
+        SettingsToggle(settings, "SFXToggle", "ToogleSFX", null, false);
+        SettingsToggle(settings, "MusicToggle", "ToogleMusic", null, false);
+        Btn(settings, "AboutButton", "About", "About");
+        Btn(settings, "ResetButton", "Reset", null);
+        Btn(settings, "BackButton", "Back", "Back");
+        var reset = B.UI("ResetPanel", canvas).transform;
+        Btn(reset, "YesButton", "ResetYes", "Yes");
+        Btn(reset, "NoButton", "ResetNo", "No");
+
+        var about = B.UI("AboutPanel", canvas).transform;
+        Btn(about, "BackButton", "Back", "Back");
+        Size(B.UI("Mask", about), 400f, 40f);
+        var aboutText = B.UI("Mask/AboutText", about, typeof(Text), typeof(ContentSizeFitter), typeof(TextHorizontalScroll));
+        aboutText.GetComponent<Text>().text = "A bike game about physics, levels of your own and levels of everyone else.";
+        aboutText.GetComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+
+        UserCreated(canvas);
+        CustomizationPanel(canvas);
+        Stars(canvas);
+
+        var tips = B.UI("LoadingPanel/Tips", canvas, typeof(Tips)).GetComponent<Tips>();
+        for (int i = 1; i <= 3; i++)
+        {
+            var tip = B.UI("Tip" + i, tips.transform, typeof(Text));
+            tip.GetComponent<Text>().text = "Tip " + i;
+            tip.SetActive(false);
+            tips.tips.Add(tip);
+        }
+    }
+
+    static LevelsList LevelList(Transform canvas, string panel, LevelsList.LevelDifficulty difficulty, int cost, RectTransform element)
+    {
+        var list = B.UI(panel + "/List", canvas, typeof(LevelsList)).GetComponent<LevelsList>();
+        Btn(list.transform.parent, "BackButton", "Back", "Back");
+        var content = B.UI("Viewport/Content", list.transform).transform;
+        list.levelDifficulty = difficulty;
+        list.levelCost = cost;
+        list.elementPrefab = element;
+        var more = B.UI("More", content, typeof(Text));
+        more.SetActive(false);
+        list.moreElementPrefab = (RectTransform)more.transform;
+        list.PrepareLevelElements();
+        return list;
+    }
+
+    static void UserCreated(Transform canvas)
+    {
+        var panel = B.UI("UserCreatedPanel", canvas).transform;
+        var list = B.UI("List", panel, typeof(UserLevelsList)).GetComponent<UserLevelsList>();
+        Size(list.gameObject, 800f, 500f);
+        Size(B.UI("Viewport", list.transform), 800f, 500f);
+        var content = Size(B.UI("Viewport/Content", list.transform), 0f, 0f);
+        content.anchorMin = new Vector2(0f, 1f);
+        content.anchorMax = new Vector2(1f, 1f);
+        content.pivot = new Vector2(0.5f, 1f);
+        var scrollbar = B.UI("Scrollbar Vertical", list.transform, typeof(Scrollbar));
+        scrollbar.GetComponent<Scrollbar>().value = 1f;
+        Call(scrollbar, list, "RepositionVisualElements", null);
+        list.elementPrefab = UserLevelElement();
+        list.loadingElementPrefab = LoadingElement();
+        menu.userLevelsList = list;
+
+        foreach (var sort in new[] { "New", "Top", "Favourite", "Search" })
+        {
+            var button = Btn(panel, "TopButtons/Sort" + sort + "Button", "Order" + sort, sort);
+            B.UI("SelectionLine", button.transform, typeof(Image));
+        }
+        var field = B.UI("SearchField", panel, typeof(Image), typeof(InputField));
+        B.UI("Text", field.transform, typeof(Text));
+        Btn(panel, "SearchButton", "Search", "Search", field.GetComponent<InputField>());
+        Btn(panel, "BackButton", "Back", "Back");
+    }
+
+    static void CustomizationPanel(Transform canvas)
+    {
+        var panel = B.UI("CustomizationPanel", canvas).transform;
+        menu.nextItemButton = Btn(panel, "NextButton", "NextItem", null).GetComponent<Button>();
+        menu.prevItemButton = Btn(panel, "PrevButton", "PrevItem", null).GetComponent<Button>();
+        var select = Btn(panel, "SelectButton", "ItemSelect", null);
+        menu.selectButton = (RectTransform)select.transform;
+        menu.selectStarImage = B.UI("StarImage", select.transform, typeof(Image));
+        menu.selectCost = B.UI("Cost", select.transform);
+        menu.selectCostText = B.UI("Cost/CostText", select.transform, typeof(Text)).GetComponent<Text>();
+        menu.selectText = Label(select.transform, "SelectText", "Select");
+        menu.selectedText = Label(select.transform, "SelectedText", "Selected");
+        menu.selectedText.SetActive(false);
+        var switcher = Btn(panel, "SwitchButton", "CustomizationStateSwitch", null);
+        menu.BikeUnderline = B.UI("BikeUnderline", switcher.transform, typeof(Image)).GetComponent<Image>();
+        menu.CharUnderline = B.UI("HelmetUnderline", switcher.transform, typeof(Image)).GetComponent<Image>();
+        menu.itemCounterText = B.UI("ItemCounter", panel, typeof(Text)).GetComponent<Text>();
+        Btn(panel, "BackButton", "Back", "Back");
+    }
+
+    static void Stars(Transform canvas)
+    {
+        var go = B.UI("StarsScore", canvas, typeof(Animator), typeof(StarsScore));
+        States(go, "StarsScore UpdateValue", "StarsScore CantUpdateValue", "StarsScore Bike", "StarsScore BikeBack",
+            "StarsScore ShowUp", "StarsScore ShowUpSlow", "StarsScore Hide", "StarsScore OpenAddPanel", "StarsScore CloseAddPanel",
+            "StarsScore Arrow Up", "StarsScore Arrow Down Static", "StarsScore Bike OpenAddPanel", "StarsScore Bike CloseAddPanel",
+            "StarsScore BuyButton Show", "StarsScore BuyButton Hide");
+        var stars = go.GetComponent<StarsScore>();
+        stars.starsText = B.UI("StarsText", go.transform, typeof(Text)).GetComponent<Text>();
+        stars.starsImage = B.UI("StarImage", go.transform, typeof(Image)).GetComponent<Image>();
+        Btn(go.transform, "AddButton", "AddPanel", null);
+        Btn(go.transform, "AddPanel/VideoButton", "FreeStarsRewardedVideo", "FreeStars");
+        Btn(go.transform, "AddPanel/BuyButton", "BuyButton", "Buy");
+    }
+
+    // The prefab of one built-in level in a LevelsList (LevelsList adds its buttons' listeners).
+    static RectTransform LevelElement()
+    {
+        return Host.Asset(() =>
+        {
+            var e = B.UI("LevelElement", null, typeof(Image), typeof(Button), typeof(Animator));
+            States(e, "LevelElement Purchase");
+            B.UI("LevelNumber", e.transform, typeof(Text));
+            B.UI("LevelName", e.transform, typeof(Text));
+            B.UI("BuyUnlock", e.transform, typeof(Image), typeof(Button));
+            B.UI("BuyUnlock/UnlockText", e.transform, typeof(Text));
+            B.UI("AdsUnlock", e.transform, typeof(Image), typeof(Button));
+            B.UI("Lock", e.transform, typeof(Image));
+            B.UI("BrakeLine", e.transform, typeof(Image));
+            Icons(e.transform);
+            for (int i = 1; i <= 3; i++) B.UI("Star" + i, e.transform, typeof(Image));
+            return Size(e, 200f, 300f);
+        });
+    }
+
+    // The prefab of one saved level in the editor's list: its name, icon, edit (listener added by LevelsEditorList) and delete.
+    static RectTransform EditorLevelElement()
+    {
+        return Host.Asset(() =>
+        {
+            var e = B.UI("EditorLevelElement", null, typeof(Image));
+            var name = B.UI("LevelNameMask/LevelName", e.transform, typeof(Text), typeof(LocalizatronCall));
+            name.GetComponent<LocalizatronCall>().key = "Unnamed";
+            name.GetComponent<LocalizatronCall>().enabled = false;
+            Icons(e.transform);
+            B.UI("EditButton", e.transform, typeof(Image), typeof(Button));
+            Btn(e.transform, "DeleteButton", "DeleteLevel", "Delete", e.transform);
+            return Size(e, 200f, 300f);
+        });
+    }
+
+    // The prefab of one pooled row of the user levels browser.
+    static RectTransform UserLevelElement()
+    {
+        return Host.Asset(() =>
+        {
+            var e = B.UI("UserLevelElement", null, typeof(Image));
+            foreach (var text in new[] { "NumberText", "NameText", "RatingText", "VotesCountText", "BestScoreText", "BestScore", "DateText" })
+                B.UI(text, e.transform, typeof(Text));
+            B.UI("Stars/Fill", e.transform, typeof(Image));
+            Label(e.transform, "Downloading", "Downloading");
+            Btn(e.transform, "DownloadButton", "DownloadUserLevel", null, e);
+            Btn(e.transform, "PlayButton", "PlayUserLevel", "Play", e);
+            return Size(e, 800f, 120f);
+        });
+    }
+
+    static RectTransform LoadingElement()
+    {
+        return Host.Asset(() =>
+        {
+            var e = B.UI("LoadingElement", null);
+            Label(e.transform, "Text", "Loading");
+            B.UI("CountText", e.transform, typeof(Text));
+            B.UI("Spinner", e.transform, typeof(Image));
+            return Size(e, 800f, 120f);
+        });
+    }
+
+    // A toggle whose change calls the Menu handler; ToggleHide shows its on or off icon (and saves it under prefKey).
+    static void SettingsToggle(Transform panel, string path, string method, string prefKey, bool isOn)
+    {
+        var go = B.UI(path, panel, typeof(Image), typeof(Toggle), typeof(ToggleHide));
+        go.GetComponent<Toggle>().isOn = isOn;
+        var hide = go.GetComponent<ToggleHide>();
+        hide.graphic = go.GetComponent<Image>();
+        hide.obj1 = new[] { B.UI("OffIcon", go.transform, typeof(Image)) };
+        hide.obj2 = new[] { B.UI("OnIcon", go.transform, typeof(Image)) };
+        hide.playerPrefProperty = prefKey;
+        Call(go, menu, method, null);
+    }
+
+    static GameObject Btn(Transform parent, string path, string method, string key, UnityEngine.Object argument = null)
+    {
+        var go = B.UI(path, parent, typeof(Image), typeof(Button));
+        Call(go, menu, method, argument);
+        if (key != null) Label(go.transform, "Text", key);
+        return go;
+    }
+
+    static void Call(GameObject go, Component target, string method, UnityEngine.Object argument)
+    {
+        var call = B.Add<PersistentCall>(go);
+        call.target = target;
+        call.method = method;
+        call.argument = argument;
+    }
+
+    static GameObject Label(Transform parent, string path, string key)
+    {
+        var go = B.UI(path, parent, typeof(Text), typeof(LocalizatronCall));
+        go.GetComponent<LocalizatronCall>().key = key;
+        return go;
+    }
+
+    static void Icons(Transform element)
+    {
+        foreach (var icon in new[] { "Desert", "Forest", "Arctic" })
+            B.UI(icon, element, typeof(Image)).GetComponent<Image>().enabled = false;
+    }
+
+    static RectTransform Size(GameObject go, float width, float height)
+    {
+        var rt = (RectTransform)go.transform;
+        rt.sizeDelta = new Vector2(width, height);
+        return rt;
+    }
+
+    static Animator States(GameObject go, params string[] states)
+    {
+        var animator = B.Add<Animator>(go);
+        foreach (var state in states) animator.AddState(state, 0.5f);
+        return animator;
+    }
+
+    static Material Mat(string name)
+    {
+        var material = new Material(Shader.Find("Standard")) { name = name };
+        material.SetFloat("_Mod", 0f);
+        return material;
+    }
+
+    static AudioClip Clip(string name, float seconds)
+    {
+        return AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
+    }
+}
