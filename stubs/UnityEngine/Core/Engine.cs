@@ -255,7 +255,7 @@ namespace UnityEngine
             var type = value.GetType();
             if (type.IsValueType) return value;
             if (!type.IsSerializable || type.Assembly == typeof(object).Assembly) { keep = false; return null; }
-            var copy = Activator.CreateInstance(type, true);
+            var copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, copy, map);
             return copy;
         }
