@@ -30,18 +30,8 @@ public static class EditorScene
         GameScene.BuildSoundManager();
         var inGame = GameScene.BuildInGame(game, level, camera).Find("InGame");
 
+        // The editor's art: the highlight material, the minimap's marker and the buttons' icons.
         var editor = controller.GetComponent<LevelEditor>();
-        BuildTestPlay(game, editor, inGame);
-        BuildEditorCanvas(editor);
-        BuildAddPanel(level, editor.EditorCanvasAnimator.transform);
-
-        // The shadow under the pieces, which the editor resizes with each zoom step.
-        var shadow = Make.Go("ShadowProjector", null, typeof(Projector), typeof(DynamicShadowProjector.DrawTargetObject), typeof(ProjectorAdjust));
-        shadow.transform.position = new Vector3(0f, 20f, 0f);
-        shadow.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        shadow.GetComponent<ProjectorAdjust>().shadowReceiver = Make.Go("ShadowReceiver", shadow.transform).transform;
-        editor.drawShadowScript = shadow.GetComponent<DynamicShadowProjector.DrawTargetObject>();
-
         editor.selectedMat = new Material(Shader.Find("Standard")) { name = "Selected" };
         if (minimapMarker == null)
             minimapMarker = Host.Asset(() => Make.UI("MinimapObject", null, typeof(Image)));
@@ -60,6 +50,17 @@ public static class EditorScene
         editor.objectMaterialStandard = Icon("MaterialStandard");
         editor.objectMaterialBreakable = Icon("MaterialBreakable");
         editor.objectMaterialTimeBreakable = Icon("MaterialTimeBreakable");
+
+        BuildTestPlay(game, editor, inGame);
+        BuildEditorCanvas(editor);
+        BuildAddPanel(editor.EditorCanvasAnimator.transform);
+
+        // The shadow under the pieces, which the editor resizes with each zoom step.
+        var shadow = Make.Go("ShadowProjector", null, typeof(Projector), typeof(DynamicShadowProjector.DrawTargetObject), typeof(ProjectorAdjust));
+        shadow.transform.position = new Vector3(0f, 20f, 0f);
+        shadow.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        shadow.GetComponent<ProjectorAdjust>().shadowReceiver = Make.Go("ShadowReceiver", shadow.transform).transform;
+        editor.drawShadowScript = shadow.GetComponent<DynamicShadowProjector.DrawTargetObject>();
     }
 
     // The test play's extra HUD: back to the editor from the pause and finish panels, and the finish panel's
@@ -125,8 +126,10 @@ public static class EditorScene
         editor.toggleGravityImage = gravity.GetComponent<Image>();
         editor.toggleGravityImage.sprite = editor.gravityOff;
         var snap = Button("SnapButton", panel, null);
+        snap.GetComponent<Image>().sprite = editor.snapOff;
         snap.onClick.AddListener(() => editor.Snap(snap.GetComponent<Image>()));
         var zoom = Button("ZoomButton", panel, null);
+        zoom.GetComponent<Image>().sprite = editor.zoom1;
         zoom.onClick.AddListener(() => editor.CameraZoomSwitch(zoom.GetComponent<Image>()));
         var minimap = Button("Minimap", panel, editor.CameraToCentroid).GetComponent<RectTransform>();
         minimap.sizeDelta = new Vector2(300f, 120f);
@@ -168,7 +171,7 @@ public static class EditorScene
 
     // The add panel: a category button opens its scrolling list of previews (ObjectsRTs); a tap on an element
     // adds that piece (Level.CreateObject with the element, which is named after its prefab).
-    static void BuildAddPanel(Level level, Transform canvas)
+    static void BuildAddPanel(Transform canvas)
     {
         var panel = Make.UI("EditorPanel/AddPanel", canvas, typeof(Animator)).transform;
         var animator = panel.GetComponent<Animator>();
@@ -185,11 +188,12 @@ public static class EditorScene
         rts.content = new List<RectTransform>();
         rts.scrollbar = new List<Scrollbar>();
 
+        // Labelled with the categories' names (PrefabsHolder.PrefabCategory.type).
         string[] buttons = { "FirstCategoryButton", "SecondCategoryButton", "ThirdCategoryButton", "BackButton" };
         for (int i = 0; i < buttons.Length; i++)
         {
             int id = i;
-            Button("Categories/" + buttons[i], panel, () => rts.SelectObjectCategoryButton(id), buttons[i].Replace("Button", ""));
+            Button("Categories/" + buttons[i], panel, () => rts.SelectObjectCategoryButton(id), i < Prefabs.Categories.Count ? Prefabs.Categories[i].type : "Back");
         }
 
         // The element template, inactive in the scene; ObjectsRTs copies it for every preview.

@@ -87,7 +87,7 @@ public static class GameScene
         var animator = inGame.GetComponent<Animator>();
         foreach (var state in new[] { "InGame ShowUp", "InGame HideUp", "InGame Pause", "InGame Pause UserCreated", "InGame Pause Test",
             "InGame UnPause", "InGame UnPause UserCreated", "InGame UnPause Test", "InGame Finished", "InGame Finished UserCreated",
-            "InGame Finished Test", "InGame Loading" })
+            "InGame Finished Test", "InGame Loading", "InGame Idle" })
             animator.AddState(state, 0.5f);
         animator.AddState("InGame Crashed", 2f);
         var panels = ScriptableObject.CreateInstance<PanelAnimation>();
@@ -98,8 +98,7 @@ public static class GameScene
         // Always on: pause, timer, track, level name, controls.
         var hud = Make.UI("InGamePanel", inGame).transform;
         Button("PauseButton", hud, game.Pause);
-        var timer = game.GetComponent<Timer>();
-        timer.timerText = new[] { Label("Timer", hud, "00:00:00"), null };
+        var runTime = Label("Timer", hud, "00:00:00");
         game.levelNameText = Label("LevelName", hud, "");
         var track = Make.UI("VisualTrack", hud, typeof(VisualTrack)).transform;
         var path = Make.UI("Path", track, typeof(Image)).GetComponent<RectTransform>();
@@ -122,7 +121,7 @@ public static class GameScene
 
         // The star balance, always awake for the finish panel's purchases.
         var stars = Make.UI("StarsScore", inGame, typeof(Animator), typeof(StarsScore));
-        foreach (var state in new[] { "StarsScore UpdateValue", "StarsScore CantUpdateValue", "StarsScore ShowUp", "StarsScore Hide" })
+        foreach (var state in new[] { "StarsScore UpdateValue", "StarsScore CantUpdateValue" })
             stars.GetComponent<Animator>().AddState(state, 0.5f);
         var starsScore = stars.GetComponent<StarsScore>();
         starsScore.starsText = Label("StarsText", stars.transform, "0");
@@ -137,13 +136,13 @@ public static class GameScene
         var objectives = Make.UI("ObjectivesPanel", inGame).transform;
         level.objectivesText = new[] { Label("Objective1", objectives, ""), Label("Objective2", objectives, ""), Label("Objective3", objectives, "") };
 
-        var crashed = Make.UI("CrashedPanel", inGame, typeof(ClipEnd)).transform;
-        crashed.GetComponent<ClipEnd>().animator = animator;
+        var crashed = Make.UI("CrashedPanel", inGame, typeof(CrashEnd)).transform;
+        crashed.GetComponent<CrashEnd>().animator = animator;
         Label("Message", crashed, "BrokenBones", "BrokenBones");
 
         var finished = Make.UI("FinishedPanel", inGame).transform;
         Label("Title", finished, "LevelComplete", "LevelComplete");
-        timer.timerText[1] = Label("Time", finished, "00:00:00");
+        game.GetComponent<Timer>().timerText = new[] { runTime, Label("Time", finished, "00:00:00") };
         var starAnimators = new List<Animator>();
         for (int i = 1; i <= 3; i++)
         {
@@ -188,7 +187,7 @@ public static class GameScene
         var tips = loading.GetComponent<Tips>();
         foreach (var tip in new[] { "Tip1", "Tip2" })
         {
-            var text = Label(tip, loading, tip, tip);
+            var text = Label(tip, loading, tip);
             text.gameObject.SetActive(false);
             tips.tips.Add(text.gameObject);
         }
@@ -247,15 +246,16 @@ public static class GameScene
         return popup;
     }
 
-    // The crash message's clip hides it again when it ends.
-    class ClipEnd : MonoBehaviour
+    // The HUD controller's exit transition: when the crash clip ends it goes back to idle, which hides the message.
+    class CrashEnd : MonoBehaviour
     {
         public Animator animator;
 
         void Update()
         {
-            if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
-                gameObject.SetActive(false);
+            var clips = animator.GetCurrentAnimatorClipInfo(0);
+            if (clips.Length > 0 && clips[0].clip.name == "InGame Crashed" && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+                animator.Play("InGame Idle");
         }
     }
 

@@ -28,6 +28,17 @@ public static class MainMenuScene
         }
     }
 
+    // What the level element's purchase clip ends on: the level shown open (lock, its buttons and line gone).
+    public class PurchaseAnimation : StateMachineBehaviour
+    {
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            foreach (var part in new[] { "Lock", "BuyUnlock", "AdsUnlock", "BrakeLine" })
+                animator.transform.Find(part).gameObject.SetActive(false);
+            animator.GetComponent<Button>().enabled = true;
+        }
+    }
+
     static Menu menu;
 
     public static void Build()
@@ -83,7 +94,13 @@ public static class MainMenuScene
     {
         var go = B.Go("Logo", null, typeof(Animator), typeof(Logo));
         menu.logoAnimator = States(go, "Logo Intro", "LogoOff");
-        menu.logoAnimator.Play("Logo Intro");  // the entry state; its closing event calls CallFunction, i.e. Menu.ShowMenu
+        // The intro clip's events: its sounds, the pause that Menu sets by SetDelay, and at its end CallFunction, i.e. Menu.ShowMenu.
+        menu.logoAnimator.AddState("Logo Intro", 3.5f);
+        menu.logoAnimator.AddEvent("Logo Intro", 0.5f, "PlayChipsSound");
+        menu.logoAnimator.AddEvent("Logo Intro", 2.5f, "LogoDelay");
+        menu.logoAnimator.AddEvent("Logo Intro", 2.5f, "PlayOverloadSound");
+//X        menu.logoAnimator.AddEvent("Logo Intro", 3.5f, "CallFunction");
+        menu.logoAnimator.Play("Logo Intro");  // the entry state
         var logo = go.GetComponent<Logo>();
         logo.targetCall = menu.gameObject;
         logo.functionCall = "ShowMenu";
@@ -284,7 +301,7 @@ public static class MainMenuScene
         return Host.Asset(() =>
         {
             var e = B.UI("LevelElement", null, typeof(Image), typeof(Button), typeof(Animator));
-            States(e, "LevelElement Purchase");
+            States(e, "LevelElement Purchase").AddBehaviour(ScriptableObject.CreateInstance<PurchaseAnimation>());
             B.UI("LevelNumber", e.transform, typeof(Text));
             B.UI("LevelName", e.transform, typeof(Text));
             B.UI("BuyUnlock", e.transform, typeof(Image), typeof(Button));

@@ -62,7 +62,9 @@ public static class Program
                         SendMessageOptions.DontRequireReceiver);
                     break;
                 case "enter":
-                    Host.Find(words[1]).SendMessage("OnTriggerEnter", Host.Find(words[2]).GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+                case "stay":
+                    Host.Find(words[1]).SendMessage(words[0] == "enter" ? "OnTriggerEnter" : "OnTriggerStay",
+                        Host.Find(words[2]).GetComponentInChildren<Collider>(), SendMessageOptions.DontRequireReceiver);
                     break;
                 case "focus":
                     foreach (var mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
@@ -71,7 +73,7 @@ public static class Program
                 case "wait": return Time.time + Number(words[1]);
                 case "show": Console.WriteLine(Show(Host.Find(words[1]).transform, "")); break;
                 case "quit": Host.QuitRequested = true; break;
-                default: Console.WriteLine("? call|key|tap|hit|enter|focus|wait|show|quit"); break;
+                default: Console.WriteLine("? call|key|tap|hit|enter|stay|focus|wait|show|quit"); break;
             }
         }
         catch (Exception e) { Console.WriteLine("! " + line + ": " + (e.InnerException ?? e).Message); }
@@ -109,6 +111,7 @@ public static class Program
     {
         if (type == typeof(Transform)) return Host.Find(word).transform;
         if (type == typeof(GameObject)) return Host.Find(word);
+        if (typeof(Component).IsAssignableFrom(type)) return Host.Find(word).GetComponent(type);
         if (type.IsEnum) return Enum.Parse(type, word);
         return Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
     }

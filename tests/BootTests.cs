@@ -18,4 +18,26 @@ public class BootTests
         Assert.Equal(pass, LevelFileManager.Instance.dataRecieved.d.pass);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void FirstStartPlaysTheIntroIntoTheMenuAndALevelReturnsToItsList()
+    {
+        SceneToScene.lastMenuAnimationName = null;  // a fresh program
+        World.Boot();
+        Assert.Equal("Logo Intro", MenuTests.State("Logo"));
+        Assert.False(Menu.Instance.camAnimator.enabled);
+        Host.Run(5f);
+        Assert.Equal("MainMenu ShowIn", MenuTests.State("MainCanvas"));
+        Assert.Equal("StarsScore ShowUp", MenuTests.State("MainCanvas/StarsScore"));
+
+        MenuTests.Tap("Play"); MenuTests.Tap("Levels"); MenuTests.Tap("Medium");
+        MenuTests.Play("MediumPanel", 1);
+        World.Tap("GameController", "InGameController", "Quit");
+        World.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu");
+        Host.Run(1f);
+        Assert.Equal("LogoOff", MenuTests.State("Logo"));
+        Assert.Equal("MainMenu Medium F", MenuTests.State("MainCanvas"));
+        Assert.Equal(Menu.MenuState.Medium, Menu.Instance.menuState);
+        Assert.Empty(Host.Errors);
+    }
 }

@@ -31,6 +31,12 @@ namespace UnityEngine
             states.Add(new AnimationClip(name, length));
         }
 
+        // Host-facing: an animation event of a state's clip (as the clip holds it): at time seconds, SendMessage(function).
+        public void AddEvent(string stateName, float time, string function)
+        {
+            FindState(stateName).events.Add(new KeyValuePair<float, string>(time, function));
+        }
+
         // Host-facing: a behaviour told of every state the animator enters.
         public void AddBehaviour(StateMachineBehaviour behaviour)
         {
@@ -69,10 +75,18 @@ namespace UnityEngine
         {
             if (!enabled || current == null)
                 return;
+            float before = normalizedTime;
             if (current.length > 0f)
                 normalizedTime += Time.deltaTime * speed / current.length;
             else
                 normalizedTime = 1f;
+            AnimationClip clip = current;
+            foreach (KeyValuePair<float, string> e in clip.events.ToArray())
+            {
+                float at = clip.length > 0f ? e.Key / clip.length : 0f;
+                if (at > before && at <= normalizedTime && current == clip)
+                    gameObject.SendMessage(e.Value);
+            }
         }
 
         AnimationClip FindState(string name)
