@@ -97,6 +97,7 @@ public static class EditorScene
 
         // Follows the selected piece; each tool shows as the piece's LevelObjectSettings allows.
         // Move and Rotate are dragged: pointer down ButtonDown(true), drag Move() / Rotate(), up ButtonUp(true).
+        // Rotate sits at 45 degrees and Move at 90: the angle between them is Rotate's own, so a press does not turn the ring.
         var tools = Make.UI("ObjectTools", canvas, typeof(Animator)).transform;
         var toolsAnimator = tools.GetComponent<Animator>();
         foreach (var state in new[] { "ObjectTools.Show", "ObjectTools.Hide", "ObjectTools.ShowButtons", "ObjectTools.HideButtons" })
@@ -105,7 +106,7 @@ public static class EditorScene
         toolPanels.tools = tools;
         toolsAnimator.AddBehaviour(toolPanels);
         Button("MoveButton", tools, null).transform.localPosition = new Vector3(0f, 80f, 0f);
-        Button("RotateButton", tools, null).transform.localPosition = new Vector3(80f, 0f, 0f);
+        Button("RotateButton", tools, null).transform.localPosition = Quaternion.Euler(0f, 0f, 45f) * new Vector3(80f, 0f, 0f);
         var rotation = Make.UI("Rotation", tools, typeof(Image)).GetComponent<Image>();
         rotation.enabled = false;
         Make.UI("RotationAngleText", rotation.transform, typeof(Text)).GetComponent<Text>().enabled = false;

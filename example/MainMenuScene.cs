@@ -28,14 +28,27 @@ public static class MainMenuScene
         }
     }
 
-    // What the level element's purchase clip ends on: the level shown open (lock, its buttons and line gone).
+    // What the level element's purchase clip ends on: the level shown open (lock, its buttons and line gone, stars shown).
     public class PurchaseAnimation : StateMachineBehaviour
     {
         public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
             foreach (var part in new[] { "Lock", "BuyUnlock", "AdsUnlock", "BrakeLine" })
                 animator.transform.Find(part).gameObject.SetActive(false);
+            for (int i = 1; i <= 3; i++)
+                animator.transform.Find("Star" + i).GetComponent<Image>().enabled = true;
             animator.GetComponent<Button>().enabled = true;
+        }
+    }
+
+    // What the menu's user-levels clips do: the browser shows with them (its list asks the server when first shown).
+    public class UserCreatedAnimation : StateMachineBehaviour
+    {
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            string state = animator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
+            if (state.StartsWith("MainMenu UserCreated"))
+                animator.transform.Find("UserCreatedPanel").gameObject.SetActive(!state.EndsWith("Back"));
         }
     }
 
@@ -99,7 +112,7 @@ public static class MainMenuScene
         menu.logoAnimator.AddEvent("Logo Intro", 0.5f, "PlayChipsSound");
         menu.logoAnimator.AddEvent("Logo Intro", 2.5f, "LogoDelay");
         menu.logoAnimator.AddEvent("Logo Intro", 2.5f, "PlayOverloadSound");
-//X        menu.logoAnimator.AddEvent("Logo Intro", 3.5f, "CallFunction");
+        menu.logoAnimator.AddEvent("Logo Intro", 3.5f, "CallFunction");
         menu.logoAnimator.Play("Logo Intro");  // the entry state
         var logo = go.GetComponent<Logo>();
         logo.targetCall = menu.gameObject;
@@ -258,6 +271,8 @@ public static class MainMenuScene
         B.UI("Text", field.transform, typeof(Text));
         Btn(panel, "SearchButton", "Search", "Search", field.GetComponent<InputField>());
         Btn(panel, "BackButton", "Back", "Back");
+        panel.gameObject.SetActive(false);
+        menu.menuAnimator.AddBehaviour(ScriptableObject.CreateInstance<UserCreatedAnimation>());
     }
 
     static void CustomizationPanel(Transform canvas)
@@ -337,8 +352,9 @@ public static class MainMenuScene
         return Host.Asset(() =>
         {
             var e = B.UI("UserLevelElement", null, typeof(Image));
-            foreach (var text in new[] { "NumberText", "NameText", "RatingText", "VotesCountText", "BestScoreText", "BestScore", "DateText" })
+            foreach (var text in new[] { "NumberText", "NameText", "RatingText", "VotesCountText", "BestScore", "DateText" })
                 B.UI(text, e.transform, typeof(Text));
+            Label(e.transform, "BestScoreText", "BestScore");
             B.UI("Stars/Fill", e.transform, typeof(Image));
             Label(e.transform, "Downloading", "Downloading");
             Btn(e.transform, "DownloadButton", "DownloadUserLevel", null, e);
@@ -352,7 +368,7 @@ public static class MainMenuScene
         return Host.Asset(() =>
         {
             var e = B.UI("LoadingElement", null);
-            Label(e.transform, "Text", "Loading");
+            Label(e.transform, "Text", "Levels");
             B.UI("CountText", e.transform, typeof(Text));
             B.UI("Spinner", e.transform, typeof(Image));
             return Size(e, 800f, 120f);

@@ -492,6 +492,12 @@ public static class Prefabs
         var orca = root.AddComponent<global::KillerWhale>();
         orca.bigSplashSound = "WhaleBigSplash";
         orca.splashSound = "WhaleSplash";
+        // The whale's looping jump clip: its animation events splash as it leaves the water and as it falls back in.
+        var jump = root.AddComponent<Animator>();
+        jump.AddState("KillerWhale Jump", 4f, true);
+        jump.AddEvent("KillerWhale Jump", 1f, "Splash");
+        jump.AddEvent("KillerWhale Jump", 2.5f, "BigSplash");
+        jump.defaultState = "KillerWhale Jump";
         Settings(root, rend, false);
         return root;
     }

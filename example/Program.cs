@@ -127,10 +127,13 @@ public static class Program
         if (input != null) parts.Add("[" + input.text + "]");
         var image = t.GetComponent<Image>();
         if (image != null && !image.enabled) parts.Add("(image off)");
+        else if (image != null && image.color != Color.white) parts.Add("(" + image.color + ")");
         var toggle = t.GetComponent<Toggle>();
         if (toggle != null) parts.Add(toggle.isOn ? "(on)" : "(off)");
         var button = t.GetComponent<Button>();
         if (button != null && !button.interactable) parts.Add("(disabled)");
+        var animator = t.GetComponent<Animator>();  // the state that shows or hides its parts (a screen, a panel)
+        if (animator != null && animator.GetCurrentAnimatorClipInfo(0).Length > 0) parts.Add("<" + animator.GetCurrentAnimatorClipInfo(0)[0].clip.name + ">");
         var result = indent + string.Join(" ", parts) + "\n";
         foreach (Transform child in t) result += Show(child, indent + "  ");
         return result;

@@ -806,6 +806,7 @@ public class InGameController : MonoBehaviour
         }
 
         handlingRestart = false;
+        blockHWButtons = false;
 
         CameraFollow.Instance.ResetZoom();
         Freeze();

@@ -448,7 +448,7 @@ public class LevelFileManager : MonoBehaviour
 					PlayerLogin();
 					break;
 				case "upload":
-
+					LevelEditor.Instance.LevelNotUploaded();
 					break;
 				case "vote":
 
@@ -519,6 +519,8 @@ public class LevelFileManager : MonoBehaviour
 							}
 						}
 					}
+					if (request == "upload")
+						LevelEditor.Instance.LevelNotUploaded();
 					yield break;
 				}
 					

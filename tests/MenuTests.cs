@@ -55,7 +55,7 @@ public class MenuTests
         Tap("Levels"); Shows("MainMenu Levels", global::Menu.MenuState.Levels);
         foreach (var difficulty in new[] { "Easy", "Medium", "Hard" })
         {
-            Tap(difficulty); Shows("MainMenu " + difficulty, (global::Menu.MenuState)System.Enum.Parse(typeof(global::Menu.MenuState), difficulty));
+            Tap(difficulty); Shows("MainMenu " + difficulty, System.Enum.Parse<global::Menu.MenuState>(difficulty));
             Escape(); Shows("MainMenu " + difficulty + " Back", global::Menu.MenuState.Levels);
         }
         Escape(); Shows("MainMenu Levels Back", global::Menu.MenuState.Play);
@@ -179,6 +179,7 @@ public class MenuTests
     {
         Menu();
         StarsScore.Instance.IncreaseStars(1);
+        Tap("Play"); Tap("Levels"); Tap("Easy");
         World.Tap("MainCanvas/EasyPanel/List", "LevelsList", handler, "2");
         Host.Run(0.5f);
         Assert.Equal(starsLeft, Stars());
@@ -214,11 +215,15 @@ public class MenuTests
     {
         Menu();
         StarsScore.Instance.IncreaseStars(stars);
+        Tap("Play");
         if (what == "level")
+        {
+            Tap("Levels"); Tap("Easy");
             World.Tap("MainCanvas/EasyPanel/List", "LevelsList", "PlayLevel", "2");
+        }
         else
         {
-            Tap("Play"); Tap("Customization");
+            Tap("Customization");
             if (what == "helmet") Tap("CustomizationStateSwitch");
             Tap("NextItem"); Tap("ItemSelect");
         }
@@ -234,8 +239,10 @@ public class MenuTests
     {
         Menu();
         StarsScore.Instance.IncreaseStars(12);
+        Tap("Play"); Tap("Levels"); Tap("Easy");
         World.Tap("MainCanvas/EasyPanel/List", "LevelsList", "PlayLevel", "2");
-        Tap("Play"); Tap("Customization"); Tap("NextItem"); Tap("ItemSelect");
+        Escape(); Escape();
+        Tap("Customization"); Tap("NextItem"); Tap("ItemSelect");
         Escape(); Escape();
         Tap("Settings"); Tap("Reset"); Tap("ResetYes");
         Host.Run(1f);

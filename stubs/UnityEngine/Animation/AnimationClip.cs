@@ -6,6 +6,7 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; private set; }
+        public bool isLooping { get; internal set; }
 
         // Animation events: at a time in seconds, the animator's object gets SendMessage(function).
         internal readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();

@@ -22,13 +22,17 @@ namespace UnityEngine
         Dictionary<string, int> Ints => ints ??= new Dictionary<string, int>();
         Dictionary<string, float> Floats => floats ??= new Dictionary<string, float>();
 
-        // Host-facing: a state of this name whose clip lasts length seconds (states not added last 1 second).
-        public void AddState(string name, float length = 1f)
+        // Host-facing: the controller's default state, entered when the animator is enabled with no state playing.
+        public string defaultState;
+
+        // Host-facing: a state of this name whose clip lasts length seconds (states not added last 1 second); a looping
+        // clip starts over at its end (normalized time runs on past 1, as in Unity) and fires its events every loop.
+        public void AddState(string name, float length = 1f, bool loop = false)
         {
             AnimationClip clip = FindState(name);
             if (clip != null)
                 states.Remove(clip);
-            states.Add(new AnimationClip(name, length));
+            states.Add(new AnimationClip(name, length) { isLooping = loop });
         }
 
         // Host-facing: an animation event of a state's clip (as the clip holds it): at time seconds, SendMessage(function).
@@ -84,9 +88,16 @@ namespace UnityEngine
             foreach (KeyValuePair<float, string> e in clip.events.ToArray())
             {
                 float at = clip.length > 0f ? e.Key / clip.length : 0f;
-                if (at > before && at <= normalizedTime && current == clip)
+                bool crossed = clip.isLooping ? Mathf.Floor(normalizedTime - at) > Mathf.Floor(before - at) : at > before && at <= normalizedTime;
+                if (crossed && current == clip)
                     gameObject.SendMessage(e.Value);
             }
+        }
+
+        void OnEnable()
+        {
+            if (current == null && !string.IsNullOrEmpty(defaultState))
+                Enter(defaultState, float.NegativeInfinity);
         }
 
         AnimationClip FindState(string name)

@@ -1,0 +1,184 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class SharedTests
+{
+    const string List = "MainCanvas/UserCreatedPanel/List";
+    const string Rows = List + "/Viewport/Content/";
+    static string word;
+
+    // 21 levels shared once per run through the editor's own upload, named by one word and their number.
+    static string Shared()
+    {
+        if (word != null) return word;
+        World.Boot();
+        World.Tap("MainCanvas", "Menu", "AddLevel");
+        World.RunUntil(() => SceneManager.GetActiveScene().name == "Editor" && Level.Instance != null);
+        word = "w" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        for (int i = 1; i <= 21; i++)
+        {
+            LevelEditor.Instance.levelUploadedText.enabled = false;
+            Level.Instance.SetLevelName(word + i);
+            Level.Instance.UploadLevel();
+            World.RunUntil(() => LevelEditor.Instance.levelUploadedText.enabled);
+        }
+        return word;
+    }
+
+    static void Tap(string method, params string[] args)
+    {
+        World.Tap("MainCanvas", "Menu", method, args);
+        Host.Run(0.5f);
+    }
+
+    // A start up to the main menu after its intro, then its user levels screen.
+    static UserLevelsList Browser(string dir = null)
+    {
+        Shared();
+        SceneToScene.lastMenuAnimationName = null;  // a fresh program
+        World.Boot(dir);
+        Host.Run(5f);
+        Tap("UserCreated");
+        return World.Get<UserLevelsList>(List);
+    }
+
+    static void Search(string text)
+    {
+        World.Get<InputField>("MainCanvas/UserCreatedPanel/SearchField").text = text;
+        Tap("Search", "MainCanvas/UserCreatedPanel/SearchField");
+    }
+
+    static string Text(string path) { return World.Get<Text>(Rows + path).text; }
+    static string Count() { return Text("LoadingElement(Clone)/CountText"); }
+
+    static void Download(string level)
+    {
+        Search(level);
+        Tap("DownloadUserLevel", Rows + "0");
+        World.RunUntil(() => Host.Find(Rows + "0/PlayButton").activeSelf);
+    }
+
+    static InGameController Play(int row)
+    {
+        Tap("OrderFavourite");
+        World.Tap("MainCanvas", "Menu", "PlayUserLevel", Rows + row);
+        World.RunUntil(() => SceneManager.GetActiveScene().name == "Game");
+        Host.Run(1f);
+        return InGameController.Instance;
+    }
+
+    static void Ride(InGameController game, float seconds)
+    {
+        game.Accelerate();
+        Host.Run(seconds);
+        Program.Run("stay Level/Finish Level/Bikes/Bike0/Frame");
+        Host.Run(0.5f);
+    }
+
+    static void ToMenu()
+    {
+        World.Tap("GameController", "InGameController", "Quit");
+        World.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        Host.Run(1f);
+    }
+
+    [Fact]
+    public void ASharedLevelIsListedDownloadedKeptPlayedRatedAndShowsItsBestTime()
+    {
+        var dir = World.NewFolder();
+        Browser(dir);
+        Assert.Equal(Shared() + "21", Text("0/NameText"));
+        Assert.Equal(LevelFileManager.Instance.dataRecieved.d.count + "", Count());
+        Tap("OrderTop");
+        Assert.Equal(LevelFileManager.Instance.dataRecieved.d.count + "", Count());
+        Download(Shared() + "7");
+
+        Browser(dir);
+        var game = Play(0);
+        Assert.Equal(Shared() + "7", game.levelNameText.text);
+        Ride(game, 1.5f);
+        Assert.True(Host.Find("InGameCanvas/InGame/RatePanel").activeSelf);
+        World.Get<Button>("InGameCanvas/InGame/RatePanel/RateButtons/Rate4").onClick.Invoke();
+        World.RunUntil(() => game.rateStatus.enabled);
+        Assert.All(game.rateButtons, button => Assert.True(button.enabled));
+        Assert.False(game.rateTip.enabled);
+        string best = World.Get<Text>("InGameCanvas/InGame/InGamePanel/Timer").text;
+
+        ToMenu();
+        Tap("OrderFavourite");
+        Assert.Equal(best, Text("0/BestScore"));
+        Assert.True(World.Get<Text>(Rows + "0/BestScore").enabled);
+        Search(Shared() + "7");
+        Assert.Equal("4.0", Text("0/RatingText"));
+        Assert.Equal("(1)", Text("0/VotesCountText"));
+        Assert.Empty(Host.Errors);
+    }
+
+    // Pages of 20 from the server: scrolling to the end asks for the next page while the server has one.
+    [Theory]
+    [InlineData("OrderNew")]
+    [InlineData("OrderTop")]
+    [InlineData("Search")]
+    public void ScrollingToTheEndOfAListLoadsItsNextPageUntilTheLast(string order)
+    {
+        var browser = Browser();
+        if (order == "Search") Search(Shared()); else Tap(order);
+        var list = browser.GetCurrentList(browser.currentList);
+        int count = LevelFileManager.Instance.dataRecieved.d.count;
+        Assert.Equal(Math.Min(20, count), list.Count);
+        Assert.Equal(count + "", Count());
+        if (order == "Search") Assert.Equal(21, count);
+
+        var scrollbar = World.Get<Scrollbar>(List + "/Scrollbar Vertical");
+        scrollbar.value = 0f;
+        World.RunUntil(() => list.Count == Math.Min(40, count));
+        scrollbar.value = 1f;
+        scrollbar.value = 0f;
+        Host.Run(1f);
+        Assert.Equal(Math.Min(40, count), list.Count);
+        Assert.Equal(list.Count + ".", Text(list.Count - 1 + "/NumberText"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void DownloadsAreKeptInPlayerDatNewestFirstAndShowAsPlayableInTheServerLists()
+    {
+        var dir = World.NewFolder();
+        Browser(dir);
+        Download(Shared() + "3");
+        Download(Shared() + "4");
+        var saved = (LevelFileManager.d)BinarySaver.Load(System.IO.Path.Combine(dir, "player.dat"));
+        Assert.Equal(new[] { Shared() + "4", Shared() + "3" }, saved.loadedUserLevels.ConvertAll(f => f.level_name));
+
+        Browser(dir);
+        Search(Shared() + "3");
+        Assert.True(Host.Find(Rows + "0/PlayButton").activeSelf);
+        Assert.False(Host.Find(Rows + "0/DownloadButton").activeSelf);
+        Tap("OrderFavourite");
+        Assert.Equal(Shared() + "4", Text("0/NameText"));
+        Assert.Equal(Shared() + "3", Text("1/NameText"));
+        Assert.Equal("2", Count());
+    }
+
+    [Theory]
+    [InlineData(2.5f, 1f)]
+    [InlineData(1f, 2.5f)]
+    public void OnlyABetterTimeReplacesTheKeptBestTime(float first, float second)
+    {
+        var dir = World.NewFolder();
+        Browser(dir);
+        Download(Shared() + "5");
+        var game = Play(0);
+        Ride(game, first);
+        World.Tap("GameController", "InGameController", "Retry");
+        Host.Run(0.5f);
+        Ride(game, second);
+
+        var saved = (LevelFileManager.d)BinarySaver.Load(System.IO.Path.Combine(dir, "player.dat"));
+        Assert.InRange(saved.loadedUserLevels[0].bestTime, 0.9f, 1.4f);
+        Assert.Empty(Host.Errors);
+    }
+}
