@@ -122,7 +122,7 @@ public static class Program
         if (!t.gameObject.activeInHierarchy) return "";
         var parts = new System.Collections.Generic.List<string> { t.name };
         var text = t.GetComponent<Text>();
-        if (text != null) parts.Add("\"" + text.text + "\"");
+        if (text != null) parts.Add("\"" + text.text + "\"" + (text.enabled ? "" : " (text off)"));
         var input = t.GetComponent<InputField>();
         if (input != null) parts.Add("[" + input.text + "]");
         var image = t.GetComponent<Image>();

@@ -568,7 +568,7 @@ public class LevelFileManager : MonoBehaviour
 							item.created
 						);
 					}
-					userLevelsList.UpdateList(UserLevelsList.CurrentList.New);
+					userLevelsList.UpdateList(UserLevelsList.CurrentList.New, true);
 
 					break;
 
@@ -588,7 +588,7 @@ public class LevelFileManager : MonoBehaviour
 							item.created
 						);
 					}
-					userLevelsList.UpdateList(UserLevelsList.CurrentList.Top);
+					userLevelsList.UpdateList(UserLevelsList.CurrentList.Top, true);
 
 					break;
 				case "list3":
@@ -607,7 +607,7 @@ public class LevelFileManager : MonoBehaviour
 							item.created
 						);
 					}
-					userLevelsList.UpdateList(UserLevelsList.CurrentList.Search);
+					userLevelsList.UpdateList(UserLevelsList.CurrentList.Search, true);
 
 					break;
 				case "upload":

@@ -234,7 +234,7 @@ public class EditorTests
         Assert.Equal("RedHill", World.Get<Text>(Panel + "LevelName").text);
         Press(Menu + "ResetButton");
         Press("EditorCanvas/ResetPanel/YesButton");
-        Assert.Equal(count, Level.Instance.levelGameObjects.Count(o => o != null));
+        Assert.Equal(count, Level.Instance.levelGameObjects.Count);
         Assert.Equal("RedHill", Level.Instance.GetShownName());
         Press(Menu + "LevelsSelect/ForestRaycastMask/ForestButton");
         Assert.Equal(Color.white, World.Get<Image>(Menu + "LevelsSelect/ForestRaycastMask/ForestButton").color);

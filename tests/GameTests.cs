@@ -1,15 +1,26 @@
-using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
+// Jobs 7-10: playing a built-in level, checkpoints and crashes, the finish and its objectives, the level pieces.
 public class GameTests
 {
-    readonly ITestOutputHelper o;
-    public GameTests(ITestOutputHelper o) { this.o = o; }
+    const string HUD = "InGameCanvas/InGame/";
+    const string Pieces = "Level/LevelObjects/";
+    const string Frame = "Level/Bikes/Bike0/Frame";
 
+    // A level of the list, played from the menu as its element's button does.
+    static InGameController FromMenu(string panel)
+    {
+        World.Boot();
+        World.Tap("MainCanvas/" + panel + "/List", "LevelsList", "PlayLevel", "1");
+        World.RunUntil(() => SceneManager.GetActiveScene().name == "Game");
+        Host.Run(1f);
+        return InGameController.Instance;
+    }
+
+    // A built-in level ("Easy/easy2-F"), as the menu hands it on through SceneToScene.
     static InGameController Play(string file)
     {
         World.Boot();
@@ -21,180 +32,377 @@ public class GameTests
         return InGameController.Instance;
     }
 
-    static string St() { var c = World.Get<Animator>("InGameCanvas/InGame").GetCurrentAnimatorClipInfo(0); return c.Length > 0 ? c[0].clip.name : "-"; }
-    static Level.LevelObject P(string name, float y, float z, Level.ObjectType type = Level.ObjectType.Standard, bool gravity = false)
-    {
-        var p = new Level.LevelObject { prefabName = name, type = type, gravity = gravity };
-        p.Set(new Vector3(0, y, z), Quaternion.identity);
-        return p;
-    }
-    static bool Sound(string clip) { foreach (var s in UnityEngine.Object.FindObjectsOfType<AudioSource>()) if (s.isPlaying && s.clip != null && s.clip.name == clip) return true; return false; }
+    static void Press(string handler, params string[] args) { World.Tap("GameController", "InGameController", handler, args); }
+    static void Click(string path) { World.Get<Button>(HUD + path).onClick.Invoke(); }
+    static void Line(string line) { Program.Run(line); }
+    static bool Shown(string path) { return Host.Find(HUD + path).activeInHierarchy; }
+    static string Text(string path) { return World.Get<Text>(HUD + path).text; }
+    static string State() { return World.Get<Animator>("InGameCanvas/InGame").GetCurrentAnimatorClipInfo(0)[0].clip.name; }
+    static Rigidbody Body(string path) { return World.Get<Rigidbody>(path); }
 
-    [Fact]
-    public void Explore10()
+    static void Key(KeyCode key, bool down)
     {
-        World.Boot();
-        var lc = (Level.LevelClass)BinarySaver.LoadResources("Levels/Def/default");
-        lc.name = "pieces-20240101010101AMD";
-        lc.levelObjects.Add(P("Glass", 0, 20, Level.ObjectType.Breakable));
-        lc.levelObjects.Add(P("TimeGlass", 0, 24, Level.ObjectType.TimeBreakable));
-        lc.levelObjects.Add(P("Explosive", 0.5f, 3));
-        lc.levelObjects.Add(P("WindArea", 0, 30));
-        lc.levelObjects.Add(P("JumpOff", 0, 34));
-        lc.levelObjects.Add(P("Boost", 0, 38));
-        lc.levelObjects.Add(P("BouncyBall", 3, 42, Level.ObjectType.Elastic, true));
-        lc.levelObjects.Add(P("HingePlatform", 2, 46, Level.ObjectType.Elastic, true));
-        lc.levelObjects.Add(P("CameraZoomArea", 0, 50));
-        lc.levelObjects.Add(P("KillerWhale", -1, 54));
-        lc.levelObjects.Add(P("RotatingBar", 2, 58));
-        lc.levelObjects.Add(P("Crate", 1, 62, Level.ObjectType.Standard, true));
-        var rot = P("Block", 1, 66); rot.yRotation = 90; lc.levelObjects.Add(rot);
-        LevelFileManager.Instance.SaveLevel(lc);
-        SceneToScene.fileNameToLoad = lc.name; SceneToScene.levelName = "pieces"; SceneToScene.loadFromResources = false;
-        SceneManager.LoadScene("Game");
-        Host.Run(1f);
-        var game = InGameController.Instance;
-        foreach (Transform t in Host.Find("Level/LevelObjects").transform) o.WriteLine($"{t.name} {t.position}");
-        game.Accelerate(); game.ButtonUp(0);
-        Host.Run(0.2f);
-        Program.Run("hit Level/LevelObjects/Glass Level/Bikes/Bike0/Frame 7");
-        o.WriteLine($"glass {World.Get<Renderer>("Level/LevelObjects/Glass").sharedMaterial.name} en {World.Get<Breakable>("Level/LevelObjects/Glass").enabled}");
-        Program.Run("hit Level/LevelObjects/Glass Level/Bikes/Bike0/Frame 12");
-        Host.Run(0.1f);
-        o.WriteLine($"glass active {Host.Find("Level/LevelObjects/Glass").activeSelf} snd {Sound("GlassBreak")}");
-        Program.Run("hit Level/LevelObjects/TimeGlass Level/Bikes/Bike0/Frame 1");
-        o.WriteLine($"tglass {World.Get<Renderer>("Level/LevelObjects/TimeGlass").sharedMaterial.name}");
-        Host.Run(1f);
-        o.WriteLine($"tglass active {Host.Find("Level/LevelObjects/TimeGlass").activeSelf}");
-        Host.Run(0.6f);
-        o.WriteLine($"tglass active {Host.Find("Level/LevelObjects/TimeGlass").activeSelf}");
-        Program.Run("enter Level/LevelObjects/WindArea Level/Bikes/Bike0/Frame");
-        Host.Run(0.5f);
-        o.WriteLine($"wind frame v {game.frame.GetComponent<Rigidbody>().velocity}");
-        Program.Run("stay Level/LevelObjects/Boost Level/Bikes/Bike0/Frame");
-        o.WriteLine($"boost frame v {game.frame.GetComponent<Rigidbody>().velocity} boost {Host.Find("Level/LevelObjects/Boost").activeSelf}");
-        o.WriteLine($"ball anchor {World.Get<ConfigurableJoint>("Level/LevelObjects/BouncyBall/Ball").connectedAnchor} hinge {World.Get<HingeJoint>("Level/LevelObjects/HingePlatform/Platform").connectedAnchor}");
-        Program.Run("stay Level/LevelObjects/CameraZoomArea Level/Bikes/Bike0/Frame");
-        Host.Run(1.5f);
-        o.WriteLine($"fov {Camera.main.fieldOfView} dist {CameraFollow.Instance.cameraDistance}");
-        o.WriteLine($"star rot {Host.Find("Level/LevelObjects/Star").transform.eulerAngles} bar {Host.Find("Level/LevelObjects/RotatingBar/Bar").transform.eulerAngles}");
-        o.WriteLine($"block turn {Host.Find("Level/LevelObjects/Block/Turn").transform.localEulerAngles}");
-        var crate = World.Get<Rigidbody>("Level/LevelObjects/Crate");
-        o.WriteLine($"crate kin {crate.isKinematic}");
-        crate.velocity = new Vector3(3, 1, 1); crate.angularVelocity = new Vector3(1, 1, 1);
-        Host.Run(0.5f);
-        o.WriteLine($"crate {crate.position} {crate.rotation.eulerAngles}");
-        Program.Run("hit Level/LevelObjects/Explosive Level/Bikes/Bike0/Frame 10");
-        Host.Run(0.1f);
-        o.WriteLine($"explosive {Host.Find("Level/LevelObjects/Explosive").transform.position} ragdoll {game.ragdoll.ragdoll} snd {Sound("Explosion")}");
-        World.Tap("GameController", "InGameController", "Retry");
-        Host.Run(0.1f);
-        o.WriteLine($"after retry glass {Host.Find("Level/LevelObjects/Glass").activeSelf} {Host.Find("Level/LevelObjects/Glass").transform.position} boost {Host.Find("Level/LevelObjects/Boost").activeSelf} explosive {Host.Find("Level/LevelObjects/Explosive").transform.position} {World.Get<Renderer>("Level/LevelObjects/Explosive/Model").enabled} ragdoll {game.ragdoll.ragdoll}");
-        foreach (var e in Host.Errors) o.WriteLine("ERR " + e);
-    }
-
-    static InGameController Pieces(params Level.LevelObject[] pieces)
-    {
-        World.Boot();
-        var lc = (Level.LevelClass)BinarySaver.LoadResources("Levels/Def/default");
-        lc.name = "pieces-20240101010101AMD";
-        lc.levelObjects.AddRange(pieces);
-        LevelFileManager.Instance.SaveLevel(lc);
-        SceneToScene.fileNameToLoad = lc.name; SceneToScene.levelName = "pieces"; SceneToScene.loadFromResources = false;
-        SceneManager.LoadScene("Game");
-        Host.Run(1f);
-        return InGameController.Instance;
-    }
-
-    [Fact]
-    public void Explore10b()
-    {
-        var game = Pieces(P("Explosive", 0.5f, 3), P("JumpOff", 0, 34), P("KillerWhale", -1, 54), P("Block", 1, 62), P("Block", 1, 64.2f));
-        game.Accelerate();
-        Host.Run(0.2f);
-        game.ButtonUp(0);
-        o.WriteLine($"wheel {game.currentBike.Find("BackWheel").GetComponent<Rigidbody>().angularVelocity}");
-        Program.Run("hit Level/LevelObjects/Explosive Level/Bikes/Bike0/Frame 10");
-        Host.Run(0.1f);
-        o.WriteLine($"explosive {Host.Find("Level/LevelObjects/Explosive").transform.position} ragdoll {game.ragdoll.ragdoll} frame v {game.frame.GetComponent<Rigidbody>().velocity} dead {game.dead}");
-        World.Tap("GameController", "InGameController", "Retry");
-        game.Accelerate();
-        Host.Run(0.1f);
-        o.WriteLine($"ragdoll {game.ragdoll.ragdoll} dead {game.dead}");
-        Program.Run("stay Level/LevelObjects/JumpOff Level/Bikes/Bike0/Frame");
-        o.WriteLine($"jumpoff ragdoll {game.ragdoll.ragdoll} dead {game.dead}");
-        var bp = World.Get<ParticleSystem>("Level/LevelObjects/KillerWhale/BigSplashParticles");
-        var sp = World.Get<ParticleSystem>("Level/LevelObjects/KillerWhale/SplashParticles");
-        o.WriteLine($"whale {sp.isPlaying} {bp.isPlaying}");
-        Host.Run(1.5f);
-        o.WriteLine($"whale {sp.isPlaying} {bp.isPlaying} {Sound("WhaleSplash")}");
-        Host.Run(1.5f);
-        o.WriteLine($"whale {sp.isPlaying} {bp.isPlaying} {Sound("WhaleBigSplash")}");
-        var block = Level.Instance.levelGameObjects[Level.Instance.levelGameObjects.Count - 1].transform;
-        o.WriteLine($"block {block.position}");
-        block.GetComponent<LevelObjectSettings>().EnableSnap();
+        Host.Key(key, down);
         Host.Step();
-        o.WriteLine($"block {block.position}");
-        block.GetComponent<LevelObjectSettings>().SwitchYRotation();
-        Host.Run(0.6f);
-        o.WriteLine($"turn {block.Find("Turn").localEulerAngles} {block.GetComponent<LevelObjectSettings>().rotationY}");
-        block.GetComponent<LevelObjectSettings>().SwitchYRotation();
-        block.GetComponent<LevelObjectSettings>().SwitchYRotation();
-        Host.Run(0.6f);
-        o.WriteLine($"turn {block.Find("Turn").localEulerAngles} {block.GetComponent<LevelObjectSettings>().rotationY}");
-        foreach (var e in Host.Errors) o.WriteLine("ERR " + e);
     }
 
-    [Fact]
-    public void Explore9()
+    // The rider's body hits the track hard (ragdoll), then a bone of the fallen rider hits it.
+    static void Crash()
     {
-        var game = Play("Easy/easy1-D");
-        o.WriteLine($"tut {Host.Find("InGameCanvas/InGame/Tutorials/Easy1").activeSelf} block {game.blockHWButtons}");
-        World.Get<Button>("InGameCanvas/InGame/Tutorials/Easy1/ContinueButton").onClick.Invoke();
-        o.WriteLine($"tut {Host.Find("InGameCanvas/InGame/Tutorials/Easy1").activeSelf} block {game.blockHWButtons}");
-        game.Accelerate();
-        Host.Run(0.5f);
-        Program.Run("stay Level/LevelObjects/Star Level/Bikes/Bike0/Frame");
-        Program.Run("stay Level/LevelObjects/Checkpoint Level/Bikes/Bike0/Frame");
-        Host.Run(0.1f);
-        o.WriteLine($"tut2 {Host.Find("InGameCanvas/InGame/Tutorials/Easy2").activeSelf} frozen {game.freezed} pos {game.currentBike.position}");
-        game.Accelerate();
-        Host.Run(0.5f);
-        Program.Run("stay Level/Finish Level/Bikes/Bike0/Frame");
-        Host.Run(1f);
-        o.WriteLine($"state {St()} stars {StarsScore.Instance.starsText.text} {PlayerPrefs.GetInt("easy1Star1")}{PlayerPrefs.GetInt("easy1Star2")}{PlayerPrefs.GetInt("easy1Star3")}");
-        o.WriteLine(Program.Show(Host.Find("InGameCanvas/InGame").transform, ""));
-        World.Tap("GameController", "InGameController", "PurchaseLevel");
-        o.WriteLine($"stars {StarsScore.Instance.starsText.text} lock {PlayerPrefs.GetInt("easy2Lock")} next {game.nextButton.enabled}");
-        World.Tap("GameController", "InGameController", "Next");
-        World.RunUntil(() => InGameController.Instance != game && InGameController.Instance != null);
-        Host.Run(1f);
-        o.WriteLine($"level {Level.Instance.level.name} {InGameController.Instance.levelNameText.text}");
-        foreach (var e in Host.Errors) o.WriteLine("ERR " + e);
+        Line("hit " + Frame + "/Character " + Pieces + "LongBlock 10");
+        Line("hit Level/Bikes/Bike0/Character/Armature/Pelvis " + Pieces + "LongBlock 10");
     }
 
+    #region 7. Play a level
     [Fact]
-    public void Explore8()
+    public void ALevelFromTheMenuIsBuiltFromItsFileAndControlsStartTheTimerDriveTheBikePauseRetryAndQuit()
+    {
+        var game = FromMenu("EasyPanel");
+        Assert.Equal(7, Level.Instance.levelGameObjects.FindAll(p => p.name == "LongBlock").Count);
+        Assert.Equal(new Vector3(0f, 0f, 24f), Host.Find("Level/Finish").transform.position);
+        Assert.Single(game.checkpoints);
+        Click("Tutorials/Easy1/ContinueButton");
+        Host.Run(0.5f);
+        Assert.Equal("00:00:00", Text("InGamePanel/Timer"));
+
+        Key(KeyCode.W, true);
+        Host.Run(0.5f);
+        Assert.NotEqual("00:00:00", Text("InGamePanel/Timer"));
+        Assert.Equal(1f, game.bikeMotor.torque);
+        Assert.True(Body("Level/Bikes/Bike0/BackWheel").angularVelocity.x > 0f);
+        Key(KeyCode.W, false);
+        Assert.Equal(0, game.AccelValue);
+        Press("LeanForward");
+        Host.Run(0.2f);
+        Assert.True(Body(Frame).angularVelocity.x > 0f);
+        Press("ButtonUp", "2");
+        Assert.Equal(0, game.LeanForwardValue);
+
+        Click("InGamePanel/PauseButton");
+        float time = Timer.Instance.time;
+        Host.Run(0.5f);
+        Assert.True(Shown("PausePanel"));
+        Assert.Equal(time, Timer.Instance.time);
+        Click("PausePanel/RetryButton");
+        Assert.False(Shown("PausePanel"));
+        Assert.Equal("00:00:00", Text("InGamePanel/Timer"));
+        Click("PausePanel/QuitButton");
+        World.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        Assert.Empty(Host.Errors);
+    }
+
+    [Theory]
+    [InlineData("button")]
+    [InlineData("Escape")]
+    [InlineData("focus")]
+    public void PauseByButtonEscapeOrFocusLossAndContinueByEscape(string how)
     {
         var game = Play("Easy/easy2-F");
-        var back = Wheel.Back.GetComponent<Rigidbody>();
-        game.Accelerate();
+        Press("Accelerate");
+        if (how == "button") Click("InGamePanel/PauseButton");
+        else if (how == "Escape") { Key(KeyCode.Escape, true); Key(KeyCode.Escape, false); }
+        else Line("focus off");
         Host.Run(0.5f);
-        foreach (var b in game.currentBike.GetComponentsInChildren<Rigidbody>()) o.WriteLine($"{b.name} L{b.gameObject.layer} kin {b.isKinematic}");
-        o.WriteLine($"timer {Timer.Instance.time} torque {game.bikeMotor.torque} wheel {back.angularVelocity} kin {back.isKinematic} frame {game.frame.position}");
-        Program.Run("stay Level/LevelObjects/Star Level/Bikes/Bike0/Frame");
-        Program.Run("stay Level/LevelObjects/Checkpoint Level/Bikes/Bike0/Frame");
-        Host.Run(0.1f);
-        o.WriteLine($"stars {game.collectedStars} last {game.lastCheckpoint.name} {game.lastCheckpoint.position}");
-        Program.Run("hit Level/Bikes/Bike0/Frame/Character Level/LevelObjects/LongBlock 10");
-        o.WriteLine($"dead {game.dead} ragdoll {game.ragdoll.ragdoll} state {St()}");
-        Program.Run("hit Level/Bikes/Bike0/Character/Armature/Pelvis/Spine Level/LevelObjects/LongBlock 10");
-        o.WriteLine($"state {St()} crashed {Host.Find("InGameCanvas/InGame/CrashedPanel").activeSelf} {World.Get<Text>("InGameCanvas/InGame/CrashedPanel/Message").text}");
-        game.Accelerate();
-        o.WriteLine($"early: dead {game.dead}");
-        Host.Run(1.1f);
-        game.Accelerate();
-        o.WriteLine($"late: dead {game.dead} ragdoll {game.ragdoll.ragdoll} bike {game.currentBike.position} frozen {game.freezed} retries {game.retries} stars {game.collectedStars}");
-        foreach (var e in Host.Errors) o.WriteLine("ERR " + e);
+        Assert.True(game.paused && game.freezed);
+        Assert.Equal("Reach the finish", Text("ObjectivesPanel/Objective1"));
+        Key(KeyCode.Escape, true); Key(KeyCode.Escape, false);
+        Assert.False(game.paused);
+        Assert.False(Shown("PausePanel"));
     }
+
+    [Fact]
+    public void RetryFromTheResultsLetsEscapePauseAgain()
+    {
+        var game = Play("Easy/easy2-F");
+        Press("Accelerate");
+        Line("stay Level/Finish " + Frame);
+        Key(KeyCode.Escape, true); Key(KeyCode.Escape, false);
+        Assert.Equal("InGame Finished", State());
+        Click("FinishedPanel/RetryButton");
+        Key(KeyCode.Escape, true); Key(KeyCode.Escape, false);
+        Assert.Equal("InGame Pause", State());
+    }
+    #endregion
+
+    #region 8. Checkpoints, stars, crashes
+    [Fact]
+    public void ACheckpointIsTheRespawnPointAStarCountsThereAndACrashRespawnsThereOnAPressAfterASecond()
+    {
+        var game = FromMenu("EasyPanel");
+        Click("Tutorials/Easy1/ContinueButton");
+        Press("Accelerate");
+        Line("stay " + Pieces + "Star " + Frame);
+        Assert.Equal(0, game.collectedStars);
+        Line("stay " + Pieces + "Checkpoint " + Frame);
+        Assert.Equal(1, game.collectedStars);
+        Click("Tutorials/Easy2/ContinueButton");
+        Press("Accelerate");
+        Host.Run(0.5f);
+        int retries = game.retries;
+
+        Crash();
+        Host.Step();
+        Assert.True(game.dead && game.ragdoll.ragdoll);
+        Assert.True(Shown("CrashedPanel"));
+        Assert.Equal("Broken bones! Press any control to go back to the checkpoint.", Text("CrashedPanel/Message"));
+        Host.Run(1.1f);
+        Press("Brake");
+        Assert.False(game.dead || game.ragdoll.ragdoll);
+        Assert.Equal(Host.Find(Pieces + "Checkpoint").transform.position, game.currentBike.position);
+        Assert.Equal(retries + 1, game.retries);
+        Assert.Equal(1, game.collectedStars);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AStarPickedUpComesBackOnARespawnBeforeACheckpointAndStaysOnceCounted()
+    {
+        var game = Play("Easy/easy2-F");
+        var star = World.Get<Renderer>(Pieces + "Star");
+        Press("Accelerate");
+        Line("stay " + Pieces + "Star " + Frame);
+        Assert.False(star.enabled);
+        Crash();
+        Host.Run(1.1f);
+        Press("Accelerate");
+        Assert.True(star.enabled);
+        Assert.Equal(0, game.collectedStars);
+
+        Press("Accelerate");
+        Line("stay " + Pieces + "Star " + Frame);
+        Line("stay " + Pieces + "Checkpoint " + Frame);
+        Crash();
+        Host.Run(1.1f);
+        Press("Accelerate");
+        Assert.False(star.enabled);
+        Assert.Equal(1, game.collectedStars);
+    }
+
+    [Theory]
+    [InlineData(4f, 0f, false)]
+    [InlineData(6f, 0.9f, true)]
+    [InlineData(6f, 1.1f, false)]
+    public void OnlyAHitOverTheRagdollForceThrowsTheRiderOffAndAPressRespawnsOnlyAfterASecond(float speed, float wait, bool dead)
+    {
+        var game = Play("Easy/easy2-F");
+        Press("Accelerate");
+        Line("hit " + Frame + "/Character " + Pieces + "LongBlock " + speed);
+        Host.Run(wait);
+        Press("LeanBack");
+        Assert.Equal(dead, game.dead);
+        Assert.Equal(dead, game.ragdoll.ragdoll);
+    }
+    #endregion
+
+    #region 9. Finish and objectives
+    [Fact]
+    public void AtTheFinishEachObjectiveMetGivesASavedStarAndTheNextLevelIsBoughtAndLoaded()
+    {
+        var game = FromMenu("EasyPanel");
+        Click("Tutorials/Easy1/ContinueButton");
+        Press("Accelerate");
+        Line("stay " + Pieces + "Star " + Frame);
+        Line("stay " + Pieces + "Checkpoint " + Frame);
+        Click("Tutorials/Easy2/ContinueButton");
+        Press("Accelerate");
+        Line("stay Level/Finish " + Frame);
+        Host.Run(0.5f);
+
+        Assert.Equal("InGame Finished", State());
+        Assert.Equal(new[] { "Reach the finish", "Collect all stars 1/1", "Beat the time 01:00:00" },
+            new[] { Text("ObjectivesPanel/Objective1"), Text("ObjectivesPanel/Objective2"), Text("ObjectivesPanel/Objective3") });
+        Assert.Equal("3", Text("StarsScore/StarsText"));
+        for (int i = 1; i <= 3; i++)
+            Assert.Equal(1, PlayerPrefs.GetInt("easy1Star" + i));
+        Assert.False(game.nextButton.enabled);
+        Assert.Equal("1", Text("FinishedPanel/BuyUnlock/UnlockText"));
+
+        Click("FinishedPanel/BuyUnlock");
+        Assert.Equal("2", Text("StarsScore/StarsText"));
+        Assert.True(game.nextButton.enabled);
+        Click("FinishedPanel/NextButton");
+        World.RunUntil(() => InGameController.Instance != game && InGameController.Instance != null);
+        Host.Run(1f);
+        Assert.Equal("easy2-F", Text("InGamePanel/LevelName"));
+        Assert.False(Shown("Tutorials/Easy1"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Theory]
+    [InlineData("Easy/easy1-D", "none", "easy1", "111")]
+    [InlineData("Easy/easy1-D", "no star", "easy1", "101")]
+    [InlineData("Easy/easy2-F", "crash", "easy2", "101")]
+    [InlineData("Hard/hard1-D", "slow", "hard1", "101")]
+    public void EachObjectiveTypeScoresOnlyWhenMet(string file, string miss, string level, string stars)
+    {
+        var game = Play(file);
+        game.GetComponent<Tutorial>().enabled = false;
+        Press("Accelerate");
+        if (miss != "no star")
+            Line("stay " + Pieces + "Star " + Frame);
+        Line("stay " + Pieces + "Checkpoint " + Frame);
+        if (miss == "crash") { Crash(); Host.Run(1.1f); Press("Accelerate"); Press("Accelerate"); }
+        if (miss == "slow") Host.Run(31f, 0.1f);
+        Line("stay Level/Finish " + Frame);
+        Assert.Equal(stars, PlayerPrefs.GetInt(level + "Star1") + "" + PlayerPrefs.GetInt(level + "Star2") + PlayerPrefs.GetInt(level + "Star3"));
+    }
+
+    [Fact]
+    public void AnObjectiveMetBeforeGivesNoStarAgain()
+    {
+        Play("Easy/easy2-F");
+        Press("Accelerate");
+        Line("stay Level/Finish " + Frame);
+        Assert.Equal("3", Text("StarsScore/StarsText"));
+        SceneManager.LoadScene("Game");
+        Host.Run(1f);
+        Assert.Equal("Star ShowUp", World.Get<Animator>(HUD + "FinishedPanel/Stars/Star2").GetCurrentAnimatorClipInfo(0)[0].clip.name);
+        Press("Accelerate");
+        Line("stay Level/Finish " + Frame);
+        Assert.Equal("3", Text("StarsScore/StarsText"));
+    }
+
+    [Theory]
+    [InlineData("BuyUnlock", 1, 1, "0")]
+    [InlineData("BuyUnlock", 0, 0, "0")]
+    [InlineData("AdsUnlock", 0, 1, "0")]
+    public void TheNextLevelOpensForItsStarsOrAVideo(string button, int stars, int unlocked, string left)
+    {
+        var game = Play("Easy/easy1-D");
+        StarsScore.Instance.IncreaseStars(stars);
+        Click("FinishedPanel/" + button);
+        Host.Run(0.5f);
+        Assert.Equal(unlocked, PlayerPrefs.GetInt("easy2Lock"));
+        Assert.Equal(unlocked == 1, game.nextButton.enabled);
+        Assert.Equal(left, Text("StarsScore/StarsText"));
+    }
+
+    [Theory]
+    [InlineData("Easy/easy1-D", "Easy1", "Accelerate and brake with the control buttons (or W and S).")]
+    [InlineData("Medium/medium1-A", "Medium1", "Pass the checkpoints: after a crash you start again from the last one.")]
+    [InlineData("Hard/hard1-D", "Hard1", "Stars count once you reach the next checkpoint. Good luck!")]
+    public void TheFirstLevelOfEachDifficultyShowsItsTutorialUntilContinued(string file, string popup, string text)
+    {
+        var game = Play(file);
+        Assert.True(Shown("Tutorials/" + popup));
+        Assert.Equal(text, Text("Tutorials/" + popup + "/Text"));
+        Assert.True(game.blockHWButtons);
+        Click("Tutorials/" + popup + "/ContinueButton");
+        Assert.False(Shown("Tutorials/" + popup));
+        Assert.False(game.blockHWButtons);
+    }
+    #endregion
+
+    #region 10. Level pieces
+    [Fact]
+    public void ThePiecesOfTheHardLevelBreakPushThrowZoomAndComeBackOnRetry()
+    {
+        var game = FromMenu("HardPanel");
+        Click("Tutorials/Hard1/ContinueButton");
+        Press("Accelerate");
+        Press("ButtonUp", "0");
+        Host.Step();
+        Assert.Equal("Glass", World.Get<Renderer>(Pieces + "Glass").sharedMaterial.name);
+        Line("hit " + Pieces + "Glass " + Frame + " 7");
+        Assert.Equal("GlassCracked", World.Get<Renderer>(Pieces + "Glass").sharedMaterial.name);
+        Line("hit " + Pieces + "Glass " + Frame + " 12");
+        Line("hit " + Pieces + "TimeGlass " + Frame + " 1");
+        Host.Run(1f);
+        Assert.False(Host.Find(Pieces + "Glass").activeSelf);
+        Assert.True(Host.Find(Pieces + "TimeGlass").activeSelf);
+        Host.Run(0.6f);
+        Assert.False(Host.Find(Pieces + "TimeGlass").activeSelf);
+
+        Line("stay " + Pieces + "Boost " + Frame);
+        Assert.False(Host.Find(Pieces + "Boost").activeSelf);
+        Assert.True(Body(Frame).velocity.z > 9.9f);
+        Line("enter " + Pieces + "WindArea " + Frame);
+        Host.Run(0.5f);
+        Assert.True(Body(Frame).velocity.y > 5f);
+        Line("stay " + Pieces + "CameraZoomArea " + Frame);
+        Host.Run(1.5f);
+        Assert.Equal(75f, Camera.main.fieldOfView);
+        Line("stay " + Pieces + "JumpOff " + Frame);
+        Assert.True(game.ragdoll.ragdoll);
+
+        Click("InGamePanel/PauseButton");
+        Click("PausePanel/RetryButton");
+        Host.Run(0.1f);
+        Assert.True(Host.Find(Pieces + "Glass").activeSelf && Host.Find(Pieces + "TimeGlass").activeSelf && Host.Find(Pieces + "Boost").activeSelf);
+        Assert.Equal("Glass", World.Get<Renderer>(Pieces + "Glass").sharedMaterial.name);
+        Assert.False(game.ragdoll.ragdoll);
+        Assert.Equal(60f, Camera.main.fieldOfView);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Theory]
+    [InlineData(7f, false)]
+    [InlineData(9f, true)]
+    public void AnExplosiveGoesOffOnAHardHitThrowingTheRiderAndIsBackOnRetry(float speed, bool explodes)
+    {
+        var game = Play("Hard/hard1-D");
+        Press("Accelerate");
+        Line("hit " + Pieces + "Explosive " + Frame + " " + speed);
+        Host.Run(0.1f);
+        Assert.Equal(explodes, Host.Find(Pieces + "Explosive").transform.position.y < -50f);
+        Assert.Equal(explodes, game.ragdoll.ragdoll);
+        Assert.Equal(explodes, !World.Get<Renderer>(Pieces + "Explosive/Model").enabled);
+        Press("Retry");
+        Assert.Equal(new Vector3(0f, 0.5f, 4f), Host.Find(Pieces + "Explosive").transform.position);
+        Assert.True(World.Get<Renderer>(Pieces + "Explosive/Model").enabled);
+    }
+
+    [Fact]
+    public void ATimeGlassCountdownWaitsWhilePaused()
+    {
+        Play("Hard/hard1-D");
+        Press("Accelerate");
+        Host.Step();
+        Line("hit " + Pieces + "TimeGlass " + Frame + " 1");
+        Assert.Equal("TimeGlassCracked", World.Get<Renderer>(Pieces + "TimeGlass").sharedMaterial.name);
+        Host.Run(1f);
+        Press("Pause");
+        Host.Run(2f);
+        Assert.True(Host.Find(Pieces + "TimeGlass").activeSelf);
+        Press("Continue");
+        Press("Accelerate");
+        Host.Run(0.6f);
+        Assert.False(Host.Find(Pieces + "TimeGlass").activeSelf);
+    }
+
+    [Fact]
+    public void AnchorsFollowTheirBodiesWhaleSplashesStarTurnsAxesStayFrozenYTurnsAndPiecesSnap()
+    {
+        var game = Play("Hard/hard1-D");
+        var ball = Host.Find(Pieces + "BouncyBall/Ball").transform;
+        ball.position += Vector3.forward;
+        Press("Accelerate");
+        Assert.Equal(ball.position, World.Get<ConfigurableJoint>(Pieces + "BouncyBall/Ball").connectedAnchor);
+        Assert.Equal(Host.Find(Pieces + "HingePlatform/Platform").transform.position, World.Get<HingeJoint>(Pieces + "HingePlatform/Platform").connectedAnchor);
+
+        var star = Host.Find(Pieces + "Star").transform;
+        float angle = star.eulerAngles.y;
+        var crate = Body(Pieces + "Crate");
+        crate.velocity = new Vector3(3f, 0f, 1f);
+        crate.angularVelocity = new Vector3(0f, 2f, 0f);
+        Host.Run(3f);
+        Assert.True(World.Get<ParticleSystem>(Pieces + "KillerWhale/SplashParticles").isPlaying);
+        Assert.True(World.Get<ParticleSystem>(Pieces + "KillerWhale/BigSplashParticles").isPlaying);
+        Assert.NotEqual(angle, star.eulerAngles.y, 1);
+        Assert.True(Mathf.Abs(crate.position.x) < 0.1f && crate.position.z > 32f);
+        Assert.True(Mathf.Abs(Mathf.DeltaAngle(0f, crate.rotation.eulerAngles.y)) < 5f);
+
+        var block = Host.Find(Pieces + "Block").GetComponent<LevelObjectSettings>();
+        Assert.Equal(90f, block.transform.Find("Turn").localEulerAngles.y, 2);
+        block.SwitchYRotation();
+        Host.Run(0.6f);
+        Assert.Equal(180f, block.transform.Find("Turn").localEulerAngles.y, 0);
+
+        block.transform.position = new Vector3(0f, -0.25f, 7.2f);
+        block.EnableSnap();
+        Host.Step();
+        Assert.Equal(7f, block.transform.position.z, 3);
+        Assert.Empty(Host.Errors);
+    }
+    #endregion
 }

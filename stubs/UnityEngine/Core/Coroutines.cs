@@ -33,6 +33,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal float resumeTime;
+        internal int yieldFrame;
         internal bool done;
     }
 
@@ -80,7 +81,7 @@ namespace UnityEngine
                 case WaitForSeconds _: return phase == Phase.Update && Time.time >= c.resumeTime;
                 case Coroutine other: return phase == Phase.Update && other.done;
                 case CustomYieldInstruction custom: return phase == Phase.Update && !custom.keepWaiting;
-                default: return phase == Phase.Update;
+                default: return phase == Phase.Update && Time.frameCount > c.yieldFrame;  // null or a number: the next frame
             }
         }
 
@@ -104,6 +105,7 @@ namespace UnityEngine
                     continue;
                 }
                 c.waitFor = current;
+                c.yieldFrame = Time.frameCount;
                 if (current is WaitForSeconds wait) c.resumeTime = Time.time + wait.seconds;
                 return;
             }
