@@ -635,6 +635,12 @@ public static class Prefabs
         var root = Bone(rootName, from.transform, arm ? new Vector3(0.2f * side, 0.25f, 0f) : new Vector3(0.12f * side, -0.05f, 0.05f), from);
         var mid = Bone(midName, root.transform, arm ? new Vector3(0f, -0.28f, 0.05f) : new Vector3(0f, -0.4f, 0.1f), root);
         var end = Part(endName, mid.transform, arm ? new Vector3(0f, -0.25f, 0.05f) : new Vector3(0f, -0.4f, 0f));
+        // As the rig's bones are imported: each extends along its local -X and bends about its local Y (the IK solvers' axes).
+        Vector3 midAt = mid.transform.position, endAt = end.transform.position;
+        root.transform.rotation = Quaternion.LookRotation(midAt - root.transform.position) * Quaternion.Euler(0f, 90f, 0f);
+        mid.transform.position = midAt;
+        mid.transform.rotation = Quaternion.LookRotation(endAt - midAt) * Quaternion.Euler(0f, 90f, 0f);
+        end.transform.position = endAt;
 
         string suffix = side < 0f ? "L" : "R";
         var target = Part((arm ? "Handle" : "Peg") + suffix, frame.transform,

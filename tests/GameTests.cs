@@ -144,7 +144,7 @@ public class GameTests
         Host.Step();
         Assert.True(game.dead && game.ragdoll.ragdoll);
         Assert.True(Shown("CrashedPanel"));
-        Assert.Equal("Broken bones! Press any control to go back to the checkpoint.", Text("CrashedPanel/Message"));
+        Assert.Equal("Broken bones! Tap a control to go back to the last checkpoint.", Text("CrashedPanel/Message"));
         Host.Run(1.1f);
         Press("Brake");
         Assert.False(game.dead || game.ragdoll.ragdoll);
