@@ -34,12 +34,6 @@ namespace UnityEngine
             for (float t = 0f; t < seconds; t += deltaTime) Engine.Step(deltaTime);
         }
 
-        public static void SetScreen(int width, int height)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
-
         public static void Key(KeyCode key, bool down) { Input.SetKey(key, down); }
         public static void MouseButton(int button, bool down, Vector3 position) { Input.SetMouse(button, down, position); }
         public static void Touch(Vector2 position, TouchPhase phase) { Input.AddTouch(position, phase); }

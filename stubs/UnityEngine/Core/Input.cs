@@ -23,7 +23,6 @@ namespace UnityEngine
         public static int touchCount { get { return touches.Count; } }
 
         public static Touch GetTouch(int index) { return touches[index]; }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return buttons[button]; }

@@ -17,7 +17,6 @@ namespace UnityEngine.Events
         // A copy, so listeners may add or remove listeners while the event runs.
         protected List<Delegate> Snapshot() { return new List<Delegate>(Calls); }
 
-        public void RemoveAllListeners() { Calls.Clear(); }
     }
 
     [Serializable]

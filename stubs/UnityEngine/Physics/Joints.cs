@@ -13,7 +13,6 @@ namespace UnityEngine
     public struct SoftJointLimit
     {
         public float limit { get; set; }
-        public float bounciness { get; set; }
     }
 
     public class Joint : Component

@@ -10,7 +10,6 @@ namespace UnityEngine.UI
         [SerializeField] FitMode m_VerticalFit = FitMode.Unconstrained;
 
         public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
-        public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
 
         internal override void EngineUpdate()
         {
