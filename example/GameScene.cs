@@ -199,6 +199,7 @@ public static class GameScene
             tutorial.easyTutorials = new List<GameObject> { Popup(tutorial, inGame, "Easy1", "TutorialControls"), Popup(tutorial, inGame, "Easy2", "TutorialLean") };
             tutorial.mediumTutorials = new List<GameObject> { Popup(tutorial, inGame, "Medium1", "TutorialMedium") };
             tutorial.hardTutorials = new List<GameObject> { Popup(tutorial, inGame, "Hard1", "TutorialHard") };
+            PointerLine(tutorial.easyTutorials[0].transform);
         }
 
         foreach (var overlay in PanelAnimation.Overlays)
@@ -244,6 +245,18 @@ public static class GameScene
         Button("ContinueButton", popup.transform, () => tutorial.ContinueTutorial(popup), "Continue");
         popup.SetActive(false);
         return popup;
+    }
+
+    // The controls tutorial's pointer: a line from its text down to the control buttons, marked at both ends and the middle.
+    static void PointerLine(Transform popup)
+    {
+        var line = Make.UI("Line", popup, typeof(Image), typeof(FakeUILine)).GetComponent<FakeUILine>();
+        line.startPos = new Vector2(640f, 330f);
+        line.endPos = new Vector2(1160f, 90f);
+        line.width = 4f;
+        line.startIcon = Make.UI("LineStart", popup, typeof(Image)).GetComponent<RectTransform>();
+        line.middleIcon = Make.UI("LineMiddle", popup, typeof(Image)).GetComponent<RectTransform>();
+        line.endIcon = Make.UI("LineEnd", popup, typeof(Image)).GetComponent<RectTransform>();
     }
 
     // The HUD controller's exit transition: when the crash clip ends it goes back to idle, which hides the message.

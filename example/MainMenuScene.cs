@@ -81,6 +81,7 @@ public static class MainMenuScene
         setupRT.renderCamera.enabled = false;
 
         Logo();
+        Banner();
         Customization();
         Panels(canvas.transform);
         setupRT.rawImage = B.UI("BlurImage", canvas.transform, typeof(RawImage)).GetComponent<RawImage>();
@@ -127,6 +128,33 @@ public static class MainMenuScene
         logo.overloadASource.clip = Clip("Overload", 1f);
         logo.chipsASource = B.Go("ChipsSound", go.transform, typeof(AudioSource)).GetComponent<AudioSource>();
         logo.chipsASource.clip = Clip("Chips", 1f);
+    }
+
+    // The banner behind the menu: MeshWave ripples its mesh, and a touch on it moves the point its shader bends around.
+    static void Banner()
+    {
+        var go = B.Go("Banner", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(MeshWave));
+        go.transform.position = new Vector3(0f, 0f, 10f);
+        var mesh = new Mesh { name = "Banner" };
+        var vertices = new Vector3[9 * 5];
+        for (int i = 0; i < vertices.Length; i++)
+            vertices[i] = new Vector3(i % 9 - 4f, i / 9 - 2f, 0f);
+        var triangles = new System.Collections.Generic.List<int>();
+        for (int y = 0; y < 4; y++)
+            for (int x = 0; x < 8; x++)
+                triangles.AddRange(new[] { y * 9 + x, (y + 1) * 9 + x, y * 9 + x + 1, y * 9 + x + 1, (y + 1) * 9 + x, (y + 1) * 9 + x + 1 });
+        mesh.vertices = vertices;
+        mesh.triangles = triangles.ToArray();
+        go.GetComponent<MeshFilter>().sharedMesh = mesh;
+        go.GetComponent<MeshRenderer>().sharedMaterial = Mat("Banner");
+        go.GetComponent<BoxCollider>().size = new Vector3(8f, 4f, 0.1f);
+        var wave = go.GetComponent<MeshWave>();
+        wave.wave = true;
+        wave.waveSize = new Vector3(0f, 0.1f, 0.3f);
+        wave.waveSpeed = 2f;
+        wave.waveScaleFactor = Vector3.one;
+        wave.touchObject = B.Go("TouchPoint", go.transform).transform;
+        wave.touchObject.localPosition = new Vector3(0f, 0f, 1f);
     }
 
     // Three bikes and three helmets (the Game scene's InGameController indexes its own lists by the same numbers).

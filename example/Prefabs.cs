@@ -427,6 +427,11 @@ public static class Prefabs
             var gate = root.AddComponent<global::Finish>();
             gate.sound = "Finish";
             gate.layerMask = 1 << BikeLayer;
+            // The lamp on top of the finish flag blinks yellow.
+            var lamp = Part("Lamp", flag.transform, new Vector3(0f, 1.7f, 0f));
+            var blink = lamp.AddComponent<MaterialColorBlink>();
+            blink.rend = Model(lamp, Vector3.one * 0.3f, sign);
+            blink.selectedMat = Mat("FinishLamp");
         }
         else
         {
@@ -498,6 +503,14 @@ public static class Prefabs
         jump.AddEvent("KillerWhale Jump", 1f, "Splash");
         jump.AddEvent("KillerWhale Jump", 2.5f, "BigSplash");
         jump.defaultState = "KillerWhale Jump";
+        // Its state machine picks one of its jumps and a cycle offset at random, so whales don't jump in step.
+        var pick = ScriptableObject.CreateInstance<RandomAnimation>();
+        pick.paremeter = "Jump";
+        pick.animationsCount = 3;
+        jump.AddBehaviour(pick);
+        var offset = ScriptableObject.CreateInstance<RandomStartFrame>();
+        offset.paremeter = "Offset";
+        jump.AddBehaviour(offset);
         Settings(root, rend, false);
         return root;
     }

@@ -134,6 +134,10 @@ public static class Program
         if (button != null && !button.interactable) parts.Add("(disabled)");
         var animator = t.GetComponent<Animator>();  // the state that shows or hides its parts (a screen, a panel)
         if (animator != null && animator.GetCurrentAnimatorClipInfo(0).Length > 0) parts.Add("<" + animator.GetCurrentAnimatorClipInfo(0)[0].clip.name + ">");
+        foreach (var source in t.GetComponents<AudioSource>())  // what plays, at what volume (the music slots share one object)
+            if (source.isPlaying) parts.Add("(playing " + source.clip.name + " " + source.volume.ToString("0.##", CultureInfo.InvariantCulture) + ")");
+        var sound = t.GetComponent<SoundManager>();  // the mixer's snapshot
+        if (sound != null) parts.Add("[" + sound.masterMixer.currentSnapshot.name + "]");
         var result = indent + string.Join(" ", parts) + "\n";
         foreach (Transform child in t) result += Show(child, indent + "  ");
         return result;

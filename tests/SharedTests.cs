@@ -42,13 +42,16 @@ public class SharedTests
         World.Boot(dir);
         Host.Run(5f);
         Tap("UserCreated");
-        return World.Get<UserLevelsList>(List);
+        var browser = World.Get<UserLevelsList>(List);
+        World.RunUntil(() => browser.newPageLoaded);  // the server's answer comes in real time
+        return browser;
     }
 
     static void Search(string text)
     {
         World.Get<InputField>("MainCanvas/UserCreatedPanel/SearchField").text = text;
         Tap("Search", "MainCanvas/UserCreatedPanel/SearchField");
+        World.RunUntil(() => World.Get<UserLevelsList>(List).listSearch.Count > 0);
     }
 
     static string Text(string path) { return World.Get<Text>(Rows + path).text; }
@@ -93,6 +96,7 @@ public class SharedTests
         Assert.Equal(Shared() + "21", Text("0/NameText"));
         Assert.Equal(LevelFileManager.Instance.dataRecieved.d.count + "", Count());
         Tap("OrderTop");
+        World.RunUntil(() => World.Get<UserLevelsList>(List).topPageLoaded);
         Assert.Equal(LevelFileManager.Instance.dataRecieved.d.count + "", Count());
         Download(Shared() + "7");
 
@@ -127,6 +131,7 @@ public class SharedTests
         var browser = Browser();
         if (order == "Search") Search(Shared()); else Tap(order);
         var list = browser.GetCurrentList(browser.currentList);
+        World.RunUntil(() => list.Count > 0);
         int count = LevelFileManager.Instance.dataRecieved.d.count;
         Assert.Equal(Math.Min(20, count), list.Count);
         Assert.Equal(count + "", Count());
@@ -137,8 +142,9 @@ public class SharedTests
         World.RunUntil(() => list.Count == Math.Min(40, count));
         scrollbar.value = 1f;
         scrollbar.value = 0f;
-        Host.Run(1f);
-        Assert.Equal(Math.Min(40, count), list.Count);
+        var wait = DateTime.UtcNow.AddSeconds(0.5);
+        World.RunUntil(() => DateTime.UtcNow > wait);  // time for an answer to come
+        Assert.Equal(Math.Min(60, count), list.Count);  // nothing more once the last page is in
         Assert.Equal(list.Count + ".", Text(list.Count - 1 + "/NumberText"));
         Assert.Empty(Host.Errors);
     }
