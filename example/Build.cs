@@ -1,7 +1,10 @@
 // The start's scene-building helpers: what Unity's editor would have saved into scenes and prefabs.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class Build
@@ -52,5 +55,63 @@ public static class Build
     public static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    public static Button Button(string path, Transform parent, UnityAction onClick, string key = null)
+    {
+        var button = UI(path, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
+        if (onClick != null)
+            button.onClick.AddListener(onClick);
+        if (key != null)
+            Label("Text", button.transform, key, key);
+        return button;
+    }
+
+    // A text; with a key, LocalizatronCall sets it from the localisation table on Start.
+    public static Text Label(string path, Transform parent, string text, string key = null)
+    {
+        var label = UI(path, parent, typeof(Text)).GetComponent<Text>();
+        label.text = text;
+        if (key != null)
+            Add<LocalizatronCall>(label.gameObject).key = key;
+        return label;
+    }
+
+    // An animator with the states the scripts play, each a short blank clip.
+    public static Animator States(GameObject go, params string[] states)
+    {
+        var animator = Add<Animator>(go);
+        foreach (var state in states)
+            animator.AddState(state, 0.5f);
+        return animator;
+    }
+
+    public static Material Mat(string name)
+    {
+        return new Material(Shader.Find("Standard")) { name = name };
+    }
+
+    // A blank clip of that length (no sound is played).
+    public static AudioClip Clip(string name, float seconds = 1f)
+    {
+        return AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
+    }
+
+    // The scene's SoundManager on the project's mixers (made at boot), with its named clips.
+    public static SoundManager Sound(List<AudioClip> sfx, params AudioClip[] music)
+    {
+        if (BootScene.masterMixer == null)
+            BootScene.MakeMixers();
+        var sound = Go("SoundManager", null, typeof(SoundManager)).GetComponent<SoundManager>();
+        sound.masterMixer = BootScene.masterMixer;
+        sound.engineMixer = BootScene.engineMixer;
+        sound.musicMixerGroup = new AudioMixerGroup("Music", BootScene.masterMixer);
+        sound.sfxMixerGroup = new AudioMixerGroup("SFX", BootScene.masterMixer);
+        foreach (var name in new[] { "Default", "SoundOff", "MusicLowpass", "MusicLowpass2" })
+            sound.snapshots.Add(BootScene.masterMixer.FindSnapshot(name));
+        sound.music.AddRange(music);
+        sound.sfx = sfx;
+        sound.SoundManagerInit();
+        return sound;
     }
 }

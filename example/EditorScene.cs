@@ -27,7 +27,7 @@ public static class EditorScene
         game.ragdollLayerMask = 1 << Prefabs.RagdollLayer;
 
         var camera = GameScene.BuildCamera(game);
-        GameScene.BuildSoundManager();
+        Make.Sound(Prefabs.GameSfx());
         var inGame = GameScene.BuildInGame(game, level, camera).Find("InGame");
 
         // The editor's art: the highlight material, the minimap's marker and the buttons' icons.
@@ -67,13 +67,13 @@ public static class EditorScene
     // upload (the in-game name field, kept equal to the editor's, with its messages).
     static void BuildTestPlay(InGameController game, LevelEditor editor, Transform inGame)
     {
-        Button("EditorButton", inGame.Find("PausePanel"), game.BackToEditor, "BackToEditor");
+        Make.Button("EditorButton", inGame.Find("PausePanel"), game.BackToEditor, "BackToEditor");
         var finished = inGame.Find("FinishedPanel");
-        Button("EditorButton", finished, game.BackToEditor, "BackToEditor");
+        Make.Button("EditorButton", finished, game.BackToEditor, "BackToEditor");
 
         var share = Make.UI("Share", finished).transform;
         editor.inGameIField = NameField("NameField", share, editor);
-        editor.shareButton = Button("ShareButton", share, editor.ShareConfirm, "Upload");
+        editor.shareButton = Make.Button("ShareButton", share, editor.ShareConfirm, "Upload");
         editor.noNameText = Message("NoNameText", share, "NoName");
         editor.levelUploadedText = Message("UploadedText", share, "LevelUploaded");
         editor.levelNotUploadedText = Message("NotUploadedText", share, "LevelNotUploaded");
@@ -105,34 +105,34 @@ public static class EditorScene
         var toolPanels = ScriptableObject.CreateInstance<ToolsPanels>();
         toolPanels.tools = tools;
         toolsAnimator.AddBehaviour(toolPanels);
-        Button("MoveButton", tools, null).transform.localPosition = new Vector3(0f, 80f, 0f);
-        Button("RotateButton", tools, null).transform.localPosition = Quaternion.Euler(0f, 0f, 45f) * new Vector3(80f, 0f, 0f);
+        Make.Button("MoveButton", tools, null).transform.localPosition = new Vector3(0f, 80f, 0f);
+        Make.Button("RotateButton", tools, null).transform.localPosition = Quaternion.Euler(0f, 0f, 45f) * new Vector3(80f, 0f, 0f);
         var rotation = Make.UI("Rotation", tools, typeof(Image)).GetComponent<Image>();
         rotation.enabled = false;
         Make.UI("RotationAngleText", rotation.transform, typeof(Text)).GetComponent<Text>().enabled = false;
-        Button("GravityToggle", tools, editor.GravityToggle);
-        Button("TypeToggle", tools, editor.Type);
-        Button("RotateYButton", tools, editor.RotateY);
-        Button("DuplicateButton", tools, editor.Duplicate);
-        Button("DeleteButton", tools, editor.Delete);
+        Make.Button("GravityToggle", tools, editor.GravityToggle);
+        Make.Button("TypeToggle", tools, editor.Type);
+        Make.Button("RotateYButton", tools, editor.RotateY);
+        Make.Button("DuplicateButton", tools, editor.Duplicate);
+        Make.Button("DeleteButton", tools, editor.Delete);
         foreach (var tool in ToolsPanels.Tools)
             tools.Find(tool).gameObject.SetActive(false);
 
         // The editing panel: level name, menu, gravity preview, snap, zoom steps and the minimap (a tap jumps the
         // camera to the bike, the finish, then the level's centre).
         var panel = Make.UI("EditorPanel", canvas).transform;
-        editor.levelNameText = Label("LevelName", panel, "");
-        Button("MenuButton", panel, editor.Menu);
-        var gravity = Button("GravityButton", panel, editor.Gravity);
+        editor.levelNameText = Make.Label("LevelName", panel, "");
+        Make.Button("MenuButton", panel, editor.Menu);
+        var gravity = Make.Button("GravityButton", panel, editor.Gravity);
         editor.toggleGravityImage = gravity.GetComponent<Image>();
         editor.toggleGravityImage.sprite = editor.gravityOff;
-        var snap = Button("SnapButton", panel, null);
+        var snap = Make.Button("SnapButton", panel, null);
         snap.GetComponent<Image>().sprite = editor.snapOff;
         snap.onClick.AddListener(() => editor.Snap(snap.GetComponent<Image>()));
-        var zoom = Button("ZoomButton", panel, null);
+        var zoom = Make.Button("ZoomButton", panel, null);
         zoom.GetComponent<Image>().sprite = editor.zoom1;
         zoom.onClick.AddListener(() => editor.CameraZoomSwitch(zoom.GetComponent<Image>()));
-        var minimap = Button("Minimap", panel, editor.CameraToCentroid).GetComponent<RectTransform>();
+        var minimap = Make.Button("Minimap", panel, editor.CameraToCentroid).GetComponent<RectTransform>();
         minimap.sizeDelta = new Vector2(300f, 120f);
         minimap.anchorMin = minimap.anchorMax = new Vector2(1f, 1f);
         minimap.anchoredPosition = new Vector2(-160f, -70f);
@@ -146,26 +146,26 @@ public static class EditorScene
         for (int i = 0; i < locations.Length; i++)
         {
             int index = i;
-            Button("LevelsSelect/" + locations[i] + "RaycastMask/" + locations[i] + "Button", menu, () => editor.LevelLocationSelect(index));
+            Make.Button("LevelsSelect/" + locations[i] + "RaycastMask/" + locations[i] + "Button", menu, () => editor.LevelLocationSelect(index));
         }
-        Button("ContinueButton", menu, editor.Continue, "Continue");
-        Button("TestButton", menu, editor.Test, "Test");
-        Button("ShareButton", menu, editor.Share, "Share");
-        Button("ResetButton", menu, editor.Reset, "Reset");
-        Button("ExitButton", menu, editor.Exit, "Exit");
+        Make.Button("ContinueButton", menu, editor.Continue, "Continue");
+        Make.Button("TestButton", menu, editor.Test, "Test");
+        Make.Button("ShareButton", menu, editor.Share, "Share");
+        Make.Button("ResetButton", menu, editor.Reset, "Reset");
+        Make.Button("ExitButton", menu, editor.Exit, "Exit");
 
         var share = Make.UI("SharePanel", canvas).transform;
-        Label("Text", share, "ShareTestFirst", "ShareTestFirst");
-        Button("YesButton", share, editor.ShareYes, "Yes");
-        Button("NoButton", share, editor.ShareNo, "No");
+        Make.Label("Text", share, "ShareTestFirst", "ShareTestFirst");
+        Make.Button("YesButton", share, editor.ShareYes, "Yes");
+        Make.Button("NoButton", share, editor.ShareNo, "No");
 
         var reset = Make.UI("ResetPanel", canvas).transform;
-        Label("Text", reset, "ResetLevel", "ResetLevel");
-        Button("YesButton", reset, editor.ResetYes, "Yes");
-        Button("NoButton", reset, editor.ResetNo, "No");
+        Make.Label("Text", reset, "ResetLevel", "ResetLevel");
+        Make.Button("YesButton", reset, editor.ResetYes, "Yes");
+        Make.Button("NoButton", reset, editor.ResetNo, "No");
 
         var loading = Make.UI("LoadingPanel", canvas).transform;
-        Label("Title", loading, "Loading", "Loading");
+        Make.Label("Title", loading, "Loading", "Loading");
 
         EditorPanels.Show(canvas, "EditorPanel");
     }
@@ -194,16 +194,16 @@ public static class EditorScene
         for (int i = 0; i < buttons.Length; i++)
         {
             int id = i;
-            Button("Categories/" + buttons[i], panel, () => rts.SelectObjectCategoryButton(id), i < Prefabs.Categories.Count ? Prefabs.Categories[i].type : "Back");
+            Make.Button("Categories/" + buttons[i], panel, () => rts.SelectObjectCategoryButton(id), i < Prefabs.Categories.Count ? Prefabs.Categories[i].type : "Back");
         }
 
         // The element template, inactive in the scene; ObjectsRTs copies it for every preview.
-        var element = Button("Element", panel, null).GetComponent<RectTransform>();
+        var element = Make.Button("Element", panel, null).GetComponent<RectTransform>();
         element.sizeDelta = new Vector2(120f, 120f);
         element.anchorMin = element.anchorMax = new Vector2(0f, 0.5f);
         var image = Make.UI("ObjectImage", element, typeof(RawImage)).GetComponent<RectTransform>();
         image.sizeDelta = new Vector2(100f, 100f);
-        Label("Text", element, "").gameObject.SetActive(false);
+        Make.Label("Text", element, "").gameObject.SetActive(false);
         element.gameObject.SetActive(false);
         rts.elementPrefab = element;
 
@@ -236,30 +236,10 @@ public static class EditorScene
         return field;
     }
 
-    static Button Button(string path, Transform parent, UnityAction onClick, string key = null)
-    {
-        var button = Make.UI(path, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
-        if (onClick != null)
-            button.onClick.AddListener(onClick);
-        if (key != null)
-            Label("Text", button.transform, key, key);
-        return button;
-    }
-
-    // A text; with a key, LocalizatronCall sets it from the localisation table on Start.
-    static Text Label(string path, Transform parent, string text, string key = null)
-    {
-        var label = Make.UI(path, parent, typeof(Text)).GetComponent<Text>();
-        label.text = text;
-        if (key != null)
-            Make.Add<LocalizatronCall>(label.gameObject).key = key;
-        return label;
-    }
-
     // A message the editor switches on (Text.enabled).
     static Text Message(string path, Transform parent, string key)
     {
-        var text = Label(path, parent, key, key);
+        var text = Make.Label(path, parent, key, key);
         text.enabled = false;
         return text;
     }

@@ -27,7 +27,7 @@ public static class GameScene
         controller.GetComponent<Tutorial>().enabled = false;
 
         var camera = BuildCamera(game);
-        BuildSoundManager();
+        Make.Sound(Prefabs.GameSfx());
         Make.Go("AdsController", null, typeof(AdsController));
         BuildInGame(game, level, camera);
 
@@ -61,23 +61,6 @@ public static class GameScene
         return go.GetComponent<Camera>();
     }
 
-    public static SoundManager BuildSoundManager()
-    {
-        // The mixers are the project's assets, shared with the other scenes (made at boot).
-        if (BootScene.masterMixer == null)
-            BootScene.MakeMixers();
-        var sound = Make.Go("SoundManager", null, typeof(SoundManager)).GetComponent<SoundManager>();
-        sound.masterMixer = BootScene.masterMixer;
-        sound.engineMixer = BootScene.engineMixer;
-        sound.musicMixerGroup = new AudioMixerGroup("Music", BootScene.masterMixer);
-        sound.sfxMixerGroup = new AudioMixerGroup("SFX", BootScene.masterMixer);
-        foreach (var name in new[] { "Default", "SoundOff", "MusicLowpass", "MusicLowpass2" })
-            sound.snapshots.Add(BootScene.masterMixer.FindSnapshot(name));
-        sound.sfx = Prefabs.GameSfx();
-        sound.SoundManagerInit();
-        return sound;
-    }
-
     // "InGameCanvas": the run's HUD driven by InGameController (through the animator's states), the objectives,
     // the finish panel, the user level's rating and the tutorials; plus the blur SetupRT fades in while loading.
     public static Transform BuildInGame(InGameController game, Level level, Camera mainCamera)
@@ -97,9 +80,9 @@ public static class GameScene
 
         // Always on: pause, timer, track, level name, controls.
         var hud = Make.UI("InGamePanel", inGame).transform;
-        Button("PauseButton", hud, game.Pause);
-        var runTime = Label("Timer", hud, "00:00:00");
-        game.levelNameText = Label("LevelName", hud, "");
+        Make.Button("PauseButton", hud, game.Pause);
+        var runTime = Make.Label("Timer", hud, "00:00:00");
+        game.levelNameText = Make.Label("LevelName", hud, "");
         var track = Make.UI("VisualTrack", hud, typeof(VisualTrack)).transform;
         var path = Make.UI("Path", track, typeof(Image)).GetComponent<RectTransform>();
         path.sizeDelta = new Vector2(400f, 10f);
@@ -114,7 +97,7 @@ public static class GameScene
         {
             var set = Make.UI("ControlButtons/" + side, hud);
             foreach (var control in new[] { "Accelerate", "Brake", "LeanBack", "LeanForward" })
-                Button(control, set.transform, null);
+                Make.Button(control, set.transform, null);
         }
         game.RightHanded = hud.Find("ControlButtons/RightHanded").gameObject;
         game.LeftHanded = hud.Find("ControlButtons/LeftHanded").gameObject;
@@ -124,25 +107,25 @@ public static class GameScene
         foreach (var state in new[] { "StarsScore UpdateValue", "StarsScore CantUpdateValue" })
             stars.GetComponent<Animator>().AddState(state, 0.5f);
         var starsScore = stars.GetComponent<StarsScore>();
-        starsScore.starsText = Label("StarsText", stars.transform, "0");
+        starsScore.starsText = Make.Label("StarsText", stars.transform, "0");
         starsScore.starsImage = Make.UI("StarImage", stars.transform, typeof(Image)).GetComponent<Image>();
 
         var pause = Make.UI("PausePanel", inGame).transform;
-        Label("Title", pause, "Pause", "Pause");
-        Button("ContinueButton", pause, game.Continue, "Continue");
-        Button("RetryButton", pause, game.Retry, "Retry");
-        Button("QuitButton", pause, game.Quit, "Menu");
+        Make.Label("Title", pause, "Pause", "Pause");
+        Make.Button("ContinueButton", pause, game.Continue, "Continue");
+        Make.Button("RetryButton", pause, game.Retry, "Retry");
+        Make.Button("QuitButton", pause, game.Quit, "Menu");
 
         var objectives = Make.UI("ObjectivesPanel", inGame).transform;
-        level.objectivesText = new[] { Label("Objective1", objectives, ""), Label("Objective2", objectives, ""), Label("Objective3", objectives, "") };
+        level.objectivesText = new[] { Make.Label("Objective1", objectives, ""), Make.Label("Objective2", objectives, ""), Make.Label("Objective3", objectives, "") };
 
         var crashed = Make.UI("CrashedPanel", inGame, typeof(CrashEnd)).transform;
         crashed.GetComponent<CrashEnd>().animator = animator;
-        Label("Message", crashed, "BrokenBones", "BrokenBones");
+        Make.Label("Message", crashed, "BrokenBones", "BrokenBones");
 
         var finished = Make.UI("FinishedPanel", inGame).transform;
-        Label("Title", finished, "LevelComplete", "LevelComplete");
-        game.GetComponent<Timer>().timerText = new[] { runTime, Label("Time", finished, "00:00:00") };
+        Make.Label("Title", finished, "LevelComplete", "LevelComplete");
+        game.GetComponent<Timer>().timerText = new[] { runTime, Make.Label("Time", finished, "00:00:00") };
         var starAnimators = new List<Animator>();
         for (int i = 1; i <= 3; i++)
         {
@@ -151,14 +134,14 @@ public static class GameScene
             starAnimators.Add(star);
         }
         game.starAnimator = starAnimators.ToArray();
-        Button("RetryButton", finished, game.Retry, "Retry");
-        Button("QuitButton", finished, game.Quit, "Menu");
-        game.nextButton = Button("NextButton", finished, game.Next);
-        game.nextText = Label("NextButton/NextText", finished, "Next", "Next").gameObject;
-        game.unlockText = Label("UnlockText", finished, "Unlock", "Unlock").gameObject;
-        game.adsUnlock = Button("AdsUnlock", finished, game.UnlockLevelWithAds).gameObject;
-        game.buyUnlock = Button("BuyUnlock", finished, game.PurchaseLevel).gameObject;
-        Label("UnlockText", game.buyUnlock.transform, "");
+        Make.Button("RetryButton", finished, game.Retry, "Retry");
+        Make.Button("QuitButton", finished, game.Quit, "Menu");
+        game.nextButton = Make.Button("NextButton", finished, game.Next);
+        game.nextText = Make.Label("NextButton/NextText", finished, "Next", "Next").gameObject;
+        game.unlockText = Make.Label("UnlockText", finished, "Unlock", "Unlock").gameObject;
+        game.adsUnlock = Make.Button("AdsUnlock", finished, game.UnlockLevelWithAds).gameObject;
+        game.buyUnlock = Make.Button("BuyUnlock", finished, game.PurchaseLevel).gameObject;
+        Make.Label("UnlockText", game.buyUnlock.transform, "");
 
         // A user level's finish: its name, average vote and the rating buttons.
         var rate = Make.UI("RatePanel", inGame).transform;
@@ -171,23 +154,23 @@ public static class GameScene
         for (int i = 1; i <= 5; i++)
         {
             int vote = i;
-            var button = Button("RateButtons/Rate" + i, rate, () => game.RateLevel(vote));
+            var button = Make.Button("RateButtons/Rate" + i, rate, () => game.RateLevel(vote));
             Make.UI("StarFill", button.transform, typeof(Image)).GetComponent<Image>().enabled = false;
             rateButtons.Add(button);
         }
         game.rateButtons = rateButtons.ToArray();
-        game.rateTip = Label("RateTip", rate, "RateLevel", "RateLevel");
-        game.rateStatus = Label("RateStatus", rate, "ThanksForRating", "ThanksForRating");
+        game.rateTip = Make.Label("RateTip", rate, "RateLevel", "RateLevel");
+        game.rateStatus = Make.Label("RateStatus", rate, "ThanksForRating", "ThanksForRating");
         game.rateStatus.enabled = false;
         game.rateLoading = Make.UI("RateLoading", rate, typeof(Image));
         game.rateLoading.SetActive(false);
 
         var loading = Make.UI("LoadingPanel", inGame, typeof(Tips)).transform;
-        Label("Title", loading, "Loading", "Loading");
+        Make.Label("Title", loading, "Loading", "Loading");
         var tips = loading.GetComponent<Tips>();
         foreach (var tip in new[] { "Tip1", "Tip2" })
         {
-            var text = Label(tip, loading, tip);
+            var text = Make.Label(tip, loading, tip);
             text.gameObject.SetActive(false);
             tips.tips.Add(text.gameObject);
         }
@@ -218,31 +201,11 @@ public static class GameScene
         return canvas;
     }
 
-    static Button Button(string path, Transform parent, UnityAction onClick, string key = null)
-    {
-        var button = Make.UI(path, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
-        if (onClick != null)
-            button.onClick.AddListener(onClick);
-        if (key != null)
-            Label("Text", button.transform, key, key);
-        return button;
-    }
-
-    // A text; with a key, LocalizatronCall sets it from the localisation table on Start.
-    static Text Label(string path, Transform parent, string text, string key = null)
-    {
-        var label = Make.UI(path, parent, typeof(Text)).GetComponent<Text>();
-        label.text = text;
-        if (key != null)
-            Make.Add<LocalizatronCall>(label.gameObject).key = key;
-        return label;
-    }
-
     static GameObject Popup(Tutorial tutorial, Transform parent, string name, string key)
     {
         var popup = Make.UI("Tutorials/" + name, parent).gameObject;
-        Label("Text", popup.transform, key, key);
-        Button("ContinueButton", popup.transform, () => tutorial.ContinueTutorial(popup), "Continue");
+        Make.Label("Text", popup.transform, key, key);
+        Make.Button("ContinueButton", popup.transform, () => tutorial.ContinueTutorial(popup), "Continue");
         popup.SetActive(false);
         return popup;
     }

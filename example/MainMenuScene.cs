@@ -1,4 +1,6 @@
 // Stands in for Unity's saved scene 1 "MainMenu": canvas, panels, level lists and their element prefabs, camera, logo, customisation items, sound, stars and ads.
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -57,12 +59,13 @@ public static class MainMenuScene
     public static void Build()
     {
         if (BootScene.masterMixer == null) BootScene.MakeMixers();
-        Sound();
+        B.Sound(new List<AudioClip>(new[] { "UI Click", "UI Click Back", "UI Click Toggle", "UI Purchase", "UI CantPurchase", "BuyBike" }
+            .Select(name => B.Clip(name, 0.5f))), B.Clip("Menu Theme", 120f), B.Clip("Menu Theme 2", 120f));
         B.Go("AdsController", null, typeof(AdsController));
 
         var canvas = B.UI("MainCanvas", null, typeof(Canvas), typeof(Animator), typeof(Menu));
         menu = canvas.GetComponent<Menu>();
-        menu.menuAnimator = States(canvas, "MainMenu ShowIn", "MainMenu Loading", "MainMenu Exit", "MainMenu Exit Back",
+        menu.menuAnimator = B.States(canvas, "MainMenu ShowIn", "MainMenu Loading", "MainMenu Exit", "MainMenu Exit Back",
             "MainMenu Play", "MainMenu Play Back", "MainMenu Editor", "MainMenu Editor Back", "MainMenu Editor F",
             "MainMenu Editor Delete", "MainMenu Editor Delete Back", "MainMenu Settings", "MainMenu Settings Back",
             "MainMenu About", "MainMenu About Back", "MainMenu Reset", "MainMenu Reset Back",
@@ -74,7 +77,7 @@ public static class MainMenuScene
 
         var camera = B.Go("Main Camera", null, typeof(Camera), typeof(Animator), typeof(SetupRT));
         camera.tag = "MainCamera";
-        menu.camAnimator = States(camera, "MenuCamera Idle", "MenuCamera BikeIdle", "MenuCamera HelmetIdle");
+        menu.camAnimator = B.States(camera, "MenuCamera Idle", "MenuCamera BikeIdle", "MenuCamera HelmetIdle");
         var setupRT = camera.GetComponent<SetupRT>();
         setupRT.mainCamera = camera.GetComponent<Camera>();
         setupRT.renderCamera = B.Go("RenderCamera", camera.transform, typeof(Camera)).GetComponent<Camera>();
@@ -88,26 +91,10 @@ public static class MainMenuScene
         setupRT.rawImage.enabled = false;
     }
 
-    static void Sound()
-    {
-        var sound = B.Go("SoundManager", null, typeof(SoundManager)).GetComponent<SoundManager>();
-        sound.masterMixer = BootScene.masterMixer;
-        sound.engineMixer = BootScene.engineMixer;
-        sound.musicMixerGroup = new AudioMixerGroup("Music", BootScene.masterMixer);
-        sound.sfxMixerGroup = new AudioMixerGroup("SFX", BootScene.masterMixer);
-        foreach (var name in new[] { "Default", "SoundOff", "MusicLowpass", "MusicLowpass2" })
-            sound.snapshots.Add(BootScene.masterMixer.FindSnapshot(name));
-        sound.music.Add(Clip("Menu Theme", 120f));
-        sound.music.Add(Clip("Menu Theme 2", 120f));
-        foreach (var name in new[] { "UI Click", "UI Click Back", "UI Click Toggle", "UI Purchase", "UI CantPurchase", "BuyBike" })
-            sound.sfx.Add(Clip(name, 0.5f));
-        sound.SoundManagerInit();
-    }
-
     static void Logo()
     {
         var go = B.Go("Logo", null, typeof(Animator), typeof(Logo));
-        menu.logoAnimator = States(go, "Logo Intro", "LogoOff");
+        menu.logoAnimator = B.States(go, "Logo Intro", "LogoOff");
         // The intro clip's events: its sounds, the pause that Menu sets by SetDelay, and at its end CallFunction, i.e. Menu.ShowMenu.
         menu.logoAnimator.AddState("Logo Intro", 3.5f);
         menu.logoAnimator.AddEvent("Logo Intro", 0.5f, "PlayChipsSound");
@@ -125,9 +112,9 @@ public static class MainMenuScene
         logo.overloadPlane = B.Go("OverloadPlane", go.transform).transform;
         logo.background = B.Go("Background", go.transform).transform;
         logo.overloadASource = B.Go("OverloadSound", go.transform, typeof(AudioSource)).GetComponent<AudioSource>();
-        logo.overloadASource.clip = Clip("Overload", 1f);
+        logo.overloadASource.clip = B.Clip("Overload", 1f);
         logo.chipsASource = B.Go("ChipsSound", go.transform, typeof(AudioSource)).GetComponent<AudioSource>();
-        logo.chipsASource.clip = Clip("Chips", 1f);
+        logo.chipsASource.clip = B.Clip("Chips", 1f);
     }
 
     // The banner behind the menu: MeshWave ripples its mesh, and a touch on it moves the point its shader bends around.
@@ -326,7 +313,7 @@ public static class MainMenuScene
     static void Stars(Transform canvas)
     {
         var go = B.UI("StarsScore", canvas, typeof(Animator), typeof(StarsScore));
-        States(go, "StarsScore UpdateValue", "StarsScore CantUpdateValue", "StarsScore Bike", "StarsScore BikeBack",
+        B.States(go, "StarsScore UpdateValue", "StarsScore CantUpdateValue", "StarsScore Bike", "StarsScore BikeBack",
             "StarsScore ShowUp", "StarsScore ShowUpSlow", "StarsScore Hide", "StarsScore OpenAddPanel", "StarsScore CloseAddPanel",
             "StarsScore Arrow Up", "StarsScore Arrow Down Static", "StarsScore Bike OpenAddPanel", "StarsScore Bike CloseAddPanel",
             "StarsScore BuyButton Show", "StarsScore BuyButton Hide");
@@ -344,7 +331,7 @@ public static class MainMenuScene
         return Host.Asset(() =>
         {
             var e = B.UI("LevelElement", null, typeof(Image), typeof(Button), typeof(Animator));
-            States(e, "LevelElement Purchase").AddBehaviour(ScriptableObject.CreateInstance<PurchaseAnimation>());
+            B.States(e, "LevelElement Purchase").AddBehaviour(ScriptableObject.CreateInstance<PurchaseAnimation>());
             B.UI("LevelNumber", e.transform, typeof(Text));
             B.UI("LevelName", e.transform, typeof(Text));
             B.UI("BuyUnlock", e.transform, typeof(Image), typeof(Button));
@@ -452,22 +439,11 @@ public static class MainMenuScene
         return rt;
     }
 
-    static Animator States(GameObject go, params string[] states)
-    {
-        var animator = B.Add<Animator>(go);
-        foreach (var state in states) animator.AddState(state, 0.5f);
-        return animator;
-    }
-
     static Material Mat(string name)
     {
-        var material = new Material(Shader.Find("Standard")) { name = name };
+        var material = B.Mat(name);
         material.SetFloat("_Mod", 0f);
         return material;
     }
 
-    static AudioClip Clip(string name, float seconds)
-    {
-        return AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
-    }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using B = Build;
 
 public static class Prefabs
 {
@@ -42,19 +43,19 @@ public static class Prefabs
         Host.Layers[SnapPointLayer] = "SnapPoint";
         Host.Layers[PreviewLayer] = "Preview";
 
-        platform = Mat("Platform");
-        glass = Mat("Glass");
-        timeGlass = Mat("TimeGlass");
-        glassCracked = Mat("GlassCracked");
-        timeGlassCracked = Mat("TimeGlassCracked");
-        explosive = Mat("Explosive");
-        trigger = Mat("Trigger");
-        sign = Mat("Sign");
-        star = Mat("Star");
-        whale = Mat("Whale");
-        bone = Mat("BrokenBone");
-        helmet = Mat("Helmet");
-        bikeMaterials = new[] { Mat("Bike0"), Mat("Bike1"), Mat("Bike2") };
+        platform = B.Mat("Platform");
+        glass = B.Mat("Glass");
+        timeGlass = B.Mat("TimeGlass");
+        glassCracked = B.Mat("GlassCracked");
+        timeGlassCracked = B.Mat("TimeGlassCracked");
+        explosive = B.Mat("Explosive");
+        trigger = B.Mat("Trigger");
+        sign = B.Mat("Sign");
+        star = B.Mat("Star");
+        whale = B.Mat("Whale");
+        bone = B.Mat("BrokenBone");
+        helmet = B.Mat("Helmet");
+        bikeMaterials = new[] { B.Mat("Bike0"), B.Mat("Bike1"), B.Mat("Bike2") };
 
         StarParticles = Host.Asset(() => Particles("StarParticles"));
         GlassParticles = Host.Asset(() => Particles("GlassParticles"));
@@ -91,16 +92,6 @@ public static class Prefabs
     }
 
     #region Helpers
-    static Material Mat(string name)
-    {
-        return new Material(Shader.Find("Standard")) { name = name };
-    }
-
-    static AudioClip Clip(string name)
-    {
-        return AudioClip.Create(name, 44100, 1, 44100, false);
-    }
-
     // A box mesh (its eight corners) of the given size around center, so renderers have real bounds.
     static Mesh BoxMesh(Vector3 size, Vector3 center)
     {
@@ -122,8 +113,8 @@ public static class Prefabs
 
     static MeshRenderer Model(GameObject go, Vector3 size, Material material, Vector3 center = default(Vector3))
     {
-        global::Build.Add<MeshFilter>(go).sharedMesh = BoxMesh(size, center);
-        var renderer = global::Build.Add<MeshRenderer>(go);
+        B.Add<MeshFilter>(go).sharedMesh = BoxMesh(size, center);
+        var renderer = B.Add<MeshRenderer>(go);
         renderer.sharedMaterial = material;
         return renderer;
     }
@@ -152,14 +143,6 @@ public static class Prefabs
         body.mass = mass;
         body.isKinematic = true;
         return body;
-    }
-
-    static Animator Animate(GameObject go, params string[] states)
-    {
-        var animator = go.AddComponent<Animator>();
-        foreach (var state in states)
-            animator.AddState(state, 0.5f);
-        return animator;
     }
 
     static Transform Particles(string name)
@@ -421,7 +404,7 @@ public static class Prefabs
         Box(root, size, true, center);
         var flag = Part("Flag", root.transform, new Vector3(0f, 1.5f, 0f));
         var rend = Model(flag, new Vector3(0.2f, 3f, 0.2f), sign);
-        Animate(flag, "CheckpointIdle", "CheckpointPass", "CheckpointReset");
+        B.States(flag, "CheckpointIdle", "CheckpointPass", "CheckpointReset");
         if (finish)
         {
             var gate = root.AddComponent<global::Finish>();
@@ -431,7 +414,7 @@ public static class Prefabs
             var lamp = Part("Lamp", flag.transform, new Vector3(0f, 1.7f, 0f));
             var blink = lamp.AddComponent<MaterialColorBlink>();
             blink.rend = Model(lamp, Vector3.one * 0.3f, sign);
-            blink.selectedMat = Mat("FinishLamp");
+            blink.selectedMat = B.Mat("FinishLamp");
         }
         else
         {
@@ -688,7 +671,7 @@ public static class Prefabs
             "BodyHit", "BoneBreak", "WhaleSplash", "WhaleBigSplash" };
         var clips = new List<AudioClip>();
         foreach (var name in names)
-            clips.Add(Clip(name));
+            clips.Add(B.Clip(name));
         return clips;
     }
 }
