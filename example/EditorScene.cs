@@ -13,25 +13,12 @@ public static class EditorScene
 
     public static void Build()
     {
-        Make.Go("EventManager", null, typeof(EventManager));
-        Make.Go("EventSystem", null, typeof(EventSystem));
-        var level = GameScene.BuildLevel();
-
         // LevelEditor sits beside InGameController, which takes that as the editor's test play.
-        var controller = Make.Go("GameController", null, typeof(InGameController), typeof(LevelEditor), typeof(Objectives), typeof(Timer));
-        var game = controller.GetComponent<InGameController>();
-        foreach (Transform bike in level.bikes)
-            game.bikes.Add(bike);
-        game.helmetsNames = new List<string>(Prefabs.HelmetNames);
-        game.WSAD = true;
-        game.ragdollLayerMask = 1 << Prefabs.RagdollLayer;
-
-        var camera = GameScene.BuildCamera(game);
-        Make.Sound(Prefabs.GameSfx());
+        var game = GameScene.BuildRun(out var level, out var camera, typeof(InGameController), typeof(LevelEditor), typeof(Objectives), typeof(Timer));
         var inGame = GameScene.BuildInGame(game, level, camera).Find("InGame");
 
         // The editor's art: the highlight material, the minimap's marker and the buttons' icons.
-        var editor = controller.GetComponent<LevelEditor>();
+        var editor = game.GetComponent<LevelEditor>();
         editor.selectedMat = new Material(Shader.Find("Standard")) { name = "Selected" };
         if (minimapMarker == null)
             minimapMarker = Host.Asset(() => Make.UI("MinimapObject", null, typeof(Image)));

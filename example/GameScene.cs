@@ -11,28 +11,33 @@ public static class GameScene
 {
     public static void Build()
     {
-        Make.Go("EventManager", null, typeof(EventManager));
-        Make.Go("EventSystem", null, typeof(EventSystem));
-        // Before the HUD: InGameController finds the finish by the name "Finish", which the HUD's track also uses.
-        var level = BuildLevel();
-
-        var controller = Make.Go("GameController", null, typeof(InGameController), typeof(Objectives), typeof(Timer), typeof(Tutorial));
-        var game = controller.GetComponent<InGameController>();
-        foreach (Transform bike in level.bikes)
-            game.bikes.Add(bike);
-        game.helmetsNames = new List<string>(Prefabs.HelmetNames);
-        game.WSAD = true;
-        game.ragdollLayerMask = 1 << Prefabs.RagdollLayer;
+        var game = BuildRun(out var level, out var camera, typeof(InGameController), typeof(Objectives), typeof(Timer), typeof(Tutorial));
         // Shown by InGameController.Init on the first level of each difficulty.
-        controller.GetComponent<Tutorial>().enabled = false;
-
-        var camera = BuildCamera(game);
-        Make.Sound(Prefabs.GameSfx());
+        game.GetComponent<Tutorial>().enabled = false;
         Make.Go("AdsController", null, typeof(AdsController));
         BuildInGame(game, level, camera);
 
         // Editor-time step that the saved scene already holds.
         game.GetLevelsList();
+    }
+
+    // What the Game and Editor scenes share: events, the level, the run's controller with the scene's components
+    // beside it (in that order), the camera and the sound.
+    public static InGameController BuildRun(out Level level, out Camera camera, params System.Type[] controller)
+    {
+        Make.Go("EventManager", null, typeof(EventManager));
+        Make.Go("EventSystem", null, typeof(EventSystem));
+        // Before the HUD: InGameController finds the finish by the name "Finish", which the HUD's track also uses.
+        level = BuildLevel();
+        var game = Make.Go("GameController", null, controller).GetComponent<InGameController>();
+        foreach (Transform bike in level.bikes)
+            game.bikes.Add(bike);
+        game.helmetsNames = new List<string>(Prefabs.HelmetNames);
+        game.WSAD = true;
+        game.ragdollLayerMask = 1 << Prefabs.RagdollLayer;
+        camera = BuildCamera(game);
+        Make.Sound(Prefabs.GameSfx());
+        return game;
     }
 
     // "Level" with "LevelObjects" (the pieces Level builds), "Bikes" and "Finish", as the Game and Editor scenes hold it.
