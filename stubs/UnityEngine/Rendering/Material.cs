@@ -22,7 +22,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Shader shader;
         public Vector2 mainTextureScale = new Vector2(1f, 1f);
@@ -47,15 +46,12 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { colors[name] = value; }
         public Color GetColor(string name) { return colors.TryGetValue(name, out Color v) ? v : default(Color); }
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-        public void SetTexture(string name, Texture value) { textures[name] = value; }
-        public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture v) ? v : null; }
 
         public void CopyPropertiesFromMaterial(Material source)
         {
             Copy(source.floats, floats);
             Copy(source.colors, colors);
             Copy(source.vectors, vectors);
-            Copy(source.textures, textures);
             mainTextureScale = source.mainTextureScale;
         }
 
