@@ -1,7 +1,6 @@
 // The start's scene-building helpers: what Unity's editor would have saved into scenes and prefabs.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
@@ -51,10 +50,34 @@ public static class Build
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    // Sets an inspector value, public or [SerializeField] private.
-    public static void Set(object target, string field, object value)
+    // What a control's inspector event holds (a persistent call): the target, its handler and the argument.
+    // Its listener is added when the control wakes, so copies of a prefab call it too (with their own copy of the argument).
+    public class PersistentCall : MonoBehaviour
     {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        public Component target;
+        public string method;
+        public UnityEngine.Object argument;
+
+        void Awake()
+        {
+            var handler = target.GetType().GetMethod(method);
+            var args = handler.GetParameters().Length == 0 ? null : new object[] { argument };
+            UnityAction call = () => handler.Invoke(target, args);
+            var button = GetComponent<Button>();
+            if (button != null) button.onClick.AddListener(call);
+            var toggle = GetComponent<Toggle>();
+            if (toggle != null) toggle.onValueChanged.AddListener(value => call());
+            var scrollbar = GetComponent<Scrollbar>();
+            if (scrollbar != null) scrollbar.onValueChanged.AddListener(value => call());
+        }
+    }
+
+    public static void Call(GameObject go, Component target, string method, UnityEngine.Object argument = null)
+    {
+        var call = Add<PersistentCall>(go);
+        call.target = target;
+        call.method = method;
+        call.argument = argument;
     }
 
     public static Button Button(string path, Transform parent, UnityAction onClick, string key = null)

@@ -40,7 +40,7 @@ public static class EditorScene
 
         BuildTestPlay(game, editor, inGame);
         BuildEditorCanvas(editor);
-        BuildAddPanel(editor.EditorCanvasAnimator.transform);
+        BuildAddPanel(editor.EditorCanvasAnimator.transform, level);
 
         // The shadow under the pieces, which the editor resizes with each zoom step.
         var shadow = Make.Go("ShadowProjector", null, typeof(Projector), typeof(DynamicShadowProjector.DrawTargetObject), typeof(ProjectorAdjust));
@@ -158,8 +158,8 @@ public static class EditorScene
     }
 
     // The add panel: a category button opens its scrolling list of previews (ObjectsRTs); a tap on an element
-    // adds that piece (Level.CreateObject with the element, which is named after its prefab).
-    static void BuildAddPanel(Transform canvas)
+    // adds that piece (its persistent call: Level.CreateObject with the element, which is named after its prefab).
+    static void BuildAddPanel(Transform canvas, Level level)
     {
         var panel = Make.UI("EditorPanel/AddPanel", canvas, typeof(Animator)).transform;
         var animator = panel.GetComponent<Animator>();
@@ -186,6 +186,7 @@ public static class EditorScene
 
         // The element template, inactive in the scene; ObjectsRTs copies it for every preview.
         var element = Make.Button("Element", panel, null).GetComponent<RectTransform>();
+        Make.Call(element.gameObject, level, "CreateObject", element.gameObject);
         element.sizeDelta = new Vector2(120f, 120f);
         element.anchorMin = element.anchorMax = new Vector2(0f, 0.5f);
         var image = Make.UI("ObjectImage", element, typeof(RawImage)).GetComponent<RectTransform>();

@@ -8,29 +8,7 @@ using B = Build;
 
 public static class MainMenuScene
 {
-    // What a control's inspector event holds (a persistent call): the target, its handler and the argument.
-    // Its listener is added when the control wakes, so copies of a prefab call it too.
-    public class PersistentCall : MonoBehaviour
-    {
-        public Component target;
-        public string method;
-        public UnityEngine.Object argument;
-
-        void Awake()
-        {
-            var handler = target.GetType().GetMethod(method);
-            var args = handler.GetParameters().Length == 0 ? null : new object[] { argument };
-            UnityEngine.Events.UnityAction call = () => handler.Invoke(target, args);
-            var button = GetComponent<Button>();
-            if (button != null) button.onClick.AddListener(call);
-            var toggle = GetComponent<Toggle>();
-            if (toggle != null) toggle.onValueChanged.AddListener(value => call());
-            var scrollbar = GetComponent<Scrollbar>();
-            if (scrollbar != null) scrollbar.onValueChanged.AddListener(value => call());
-        }
-    }
-
-    // What the level element's purchase clip ends on: the level shown open (lock, its buttons and line gone, stars shown).
+    // What the level element's purchase clip ends on: the level shown open (lock, its buttons and line gone, stars and icons shown).
     public class PurchaseAnimation : StateMachineBehaviour
     {
         public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
@@ -39,6 +17,8 @@ public static class MainMenuScene
                 animator.transform.Find(part).gameObject.SetActive(false);
             for (int i = 1; i <= 3; i++)
                 animator.transform.Find("Star" + i).GetComponent<Image>().enabled = true;
+            foreach (var icon in new[] { "Desert", "Forest", "Arctic" })
+                animator.transform.Find(icon).GetComponent<Image>().color = Color.white;
             animator.GetComponent<Button>().enabled = true;
         }
     }
@@ -58,7 +38,6 @@ public static class MainMenuScene
 
     public static void Build()
     {
-        if (BootScene.masterMixer == null) BootScene.MakeMixers();
         B.Sound(new List<AudioClip>(new[] { "UI Click", "UI Click Back", "UI Click Toggle", "UI Purchase", "UI CantPurchase", "BuyBike" }
             .Select(name => B.Clip(name, 0.5f))), B.Clip("Menu Theme", 120f), B.Clip("Menu Theme 2", 120f));
         B.Go("AdsController", null, typeof(AdsController));
@@ -94,7 +73,7 @@ public static class MainMenuScene
     static void Logo()
     {
         var go = B.Go("Logo", null, typeof(Animator), typeof(Logo));
-        menu.logoAnimator = B.States(go, "Logo Intro", "LogoOff");
+        menu.logoAnimator = B.States(go, "LogoOff");
         // The intro clip's events: its sounds, the pause that Menu sets by SetDelay, and at its end CallFunction, i.e. Menu.ShowMenu.
         menu.logoAnimator.AddState("Logo Intro", 3.5f);
         menu.logoAnimator.AddEvent("Logo Intro", 0.5f, "PlayChipsSound");
@@ -113,8 +92,10 @@ public static class MainMenuScene
         logo.background = B.Go("Background", go.transform).transform;
         logo.overloadASource = B.Go("OverloadSound", go.transform, typeof(AudioSource)).GetComponent<AudioSource>();
         logo.overloadASource.clip = B.Clip("Overload", 1f);
+        logo.overloadASource.playOnAwake = false;
         logo.chipsASource = B.Go("ChipsSound", go.transform, typeof(AudioSource)).GetComponent<AudioSource>();
         logo.chipsASource.clip = B.Clip("Chips", 1f);
+        logo.chipsASource.playOnAwake = false;
     }
 
     // The banner behind the menu: MeshWave ripples its mesh, and a touch on it moves the point its shader bends around.
@@ -272,7 +253,7 @@ public static class MainMenuScene
         content.pivot = new Vector2(0.5f, 1f);
         var scrollbar = B.UI("Scrollbar Vertical", list.transform, typeof(Scrollbar));
         scrollbar.GetComponent<Scrollbar>().value = 1f;
-        Call(scrollbar, list, "RepositionVisualElements", null);
+        B.Call(scrollbar, list, "RepositionVisualElements");
         list.elementPrefab = UserLevelElement();
         list.loadingElementPrefab = LoadingElement();
         menu.userLevelsList = list;
@@ -300,8 +281,8 @@ public static class MainMenuScene
         menu.selectStarImage = B.UI("StarImage", select.transform, typeof(Image));
         menu.selectCost = B.UI("Cost", select.transform);
         menu.selectCostText = B.UI("Cost/CostText", select.transform, typeof(Text)).GetComponent<Text>();
-        menu.selectText = Label(select.transform, "SelectText", "Select");
-        menu.selectedText = Label(select.transform, "SelectedText", "Selected");
+        menu.selectText = B.Label("SelectText", select.transform, "Select", "Select").gameObject;
+        menu.selectedText = B.Label("SelectedText", select.transform, "Selected", "Selected").gameObject;
         menu.selectedText.SetActive(false);
         var switcher = Btn(panel, "SwitchButton", "CustomizationStateSwitch", null);
         menu.BikeUnderline = B.UI("BikeUnderline", switcher.transform, typeof(Image)).GetComponent<Image>();
@@ -369,9 +350,11 @@ public static class MainMenuScene
             var e = B.UI("UserLevelElement", null, typeof(Image));
             foreach (var text in new[] { "NumberText", "NameText", "RatingText", "VotesCountText", "BestScore", "DateText" })
                 B.UI(text, e.transform, typeof(Text));
-            Label(e.transform, "BestScoreText", "BestScore");
+            // The best time shows in the favourites only.
+            e.transform.Find("BestScore").GetComponent<Text>().enabled = false;
+            B.Label("BestScoreText", e.transform, "BestScore", "BestScore").enabled = false;
             B.UI("Stars/Fill", e.transform, typeof(Image));
-            Label(e.transform, "Downloading", "Downloading");
+            B.Label("Downloading", e.transform, "Downloading", "Downloading");
             Btn(e.transform, "DownloadButton", "DownloadUserLevel", null, e);
             Btn(e.transform, "PlayButton", "PlayUserLevel", "Play", e);
             return Size(e, 800f, 120f);
@@ -383,7 +366,7 @@ public static class MainMenuScene
         return Host.Asset(() =>
         {
             var e = B.UI("LoadingElement", null);
-            Label(e.transform, "Text", "Levels");
+            B.Label("Text", e.transform, "Levels", "Levels");
             B.UI("CountText", e.transform, typeof(Text));
             B.UI("Spinner", e.transform, typeof(Image));
             return Size(e, 800f, 120f);
@@ -399,30 +382,16 @@ public static class MainMenuScene
         hide.graphic = go.GetComponent<Image>();
         hide.obj1 = new[] { B.UI("OffIcon", go.transform, typeof(Image)) };
         hide.obj2 = new[] { B.UI("OnIcon", go.transform, typeof(Image)) };
+        hide.obj1[0].SetActive(!isOn);
+        hide.obj2[0].SetActive(isOn);
         hide.playerPrefProperty = prefKey;
-        Call(go, menu, method, null);
+        B.Call(go, menu, method);
     }
 
     static GameObject Btn(Transform parent, string path, string method, string key, UnityEngine.Object argument = null)
     {
-        var go = B.UI(path, parent, typeof(Image), typeof(Button));
-        Call(go, menu, method, argument);
-        if (key != null) Label(go.transform, "Text", key);
-        return go;
-    }
-
-    static void Call(GameObject go, Component target, string method, UnityEngine.Object argument)
-    {
-        var call = B.Add<PersistentCall>(go);
-        call.target = target;
-        call.method = method;
-        call.argument = argument;
-    }
-
-    static GameObject Label(Transform parent, string path, string key)
-    {
-        var go = B.UI(path, parent, typeof(Text), typeof(LocalizatronCall));
-        go.GetComponent<LocalizatronCall>().key = key;
+        var go = B.Button(path, parent, null, key).gameObject;
+        B.Call(go, menu, method, argument);
         return go;
     }
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -35,7 +36,8 @@ public static class Program
     // Runs one typed line; answers the game time until which the next line waits.
     public static float Run(string line)
     {
-        var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        // Words split on spaces; a word in double quotes may hold spaces (an object named "Main Camera").
+        var words = Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).ToArray();
         if (words.Length == 0 || words[0].StartsWith("#")) return 0f;
         try
         {
@@ -50,20 +52,32 @@ public static class Program
                     break;
                 case "tap":
                     var at = new Vector2(Number(words[1]), Number(words[2]));
+                    Host.PointerOverUI = words.Length > 3 && words[3] == "ui";  // the pointer stays over what it tapped
                     Host.Touch(at, TouchPhase.Began);
                     Host.MouseButton(0, true, at);
                     Host.Step(Frame);
                     Host.Touch(at, TouchPhase.Ended);
                     Host.MouseButton(0, false, at);
                     break;
+                case "press": Host.Find(words[1]).GetComponent<Button>().onClick.Invoke(); break;
                 case "hit":
-                    Host.Find(words[1]).SendMessage("OnCollisionEnter",
+                case "leave":
+                    Host.Find(words[1]).SendMessage(words[0] == "hit" ? "OnCollisionEnter" : "OnCollisionExit",
                         Contact(Host.Find(words[1]), Host.Find(words[2]), words.Length > 3 ? Number(words[3]) : 1f),
                         SendMessageOptions.DontRequireReceiver);
                     break;
+                case "hold":  // the contact stays for that long: OnCollisionStay each frame
+                    var held = Contact(Host.Find(words[1]), Host.Find(words[2]), 0f);
+                    for (float t = 0f; t < (words.Length > 3 ? Number(words[3]) : Frame); t += Frame)
+                    {
+                        Host.Find(words[1]).SendMessage("OnCollisionStay", held, SendMessageOptions.DontRequireReceiver);
+                        Host.Step(Frame);
+                    }
+                    break;
                 case "enter":
                 case "stay":
-                    Host.Find(words[1]).SendMessage(words[0] == "enter" ? "OnTriggerEnter" : "OnTriggerStay",
+                case "exit":
+                    Host.Find(words[1]).SendMessage(words[0] == "enter" ? "OnTriggerEnter" : words[0] == "stay" ? "OnTriggerStay" : "OnTriggerExit",
                         Host.Find(words[2]).GetComponentInChildren<Collider>(), SendMessageOptions.DontRequireReceiver);
                     break;
                 case "focus":
@@ -73,7 +87,7 @@ public static class Program
                 case "wait": return Time.time + Number(words[1]);
                 case "show": Console.WriteLine(Show(Host.Find(words[1]).transform, "")); break;
                 case "quit": Host.QuitRequested = true; break;
-                default: Console.WriteLine("? call|key|tap|hit|enter|stay|focus|wait|show|quit"); break;
+                default: Console.WriteLine("? call|key|tap|press|hit|hold|leave|enter|stay|exit|focus|wait|show|quit"); break;
             }
         }
         catch (Exception e) { Console.WriteLine("! " + line + ": " + (e.InnerException ?? e).Message); }

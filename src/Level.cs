@@ -218,7 +218,7 @@ public class Level : MonoBehaviour {
 	}
 
 	public string GetShownName () {
-		int dash = level.name.IndexOf("-");
+		int dash = level.name.LastIndexOf("-");
 		return dash < 0 ? level.name : level.name.Substring(0, dash);
 	}
 

@@ -1393,6 +1393,7 @@ public class LevelEditor : MonoBehaviour
             shareButton.interactable = false;
             shareButton.GetComponentInChildren<Text>().color = Color.gray;
             noNameText.enabled = false;
+            levelNotUploadedText.enabled = false;
             loadingIndicator.SetActive(true);
             Level.Instance.SetLevelName(inGameIField.text);
             Level.Instance.UploadLevel();

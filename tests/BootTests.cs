@@ -30,11 +30,9 @@ public class BootTests
         Assert.Equal("MainMenu ShowIn", MenuTests.State("MainCanvas"));
         Assert.Equal("StarsScore ShowUp", MenuTests.State("MainCanvas/StarsScore"));
 
-        MenuTests.Tap("Play"); MenuTests.Tap("Levels"); MenuTests.Tap("Medium");
-        MenuTests.Play("MediumPanel", 1);
-        World.Tap("GameController", "InGameController", "Quit");
-        World.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu");
-        Host.Run(1f);
+        World.TapMenu("Play"); World.TapMenu("Levels"); World.TapMenu("Medium");
+        World.PlayLevel("MediumPanel");
+        World.ToMenu();
         Assert.Equal("LogoOff", MenuTests.State("Logo"));
         Assert.Equal("MainMenu Medium F", MenuTests.State("MainCanvas"));
         Assert.Equal(Menu.MenuState.Medium, Menu.Instance.menuState);

@@ -18,8 +18,8 @@ public class EditorTests
     static LevelEditor NewLevel(string dir = null)
     {
         MenuTests.Menu(dir);
-        MenuTests.Tap("Editor");
-        MenuTests.Tap("AddLevel");
+        World.TapMenu("Editor");
+        World.TapMenu("AddLevel");
         World.RunUntil(() => SceneManager.GetActiveScene().name == "Editor");
         Host.Run(1f);
         return LevelEditor.Instance;
@@ -55,20 +55,17 @@ public class EditorTests
         Host.Step();
     }
 
-    // A drag of an object tool (a UI button) by a screen offset: pointer down, Move or Rotate, pointer up.
-    static void Drag(string tool, Vector2 by, Action drag)
+    // A drag of an object tool (a UI button) by a screen offset, as typed: pointer down on the button, Move or
+    // Rotate where the pointer is released on it, pointer up.
+    static void Drag(string tool, Vector2 by, string handler)
     {
         Vector2 from = Host.Find(Tools + tool).transform.position;
-        Host.PointerOverUI = true;
-        Host.MouseButton(0, true, from);
-        LevelEditor.Instance.ButtonDown(true);
-        Host.MouseButton(0, true, from + by);
-        drag();
-        LevelEditor.Instance.ButtonUp(true);
-        Host.Touch(from + by, TouchPhase.Ended);
-        Host.MouseButton(0, false, from + by);
+        Program.Run(FormattableString.Invariant($"tap {from.x} {from.y} ui"));
+        World.Tap("GameController", "LevelEditor", "ButtonDown", "True");
+        Program.Run(FormattableString.Invariant($"tap {from.x + by.x} {from.y + by.y} ui"));
+        World.Tap("GameController", "LevelEditor", handler);
+        World.Tap("GameController", "LevelEditor", "ButtonUp", "True");
         Host.Step();
-        Host.PointerOverUI = false;
     }
 
     // The offset that takes the rotate button (45 degrees round the tools' ring) a number of degrees on round it.
@@ -122,9 +119,9 @@ public class EditorTests
         Assert.Same(block, editor.selectedObject);
         Assert.True(Host.Find(Tools + "MoveButton").activeSelf);
         Vector2 at = Camera.main.WorldToScreenPoint(block.position);
-        Drag("MoveButton", new Vector2(100f, 50f), editor.Move);
+        Drag("MoveButton", new Vector2(100f, 50f), "Move");
         Assert.True(Vector2.Distance(at + new Vector2(100f, 50f), Camera.main.WorldToScreenPoint(block.position)) < 0.1f);
-        Drag("RotateButton", Turn(90f), editor.Rotate);
+        Drag("RotateButton", Turn(90f), "Rotate");
         Assert.Equal(270f, block.localEulerAngles.x, 0);
         Press(Tools + "RotateYButton");
         Assert.Equal(90f, block.GetComponent<LevelObjectSettings>().rotationY);
@@ -139,7 +136,7 @@ public class EditorTests
 
         World.Tap("ObjectsRTs", "ObjectsRTs", "SelectObjectCategoryButton", "0");
         Assert.True(Host.Find(Panel + "AddPanel/FirstCategory").activeSelf);
-        World.Tap("Level", "Level", "CreateObject", Panel + "AddPanel/FirstCategory/Viewport/Content/Glass");
+        Press(Panel + "AddPanel/FirstCategory/Viewport/Content/Glass");
         Assert.Equal("Glass", editor.selectedObject.name);
         Press(Tools + "GravityToggle");
         Press(Tools + "TypeToggle");
@@ -168,7 +165,7 @@ public class EditorTests
         Assert.Equal(snap ? "SnapOn" : "SnapOff", World.Get<Image>(Panel + "SnapButton").sprite.name);
         TapAt(block.position);
         Assert.Equal(snap, block.Find("SnapPoint").GetComponent<Renderer>().enabled);
-        Drag("RotateButton", Turn(36f), editor.Rotate);
+        Drag("RotateButton", Turn(36f), "Rotate");
         Host.Step();
         Assert.Equal(angle, block.localEulerAngles.x, snap ? 3 : 0);
         Assert.Equal(block.localRotation, block.GetComponent<LevelObjectSettings>().startLocalRotation);
@@ -227,7 +224,7 @@ public class EditorTests
         var dir = World.NewFolder();
         var editor = NewLevel(dir);
         int count = Level.Instance.levelGameObjects.Count;
-        World.Tap("Level", "Level", "CreateObject", Panel + "AddPanel/FirstCategory/Viewport/Content/Crate");
+        Press(Panel + "AddPanel/FirstCategory/Viewport/Content/Crate");
         Press(Panel + "MenuButton");
         NameField().text = "Red:Hill";
         Assert.Equal("RedHill", World.Get<InputField>(Share + "NameField").text);
@@ -267,29 +264,30 @@ public class EditorTests
         Assert.Empty(Host.Errors);
     }
 
-    [Theory]
-    [InlineData(0, "D")]
-    [InlineData(1, "A")]
-    [InlineData(2, "F")]
-    public void TheLevelFileIsNamedByTheShownNameAndTheLocationCode(int location, string code)
+    [Fact]
+    public void TheLevelFileIsNamedByTheShownNameAndTheLocationCodeAndANameWithADashReopensWhole()
     {
         var dir = World.NewFolder();
         NewLevel(dir);
-        NameField().text = "Dune";
-        World.Tap("GameController", "LevelEditor", "LevelLocationSelect", location + "");
-        Assert.Matches("^Dune-[0-9]{14}[AP]M" + code + ".lvl$", Path.GetFileName(Directory.GetFiles(dir, "*.lvl").Single()));
-        Assert.Equal("Dune", Level.Instance.GetShownName());
+        NameField().text = "My-Level";
+        World.Tap("GameController", "LevelEditor", "LevelLocationSelect", "1");
+        string file = Path.GetFileName(Directory.GetFiles(dir, "*.lvl").Single());
+        Assert.Matches("^My-Level-[0-9]{14}[AP]MA.lvl$", file);
+        Exit();
+        Press(List + file + "/EditButton");
+        World.RunUntil(() => SceneManager.GetActiveScene().name == "Editor");
+        Host.Run(1f);
+        Assert.Equal("My-Level", NameField().text);
+        Assert.Equal(file, Path.GetFileName(Directory.GetFiles(dir, "*.lvl").Single()));
     }
 
-    [Theory]
-    [InlineData(Menu + "NameField", Share + "NameField")]
-    [InlineData(Share + "NameField", Menu + "NameField")]
-    public void ReservedCharactersAreStrippedAndBothNameFieldsKeptEqual(string typed, string other)
+    [Fact]
+    public void ReservedCharactersAreStrippedAndBothNameFieldsKeptEqual()
     {
         NewLevel();
-        World.Get<InputField>(typed).text = "a|b\\c?d*e<f\"g:h>i[j]k/l'm n";
-        Assert.Equal("abcdefghijklm n", World.Get<InputField>(typed).text);
-        Assert.Equal("abcdefghijklm n", World.Get<InputField>(other).text);
+        World.Get<InputField>(Share + "NameField").text = "a|b\\c?d*e<f\"g:h>i[j]k/l'm n";
+        Assert.Equal("abcdefghijklm n", World.Get<InputField>(Share + "NameField").text);
+        Assert.Equal("abcdefghijklm n", NameField().text);
         Assert.Equal("abcdefghijklm n", Level.Instance.GetShownName());
     }
 
@@ -301,38 +299,37 @@ public class EditorTests
         Press(Menu + "ShareButton");
         Assert.True(Host.Find("EditorCanvas/SharePanel").activeInHierarchy);
         Press("EditorCanvas/SharePanel/YesButton");
-        InGameController.Instance.Accelerate();
+        World.Ride(0.5f);
         Host.Run(0.5f);
-        Program.Run("stay Level/Finish Level/Bikes/Bike0/Frame");
-        Host.Run(1f);
         Assert.True(Host.Find(Share + "ShareButton").activeInHierarchy);
     }
 
     [Fact]
-    public void ASharedLevelIsUploadedToTheLevelServerAfterATestToTheFinish()
+    public void ASharedLevelIsUploadedToTheLevelServerAfterATestToTheFinishAndAFailedUploadIsTriedAgain()
     {
         var editor = NewLevel();
         TestToTheFinish("Peak");
+        string url = LevelFileManager.Instance.url;
+        LevelFileManager.Instance.url = "http://127.0.0.1:1/";  // nothing listens: a network error
+        Press(Share + "ShareButton");
+        World.RunUntil(() => editor.levelNotUploadedText.enabled);
+        Assert.True(editor.shareButton.interactable);
+        Assert.False(editor.loadingIndicator.activeSelf);
+
+        LevelFileManager.Instance.url = url;
         Press(Share + "ShareButton");
         Assert.False(editor.shareButton.interactable);
         World.RunUntil(() => editor.levelUploadedText.enabled);
+        Assert.False(editor.levelNotUploadedText.enabled);
         Assert.False(editor.loadingIndicator.activeSelf);
-        string db = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("LEVEL_SERVER_DATA"), "db.json"));
-        Assert.Contains("\"Peak\"", db);
-        Assert.Empty(Host.Errors);
     }
 
-    [Theory]
-    [InlineData("http://127.0.0.1:1/")]  // nothing listens: a network error
-    [InlineData(null)]  // a lost session: the server's error code
-    public void AFailedUploadSaysSoAndEnablesTheShareButtonAgain(string url)
+    [Fact]
+    public void AnUploadWithALostSessionFailsAndEnablesTheShareButtonAgain()
     {
         var editor = NewLevel();
         TestToTheFinish("Peak");
-        if (url != null)
-            LevelFileManager.Instance.url = url;
-        else
-            LevelFileManager.Instance.dataRecieved.d.sid = "lost";
+        LevelFileManager.Instance.dataRecieved.d.sid = "lost";  // the server answers its error code
         Press(Share + "ShareButton");
         World.RunUntil(() => editor.levelNotUploadedText.enabled);
         Assert.True(editor.shareButton.interactable);

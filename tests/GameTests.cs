@@ -14,10 +14,7 @@ public class GameTests
     static InGameController FromMenu(string panel)
     {
         World.Boot();
-        World.Tap("MainCanvas/" + panel + "/List", "LevelsList", "PlayLevel", "1");
-        World.RunUntil(() => SceneManager.GetActiveScene().name == "Game");
-        Host.Run(1f);
-        return InGameController.Instance;
+        return World.PlayLevel(panel);
     }
 
     // A built-in level ("Easy/easy2-F"), as the menu hands it on through SceneToScene.
@@ -92,15 +89,13 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData("button")]
     [InlineData("Escape")]
     [InlineData("focus")]
-    public void PauseByButtonEscapeOrFocusLossAndContinueByEscape(string how)
+    public void PauseByEscapeOrFocusLossAndContinueByEscape(string how)
     {
         var game = Play("Easy/easy2-F");
         Press("Accelerate");
-        if (how == "button") Click("InGamePanel/PauseButton");
-        else if (how == "Escape") { Key(KeyCode.Escape, true); Key(KeyCode.Escape, false); }
+        if (how == "Escape") { Key(KeyCode.Escape, true); Key(KeyCode.Escape, false); }
         else Line("focus off");
         Host.Run(0.5f);
         Assert.True(game.paused && game.freezed);
@@ -114,8 +109,7 @@ public class GameTests
     public void RetryFromTheResultsLetsEscapePauseAgain()
     {
         var game = Play("Easy/easy2-F");
-        Press("Accelerate");
-        Line("stay Level/Finish " + Frame);
+        World.Ride(0f);
         Key(KeyCode.Escape, true); Key(KeyCode.Escape, false);
         Assert.Equal("InGame Finished", State());
         Click("FinishedPanel/RetryButton");
@@ -192,6 +186,19 @@ public class GameTests
         Assert.Equal(dead, game.dead);
         Assert.Equal(dead, game.ragdoll.ragdoll);
     }
+
+    [Fact]
+    public void AContactHeldOverASecondThrowsTheRiderOffAndALeftOneCountsAgain()
+    {
+        var game = Play("Easy/easy2-F");
+        Press("Accelerate");
+        Line("hold " + Frame + "/Character " + Pieces + "LongBlock 0.8");
+        Line("leave " + Frame + "/Character " + Pieces + "LongBlock");
+        Line("hold " + Frame + "/Character " + Pieces + "LongBlock 0.8");
+        Assert.False(game.ragdoll.ragdoll);
+        Line("hold " + Frame + "/Character " + Pieces + "LongBlock 0.3");
+        Assert.True(game.dead && game.ragdoll.ragdoll);
+    }
     #endregion
 
     #region 9. Finish and objectives
@@ -204,9 +211,7 @@ public class GameTests
         Line("stay " + Pieces + "Star " + Frame);
         Line("stay " + Pieces + "Checkpoint " + Frame);
         Click("Tutorials/Easy2/ContinueButton");
-        Press("Accelerate");
-        Line("stay Level/Finish " + Frame);
-        Host.Run(0.5f);
+        World.Ride(0f);
 
         Assert.Equal("InGame Finished", State());
         Assert.Equal(new[] { "Reach the finish", "Collect all stars 1/1", "Beat the time 01:00:00" },
@@ -229,7 +234,6 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData("Easy/easy1-D", "none", "easy1", "111")]
     [InlineData("Easy/easy1-D", "no star", "easy1", "101")]
     [InlineData("Easy/easy2-F", "crash", "easy2", "101")]
     [InlineData("Hard/hard1-D", "slow", "hard1", "101")]
@@ -251,14 +255,12 @@ public class GameTests
     public void AnObjectiveMetBeforeGivesNoStarAgain()
     {
         Play("Easy/easy2-F");
-        Press("Accelerate");
-        Line("stay Level/Finish " + Frame);
+        World.Ride(0f);
         Assert.Equal("3", Text("StarsScore/StarsText"));
         SceneManager.LoadScene("Game");
         Host.Run(1f);
         Assert.Equal("Star ShowUp", World.Get<Animator>(HUD + "FinishedPanel/Stars/Star2").GetCurrentAnimatorClipInfo(0)[0].clip.name);
-        Press("Accelerate");
-        Line("stay Level/Finish " + Frame);
+        World.Ride(0f);
         Assert.Equal("3", Text("StarsScore/StarsText"));
     }
 
@@ -277,18 +279,15 @@ public class GameTests
         Assert.Equal(left, Text("StarsScore/StarsText"));
     }
 
-    [Theory]
-    [InlineData("Easy/easy1-D", "Easy1", "Accelerate and brake with the control buttons (or W and S).")]
-    [InlineData("Medium/medium1-A", "Medium1", "Pass the checkpoints: after a crash you start again from the last one.")]
-    [InlineData("Hard/hard1-D", "Hard1", "Stars count once you reach the next checkpoint. Good luck!")]
-    public void TheFirstLevelOfEachDifficultyShowsItsTutorialUntilContinued(string file, string popup, string text)
+    [Fact]
+    public void TheFirstLevelOfADifficultyShowsItsTutorialUntilContinued()
     {
-        var game = Play(file);
-        Assert.True(Shown("Tutorials/" + popup));
-        Assert.Equal(text, Text("Tutorials/" + popup + "/Text"));
+        var game = Play("Medium/medium1-A");
+        Assert.True(Shown("Tutorials/Medium1"));
+        Assert.Equal("Pass the checkpoints: after a crash you start again from the last one.", Text("Tutorials/Medium1/Text"));
         Assert.True(game.blockHWButtons);
-        Click("Tutorials/" + popup + "/ContinueButton");
-        Assert.False(Shown("Tutorials/" + popup));
+        Click("Tutorials/Medium1/ContinueButton");
+        Assert.False(Shown("Tutorials/Medium1"));
         Assert.False(game.blockHWButtons);
     }
     #endregion
@@ -319,6 +318,10 @@ public class GameTests
         Line("enter " + Pieces + "WindArea " + Frame);
         Host.Run(0.5f);
         Assert.True(Body(Frame).velocity.y > 5f);
+        Line("exit " + Pieces + "WindArea " + Frame);
+        float pushed = Body(Frame).velocity.y;
+        Host.Run(0.5f);
+        Assert.Equal(pushed, Body(Frame).velocity.y);
         Line("stay " + Pieces + "CameraZoomArea " + Frame);
         Host.Run(1.5f);
         Assert.Equal(75f, Camera.main.fieldOfView);

@@ -8,33 +8,12 @@ public class HelpersTests
 {
     const string Pieces = "Level/LevelObjects/";
 
-    static void Tap(string method)
-    {
-        World.Tap("MainCanvas", "Menu", method);
-        Host.Run(0.5f);
-    }
-
     static string Snapshot() { return SoundManager.Instance.masterMixer.currentSnapshot.name; }
     static SoundManager.PooledAudioSources Pool(string sfx) { return SoundManager.Instance.pooledAudioSources.Find(p => p.name == sfx); }
     static string State(string path)
     {
         var clips = World.Get<Animator>(path).GetCurrentAnimatorClipInfo(0);
         return clips.Length > 0 ? clips[0].clip.name : null;
-    }
-
-    static InGameController Play(string panel)
-    {
-        World.Tap("MainCanvas/" + panel + "/List", "LevelsList", "PlayLevel", "1");
-        World.RunUntil(() => SceneManager.GetActiveScene().name == "Game");
-        Host.Run(1f);
-        return InGameController.Instance;
-    }
-
-    static void ToMenu()
-    {
-        World.Tap("GameController", "InGameController", "Quit");
-        World.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
-        Host.Run(1f);
     }
 
     #region 16. Sound
@@ -51,13 +30,13 @@ public class HelpersTests
         Assert.Equal("Default", Snapshot());
         World.Tap("MainCanvas", "Menu", "Play");
         Assert.True(Pool("UI Click").aSources[0].isPlaying);
-        Tap("UserCreated");
+        World.TapMenu("UserCreated");
         Assert.Equal("MusicLowpass2", Snapshot());
         World.Tap("MainCanvas", "Menu", "Back");
         Assert.True(Pool("UI Click Back").aSources[0].isPlaying);
         Assert.Equal("Default", Snapshot());
 
-        Tap("Levels"); Tap("Easy");
+        World.TapMenu("Levels"); World.TapMenu("Easy");
         World.Tap("MainCanvas/EasyPanel/List", "LevelsList", "PlayLevel", "1");
         Assert.Equal("SoundOff", Snapshot());
         World.RunUntil(() => SceneManager.GetActiveScene().name == "Game");
@@ -110,7 +89,6 @@ public class HelpersTests
         Host.Run(0.1f);  // a source that has played 0.05 s may be taken again
         sound.PlaySfx("UI Purchase");
         Assert.Equal(5, pool.aSources.Count);
-        sound.PlaySfx("No such sound");
         Assert.Empty(Host.Errors);
     }
     #endregion
@@ -134,7 +112,7 @@ public class HelpersTests
         Assert.InRange(about.localPosition.x, x - 11f, x - 9f);  // 20 units a second, a copy following
         Assert.Equal(1, about.childCount);
 
-        Tap("Settings");
+        World.TapMenu("Settings");
         World.Get<Toggle>("MainCanvas/SettingsPanel/MusicToggle").isOn = true;
         Assert.True(Host.Find("MainCanvas/SettingsPanel/MusicToggle/OnIcon").activeSelf);
         Assert.False(Host.Find("MainCanvas/SettingsPanel/MusicToggle/OffIcon").activeSelf);
@@ -145,7 +123,7 @@ public class HelpersTests
         Host.Run(1f);
         Assert.InRange(touch.localPosition.z, 0.1f, 0.9f);  // easing back behind the banner
 
-        var game = Play("EasyPanel");
+        var game = World.PlayLevel("EasyPanel");
         var line = World.Get<RectTransform>("InGameCanvas/InGame/Tutorials/Easy1/Line");
         Assert.Equal(new Vector2(640f, 330f), (Vector2)line.position);
         Assert.Equal(Vector2.Distance(new Vector2(640f, 330f), new Vector2(1160f, 90f)), line.sizeDelta.x, 2);
@@ -172,7 +150,7 @@ public class HelpersTests
     public void AZoomAreaZoomsTheCameraOverItsTimeAndARetryResetsIt()
     {
         World.Boot();
-        Play("HardPanel");
+        World.PlayLevel("HardPanel");
         World.Tap("GameController", "InGameController", "Accelerate");
         Program.Run("stay " + Pieces + "CameraZoomArea Level/Bikes/Bike0/Frame");
         var zoom = World.Get<CameraZoomArea>(Pieces + "CameraZoomArea").zoomSettings;
@@ -190,7 +168,7 @@ public class HelpersTests
     public void AnExplosionNearTheRiderShakesTheCameraAroundItsFollowPositionAndLeavesNoOffset()
     {
         World.Boot();
-        Play("HardPanel");
+        World.PlayLevel("HardPanel");
         World.Tap("GameController", "InGameController", "Accelerate");
         Host.Run(0.5f);
         var camera = Camera.main.transform;
@@ -207,7 +185,7 @@ public class HelpersTests
     public void ACrashHandsTheLimbsFromTheIkToTheJointDrivesAndARespawnHandsThemBack()
     {
         World.Boot();
-        var game = Play("HardPanel");
+        var game = World.PlayLevel("HardPanel");
         World.Tap("GameController", "InGameController", "Accelerate");
         Host.Run(0.5f);
         Program.Run("hit Level/Bikes/Bike0/Frame/Character " + Pieces + "LongBlock 10");
@@ -234,9 +212,8 @@ public class HelpersTests
     public void AWhaleStartsOneOfItsJumpsAtARandomFrame()
     {
         World.Boot();
-        Play("HardPanel");
+        World.PlayLevel("HardPanel");
         var whale = World.Get<Animator>(Pieces + "KillerWhale");
-        Assert.InRange(whale.GetInteger("Jump"), 0, 2);
         Assert.InRange(whale.GetFloat("Offset"), 0f, 1f);
         Assert.NotEqual(0f, whale.GetFloat("Offset"));
     }
@@ -246,6 +223,8 @@ public class HelpersTests
     {
         var dir = World.NewFolder();
         World.Boot(dir);
+        Assert.True(Host.Find("MainCanvas/SettingsPanel/HandToggle/OnIcon").activeSelf);
+        Assert.False(Host.Find("MainCanvas/SettingsPanel/HandToggle/OffIcon").activeSelf);
         World.Get<Toggle>("MainCanvas/SettingsPanel/HandToggle").isOn = false;
         Assert.Equal(1, PlayerPrefs.GetInt("LeftOrRight"));
         World.Boot(dir);

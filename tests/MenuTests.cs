@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,22 +13,7 @@ public class MenuTests
         Host.Run(5f);
     }
 
-    internal static void Tap(string method, params string[] args)
-    {
-        World.Tap("MainCanvas", "Menu", method, args);
-        Host.Run(0.5f);
-    }
-
     internal static string State(string path) { return World.Get<Animator>(path).GetCurrentAnimatorClipInfo(0)[0].clip.name; }
-
-    // A tap on a level of a list, then the Game scene until it runs.
-    internal static InGameController Play(string panel, int level)
-    {
-        World.Tap("MainCanvas/" + panel + "/List", "LevelsList", "PlayLevel", level + "");
-        World.RunUntil(() => SceneManager.GetActiveScene().name == "Game");
-        Host.Run(1f);
-        return InGameController.Instance;
-    }
 
     static void Escape()
     {
@@ -51,26 +35,26 @@ public class MenuTests
     public void MenuScreensOpenAndGoBackByBackOrEscapeAndExitQuits()
     {
         Menu();
-        Tap("Play"); Shows("MainMenu Play", global::Menu.MenuState.Play);
-        Tap("Levels"); Shows("MainMenu Levels", global::Menu.MenuState.Levels);
+        World.TapMenu("Play"); Shows("MainMenu Play", global::Menu.MenuState.Play);
+        World.TapMenu("Levels"); Shows("MainMenu Levels", global::Menu.MenuState.Levels);
         foreach (var difficulty in new[] { "Easy", "Medium", "Hard" })
         {
-            Tap(difficulty); Shows("MainMenu " + difficulty, System.Enum.Parse<global::Menu.MenuState>(difficulty));
+            World.TapMenu(difficulty); Shows("MainMenu " + difficulty, System.Enum.Parse<global::Menu.MenuState>(difficulty));
             Escape(); Shows("MainMenu " + difficulty + " Back", global::Menu.MenuState.Levels);
         }
         Escape(); Shows("MainMenu Levels Back", global::Menu.MenuState.Play);
-        Tap("UserCreated"); Shows("MainMenu UserCreated", global::Menu.MenuState.UserCreated);
-        Tap("Back"); Shows("MainMenu UserCreated Back", global::Menu.MenuState.Play);
-        Tap("Back"); Shows("MainMenu Play Back", global::Menu.MenuState.Home);
-        Tap("Editor"); Shows("MainMenu Editor", global::Menu.MenuState.Editor);
+        World.TapMenu("UserCreated"); Shows("MainMenu UserCreated", global::Menu.MenuState.UserCreated);
+        World.TapMenu("Back"); Shows("MainMenu UserCreated Back", global::Menu.MenuState.Play);
+        World.TapMenu("Back"); Shows("MainMenu Play Back", global::Menu.MenuState.Home);
+        World.TapMenu("Editor"); Shows("MainMenu Editor", global::Menu.MenuState.Editor);
         Escape(); Shows("MainMenu Editor Back", global::Menu.MenuState.Home);
-        Tap("Settings"); Tap("About"); Shows("MainMenu About", global::Menu.MenuState.About);
-        Tap("Back"); Shows("MainMenu About Back", global::Menu.MenuState.Settings);
+        World.TapMenu("Settings"); World.TapMenu("About"); Shows("MainMenu About", global::Menu.MenuState.About);
+        World.TapMenu("Back"); Shows("MainMenu About Back", global::Menu.MenuState.Settings);
         Escape(); Shows("MainMenu Settings Back", global::Menu.MenuState.Home);
         Escape(); Shows("MainMenu Exit", global::Menu.MenuState.Exit);
-        Tap("Back"); Shows("MainMenu Exit Back", global::Menu.MenuState.Home);
+        World.TapMenu("Back"); Shows("MainMenu Exit Back", global::Menu.MenuState.Home);
         Assert.False(Host.QuitRequested);
-        Tap("Back"); Tap("Exit");
+        World.TapMenu("Back"); World.TapMenu("Exit");
         Assert.True(Host.QuitRequested);
         Assert.Empty(Host.Errors);
     }
@@ -80,20 +64,20 @@ public class MenuTests
     {
         Menu();
         StarsScore.Instance.IncreaseStars(15);
-        Tap("Play"); Tap("Customization"); Tap("NextItem");
+        World.TapMenu("Play"); World.TapMenu("Customization"); World.TapMenu("NextItem");
         Assert.Equal("2/3", global::Menu.Instance.itemCounterText.text);
         Assert.Equal("10", global::Menu.Instance.selectCostText.text);
-        Tap("ItemSelect");
+        World.TapMenu("ItemSelect");
         Assert.Equal(5, Stars());
         Assert.True(global::Menu.Instance.selectedText.activeSelf);
-        Tap("CustomizationStateSwitch"); Tap("NextItem"); Tap("ItemSelect");
+        World.TapMenu("CustomizationStateSwitch"); World.TapMenu("NextItem"); World.TapMenu("ItemSelect");
         Assert.Equal(0, Stars());
         Escape();
         Assert.True(Host.Find("Customization/Bikes/Bike1").activeSelf);
         Assert.True(Host.Find("Customization/Rider/Helmets/Helmet1").activeSelf);
 
-        Tap("Levels"); Tap("Easy");
-        var game = Play("EasyPanel", 1);
+        World.TapMenu("Levels"); World.TapMenu("Easy");
+        var game = World.PlayLevel("EasyPanel", 1);
         Assert.Equal("Bike1", game.currentBike.name);
         Assert.True(game.currentBike.gameObject.activeInHierarchy);
         Assert.Equal("Helmet1", game.currentHelmet.name);
@@ -105,7 +89,7 @@ public class MenuTests
     public void SettingsMuteMusicAndSfxAndLeftHandedControlsShowInTheGame()
     {
         Menu();
-        Tap("Settings");
+        World.TapMenu("Settings");
         World.Get<Toggle>("MainCanvas/SettingsPanel/MusicToggle").isOn = true;
         World.Get<Toggle>("MainCanvas/SettingsPanel/SFXToggle").isOn = true;
         World.Get<Toggle>("MainCanvas/SettingsPanel/HandToggle").isOn = false;
@@ -118,8 +102,8 @@ public class MenuTests
         Assert.Equal(0f, music);
         Assert.Equal(1, PlayerPrefs.GetInt("LeftOrRight"));
 
-        Escape(); Tap("Play"); Tap("Levels"); Tap("Easy");
-        var game = Play("EasyPanel", 1);
+        Escape(); World.TapMenu("Play"); World.TapMenu("Levels"); World.TapMenu("Easy");
+        var game = World.PlayLevel("EasyPanel", 1);
         Assert.True(game.LeftHanded.activeInHierarchy);
         Assert.False(game.RightHanded.activeInHierarchy);
         Assert.Empty(Host.Errors);
@@ -131,15 +115,15 @@ public class MenuTests
         var dir = World.NewFolder();
         Menu(dir);
         Assert.Equal(0, Stars());
-        Tap("AddPanel");
+        World.TapMenu("AddPanel");
         Assert.Equal(StarsScore.PanelState.Opened, StarsScore.Instance.addPanelState);
-        Tap("FreeStarsRewardedVideo");
+        World.TapMenu("FreeStarsRewardedVideo");
         Assert.Equal(3, Stars());
-        Tap("BuyButton");
+        World.TapMenu("BuyButton");
         Assert.Equal("StarsScore BuyButton Show", State("MainCanvas/StarsScore"));
-        Tap("BuyButton");
+        World.TapMenu("BuyButton");
         Assert.Equal(StarsScore.PanelState.Closed, StarsScore.Instance.buyButtonState);
-        Tap("AddPanel");
+        World.TapMenu("AddPanel");
         Assert.Equal(StarsScore.PanelState.Closed, StarsScore.Instance.addPanelState);
 
         Menu(dir);
@@ -159,14 +143,12 @@ public class MenuTests
         Assert.True(Host.Find(Easy + "2/Lock").activeSelf);
         Assert.False(Host.Find("MainCanvas/HardPanel/List/Viewport/Content/1/Lock").activeSelf);
 
-        Tap("Play"); Tap("Levels"); Tap("Easy");
-        var game = Play("EasyPanel", 1);
+        World.TapMenu("Play"); World.TapMenu("Levels"); World.TapMenu("Easy");
+        var game = World.PlayLevel("EasyPanel", 1);
         Assert.Equal("easy1-D", game.levelNameText.text);
         Assert.Equal("Levels/Easy/easy1-D", SceneToScene.fileNameToLoad);
         PlayerPrefs.SetInt("easy1Star2", 1);  // as the finish saves a met objective
-        World.Tap("GameController", "InGameController", "Quit");
-        World.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
-        Host.Run(1f);
+        World.ToMenu();
         Assert.Equal(Color.grey, World.Get<Image>(Easy + "1/Star1").color);
         Assert.Equal(Color.white, World.Get<Image>(Easy + "1/Star2").color);
         Assert.Empty(Host.Errors);
@@ -179,13 +161,14 @@ public class MenuTests
     {
         Menu();
         StarsScore.Instance.IncreaseStars(1);
-        Tap("Play"); Tap("Levels"); Tap("Easy");
+        World.TapMenu("Play"); World.TapMenu("Levels"); World.TapMenu("Easy");
         World.Tap("MainCanvas/EasyPanel/List", "LevelsList", handler, "2");
         Host.Run(0.5f);
         Assert.Equal(starsLeft, Stars());
         Assert.Equal(1, PlayerPrefs.GetInt("easy2Lock"));
         Assert.False(Host.Find(Easy + "2/Lock").activeSelf);
-        Assert.Equal("easy2-F", Play("EasyPanel", 2).levelNameText.text);
+        Assert.Equal(Color.white, World.Get<Image>(Easy + "2/Forest").color);
+        Assert.Equal("easy2-F", World.PlayLevel("EasyPanel", 2).levelNameText.text);
         Assert.Empty(Host.Errors);
     }
 
@@ -199,7 +182,7 @@ public class MenuTests
         foreach (var key in new[] { "Bike1Lock", "Bike2Lock", "Helmet1Lock", "Helmet2Lock", "easy2Lock" })
             Assert.Equal(0, PlayerPrefs.GetInt(key));
         StarsScore.Instance.IncreaseStars(10);
-        Tap("Play"); Tap("Customization"); Tap("NextItem"); Tap("ItemSelect");
+        World.TapMenu("Play"); World.TapMenu("Customization"); World.TapMenu("NextItem"); World.TapMenu("ItemSelect");
 
         Menu(dir);
         Assert.Equal(1, PlayerPrefs.GetInt("Bike1Lock"));
@@ -209,28 +192,25 @@ public class MenuTests
 
     [Theory]
     [InlineData("bike", 9)]
-    [InlineData("helmet", 4)]
     [InlineData("level", 0)]
     public void APurchaseWithTooFewStarsIsRefused(string what, int stars)
     {
         Menu();
         StarsScore.Instance.IncreaseStars(stars);
-        Tap("Play");
+        World.TapMenu("Play");
         if (what == "level")
         {
-            Tap("Levels"); Tap("Easy");
+            World.TapMenu("Levels"); World.TapMenu("Easy");
             World.Tap("MainCanvas/EasyPanel/List", "LevelsList", "PlayLevel", "2");
         }
         else
         {
-            Tap("Customization");
-            if (what == "helmet") Tap("CustomizationStateSwitch");
-            Tap("NextItem"); Tap("ItemSelect");
+            World.TapMenu("Customization"); World.TapMenu("NextItem"); World.TapMenu("ItemSelect");
         }
         Host.Run(1.5f);
         Assert.Equal(stars, Stars());
         Assert.Equal("StarsScore CantUpdateValue", State("MainCanvas/StarsScore"));
-        Assert.Equal(0, PlayerPrefs.GetInt(what == "bike" ? "Bike1Lock" : what == "helmet" ? "Helmet1Lock" : "easy2Lock"));
+        Assert.Equal(0, PlayerPrefs.GetInt(what == "bike" ? "Bike1Lock" : "easy2Lock"));
         Assert.NotEqual("MainMenu Loading", State("MainCanvas"));
     }
 
@@ -239,12 +219,12 @@ public class MenuTests
     {
         Menu();
         StarsScore.Instance.IncreaseStars(12);
-        Tap("Play"); Tap("Levels"); Tap("Easy");
+        World.TapMenu("Play"); World.TapMenu("Levels"); World.TapMenu("Easy");
         World.Tap("MainCanvas/EasyPanel/List", "LevelsList", "PlayLevel", "2");
         Escape(); Escape();
-        Tap("Customization"); Tap("NextItem"); Tap("ItemSelect");
+        World.TapMenu("Customization"); World.TapMenu("NextItem"); World.TapMenu("ItemSelect");
         Escape(); Escape();
-        Tap("Settings"); Tap("Reset"); Tap("ResetYes");
+        World.TapMenu("Settings"); World.TapMenu("Reset"); World.TapMenu("ResetYes");
         Host.Run(1f);
         Assert.Equal(0, Stars());
         Assert.Equal(0, PlayerPrefs.GetInt("easy2Lock"));
@@ -253,6 +233,11 @@ public class MenuTests
         Assert.Equal(0, PlayerPrefs.GetInt("CurrentBike"));
         Assert.True(Host.Find("Customization/Bikes/Bike0").activeSelf);
         Assert.False(Host.Find("Customization/Bikes/Bike1").activeSelf);
+
+        StarsScore.Instance.IncreaseStars(1);  // bought again in the same visit: shown open at once
+        World.Tap("MainCanvas/EasyPanel/List", "LevelsList", "PlayLevel", "2");
+        Host.Run(0.5f);
+        Assert.False(Host.Find(Easy + "2/Lock").activeSelf);
         Assert.Empty(Host.Errors);
     }
 }

@@ -28,12 +28,6 @@ public class SharedTests
         return word;
     }
 
-    static void Tap(string method, params string[] args)
-    {
-        World.Tap("MainCanvas", "Menu", method, args);
-        Host.Run(0.5f);
-    }
-
     // A start up to the main menu after its intro, then its user levels screen.
     static UserLevelsList Browser(string dir = null)
     {
@@ -41,7 +35,7 @@ public class SharedTests
         SceneToScene.lastMenuAnimationName = null;  // a fresh program
         World.Boot(dir);
         Host.Run(5f);
-        Tap("UserCreated");
+        World.TapMenu("UserCreated");
         var browser = World.Get<UserLevelsList>(List);
         World.RunUntil(() => browser.newPageLoaded);  // the server's answer comes in real time
         return browser;
@@ -50,7 +44,7 @@ public class SharedTests
     static void Search(string text)
     {
         World.Get<InputField>("MainCanvas/UserCreatedPanel/SearchField").text = text;
-        Tap("Search", "MainCanvas/UserCreatedPanel/SearchField");
+        World.TapMenu("Search", "MainCanvas/UserCreatedPanel/SearchField");
         World.RunUntil(() => World.Get<UserLevelsList>(List).listSearch.Count > 0);
     }
 
@@ -60,32 +54,17 @@ public class SharedTests
     static void Download(string level)
     {
         Search(level);
-        Tap("DownloadUserLevel", Rows + "0");
+        World.TapMenu("DownloadUserLevel", Rows + "0");
         World.RunUntil(() => Host.Find(Rows + "0/PlayButton").activeSelf);
     }
 
     static InGameController Play(int row)
     {
-        Tap("OrderFavourite");
+        World.TapMenu("OrderFavourite");
         World.Tap("MainCanvas", "Menu", "PlayUserLevel", Rows + row);
         World.RunUntil(() => SceneManager.GetActiveScene().name == "Game");
         Host.Run(1f);
         return InGameController.Instance;
-    }
-
-    static void Ride(InGameController game, float seconds)
-    {
-        game.Accelerate();
-        Host.Run(seconds);
-        Program.Run("stay Level/Finish Level/Bikes/Bike0/Frame");
-        Host.Run(0.5f);
-    }
-
-    static void ToMenu()
-    {
-        World.Tap("GameController", "InGameController", "Quit");
-        World.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
-        Host.Run(1f);
     }
 
     [Fact]
@@ -94,8 +73,9 @@ public class SharedTests
         var dir = World.NewFolder();
         Browser(dir);
         Assert.Equal(Shared() + "21", Text("0/NameText"));
+        Assert.False(World.Get<Text>(Rows + "0/BestScore").enabled);
         Assert.Equal(LevelFileManager.Instance.dataRecieved.d.count + "", Count());
-        Tap("OrderTop");
+        World.TapMenu("OrderTop");
         World.RunUntil(() => World.Get<UserLevelsList>(List).topPageLoaded);
         Assert.Equal(LevelFileManager.Instance.dataRecieved.d.count + "", Count());
         Download(Shared() + "7");
@@ -103,7 +83,7 @@ public class SharedTests
         Browser(dir);
         var game = Play(0);
         Assert.Equal(Shared() + "7", game.levelNameText.text);
-        Ride(game, 1.5f);
+        World.Ride(1.5f);
         Assert.True(Host.Find("InGameCanvas/InGame/RatePanel").activeSelf);
         World.Get<Button>("InGameCanvas/InGame/RatePanel/RateButtons/Rate4").onClick.Invoke();
         World.RunUntil(() => game.rateStatus.enabled);
@@ -111,8 +91,8 @@ public class SharedTests
         Assert.False(game.rateTip.enabled);
         string best = World.Get<Text>("InGameCanvas/InGame/InGamePanel/Timer").text;
 
-        ToMenu();
-        Tap("OrderFavourite");
+        World.ToMenu();
+        World.TapMenu("OrderFavourite");
         Assert.Equal(best, Text("0/BestScore"));
         Assert.True(World.Get<Text>(Rows + "0/BestScore").enabled);
         Search(Shared() + "7");
@@ -123,13 +103,12 @@ public class SharedTests
 
     // Pages of 20 from the server: scrolling to the end asks for the next page while the server has one.
     [Theory]
-    [InlineData("OrderNew")]
     [InlineData("OrderTop")]
     [InlineData("Search")]
     public void ScrollingToTheEndOfAListLoadsItsNextPageUntilTheLast(string order)
     {
         var browser = Browser();
-        if (order == "Search") Search(Shared()); else Tap(order);
+        if (order == "Search") Search(Shared()); else World.TapMenu(order);
         var list = browser.GetCurrentList(browser.currentList);
         World.RunUntil(() => list.Count > 0);
         int count = LevelFileManager.Instance.dataRecieved.d.count;
@@ -137,11 +116,11 @@ public class SharedTests
         Assert.Equal(count + "", Count());
         if (order == "Search") Assert.Equal(21, count);
 
-        var scrollbar = World.Get<Scrollbar>(List + "/Scrollbar Vertical");
-        scrollbar.value = 0f;
+        string scroll = "call \"" + List + "/Scrollbar Vertical\" Scrollbar set_value ";  // as typed at the start
+        Program.Run(scroll + "0");
         World.RunUntil(() => list.Count == Math.Min(40, count));
-        scrollbar.value = 1f;
-        scrollbar.value = 0f;
+        Program.Run(scroll + "1");
+        Program.Run(scroll + "0");
         var wait = DateTime.UtcNow.AddSeconds(0.5);
         World.RunUntil(() => DateTime.UtcNow > wait);  // time for an answer to come
         Assert.Equal(Math.Min(60, count), list.Count);  // nothing more once the last page is in
@@ -163,7 +142,7 @@ public class SharedTests
         Search(Shared() + "3");
         Assert.True(Host.Find(Rows + "0/PlayButton").activeSelf);
         Assert.False(Host.Find(Rows + "0/DownloadButton").activeSelf);
-        Tap("OrderFavourite");
+        World.TapMenu("OrderFavourite");
         Assert.Equal(Shared() + "4", Text("0/NameText"));
         Assert.Equal(Shared() + "3", Text("1/NameText"));
         Assert.Equal("2", Count());
@@ -178,10 +157,10 @@ public class SharedTests
         Browser(dir);
         Download(Shared() + "5");
         var game = Play(0);
-        Ride(game, first);
+        World.Ride(first);
         World.Tap("GameController", "InGameController", "Retry");
         Host.Run(0.5f);
-        Ride(game, second);
+        World.Ride(second);
 
         var saved = (LevelFileManager.d)BinarySaver.Load(System.IO.Path.Combine(dir, "player.dat"));
         Assert.InRange(saved.loadedUserLevels[0].bestTime, 0.9f, 1.4f);

@@ -69,4 +69,37 @@ public static class World
     }
 
     public static T Get<T>(string path) { return Host.Find(path).GetComponent<T>(); }
+
+    // A tap on a main menu control (its Menu handler), then the screen's animation.
+    public static void TapMenu(string method, params string[] args)
+    {
+        Tap("MainCanvas", "Menu", method, args);
+        Host.Run(0.5f);
+    }
+
+    // A tap on a level of a list, then the Game scene until it runs.
+    public static InGameController PlayLevel(string panel, int level = 1)
+    {
+        Tap("MainCanvas/" + panel + "/List", "LevelsList", "PlayLevel", level + "");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game");
+        Host.Run(1f);
+        return InGameController.Instance;
+    }
+
+    // Quit from a level, back to the main menu.
+    public static void ToMenu()
+    {
+        Tap("GameController", "InGameController", "Quit");
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        Host.Run(1f);
+    }
+
+    // Accelerates for that long, then the bike reaches the finish.
+    public static void Ride(float seconds)
+    {
+        InGameController.Instance.Accelerate();
+        Host.Run(seconds);
+        Program.Run("stay Level/Finish Level/Bikes/Bike0/Frame");
+        Host.Run(0.5f);
+    }
 }

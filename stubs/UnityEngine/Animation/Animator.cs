@@ -100,6 +100,12 @@ namespace UnityEngine
                 Enter(defaultState, float.NegativeInfinity);
         }
 
+        // As in Unity, a disabled animator goes back to its default state.
+        void OnDisable()
+        {
+            current = null;
+        }
+
         AnimationClip FindState(string name)
         {
             foreach (AnimationClip clip in states)
