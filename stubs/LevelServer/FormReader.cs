@@ -1,4 +1,4 @@
-// Stand-in for the level server's form parsing: reads what Unity's WWWForm posts (url-encoded or multipart).
+// Stand-in for the level server's form parsing: reads the query and what Unity's WWWForm posts (url-encoded, or multipart with the boundary its Content-Type names).
 using System.Net;
 using System.Text;
 
@@ -17,7 +17,7 @@ public sealed class Form
         if (!string.IsNullOrEmpty(query))
             form.ReadUrlEncoded(query.TrimStart('?'));
         contentType ??= string.Empty;
-        string boundary = BoundaryOf(contentType, body);
+        string boundary = BoundaryOf(contentType);
         if (boundary != null)
             form.ReadMultipart(body, boundary);
         else if (body.Length > 0)
@@ -25,20 +25,13 @@ public sealed class Form
         return form;
     }
 
-    static string BoundaryOf(string contentType, byte[] body)
+    static string BoundaryOf(string contentType)
     {
         foreach (var param in contentType.Split(';'))
         {
             var p = param.Trim();
             if (p.StartsWith("boundary=", StringComparison.OrdinalIgnoreCase))
                 return p.Substring(9).Trim('"');
-        }
-        // No declared boundary: a body that opens with "--token\r\n" is multipart anyway.
-        if (body.Length > 2 && body[0] == '-' && body[1] == '-')
-        {
-            int end = Array.IndexOf(body, (byte)'\r');
-            if (end > 2)
-                return Encoding.ASCII.GetString(body, 2, end - 2);
         }
         return null;
     }
@@ -48,10 +41,7 @@ public sealed class Form
         foreach (var pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
         {
             int eq = pair.IndexOf('=');
-            string key = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
-            string value = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
-            Fields[key] = value;
-            Parts[key] = Encoding.UTF8.GetBytes(value);
+            Fields[WebUtility.UrlDecode(pair.Substring(0, eq))] = WebUtility.UrlDecode(pair.Substring(eq + 1));
         }
     }
 
@@ -71,21 +61,11 @@ public sealed class Form
                 break;
             next += start;
             // The part sits between the CRLF after this delimiter and the CRLF before the next one.
-            int partStart = start + 2;
-            int partEnd = next - 2;
-            if (partEnd > partStart)
-            {
-                var part = span.Slice(partStart, partEnd - partStart);
-                int h = part.IndexOf(headerEnd);
-                string headers = h < 0 ? string.Empty : Encoding.UTF8.GetString(part.Slice(0, h));
-                byte[] content = (h < 0 ? part : part.Slice(h + 4)).ToArray();
-                string name = HeaderParam(headers, "name");
-                if (name != null)
-                {
-                    Parts[name] = content;
-                    Fields[name] = Encoding.UTF8.GetString(content);
-                }
-            }
+            var part = span.Slice(start + 2, next - start - 4);
+            int h = part.IndexOf(headerEnd);
+            string name = HeaderParam(Encoding.UTF8.GetString(part.Slice(0, h)), "name");
+            Parts[name] = part.Slice(h + 4).ToArray();
+            Fields[name] = Encoding.UTF8.GetString(Parts[name]);
             pos = next;
         }
     }

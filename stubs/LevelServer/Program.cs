@@ -2,7 +2,6 @@
 using System.Globalization;
 using System.Net;
 using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -12,7 +11,6 @@ namespace LevelServer;
 public static class Program
 {
     const int PageSize = 20;
-    const int MaxBody = 32 * 1024 * 1024;
 
     // Error codes as the client reads m.e: 0 makes it log in again, the others it only logs.
     const int NoSession = 0;
@@ -22,7 +20,6 @@ public static class Program
     const int NoSuchFile = 4;
 
     static Store store;
-    static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
     sealed class Reply
     {
@@ -46,18 +43,10 @@ public static class Program
         string prefix = "http://127.0.0.1:" + portNumber + "/";
         listener.Prefixes.Add(prefix);
         listener.Start();
-        Console.CancelKeyPress += (s, e) => { e.Cancel = true; listener.Stop(); };
         Console.WriteLine("Level server listening on " + prefix + " (data in " + dataDir + ")");
 
-        while (listener.IsListening)
-        {
-            HttpListenerContext context;
-            try { context = listener.GetContext(); }
-            catch (HttpListenerException) { break; }
-            catch (ObjectDisposedException) { break; }
-            Handle(context);
-        }
-        return 0;
+        while (true)
+            Handle(listener.GetContext());
     }
 
     static void Handle(HttpListenerContext context)
@@ -68,13 +57,8 @@ public static class Program
         {
             var body = new MemoryStream();
             request.InputStream.CopyTo(body);
-            if (body.Length > MaxBody)
-                reply = Error(BadField, "request too large");
-            else
-            {
-                var form = Form.Read(request.ContentType, body.ToArray(), request.Url.Query);
-                reply = Route(request.Url.AbsolutePath.Trim('/'), request, form);
-            }
+            var form = Form.Read(request.ContentType, body.ToArray(), request.Url.Query);
+            reply = Route(request.Url.AbsolutePath.Trim('/'), request, form);
         }
         catch (Exception e)
         {
@@ -96,20 +80,17 @@ public static class Program
         }
     }
 
-    static bool Is(string path, string route) =>
-        path.Equals(route, StringComparison.OrdinalIgnoreCase) || path.EndsWith("/" + route, StringComparison.OrdinalIgnoreCase);
-
     static Reply Route(string path, HttpListenerRequest request, Form form)
     {
-        if (Is(path, "player/register")) return Register(form);
-        if (Is(path, "player/activate")) return Activate(form);
-        if (Is(path, "player/login")) return Login(form);
-        if (Is(path, "player/check_login")) return CheckLogin(request);
-        if (Is(path, "file/catalog")) return Catalog(request, form);
-        if (Is(path, "file/upload")) return Upload(request, form);
-        if (Is(path, "file/vote")) return Vote(request, form);
-        var m = Regex.Match(path, @"(?:^|/)files/([^/]+)$");
-        if (m.Success) return Download(m.Groups[1].Value);
+        if (path == "player/register") return Register(form);
+        if (path == "player/activate") return Activate(form);
+        if (path == "player/login") return Login(form);
+        if (path == "player/check_login") return CheckLogin(request);
+        if (path == "file/catalog") return Catalog(request, form);
+        if (path == "file/upload") return Upload(request, form);
+        if (path == "file/vote") return Vote(request, form);
+        var m = Regex.Match(path, @"^files/([^/]+)$");
+        if (m.Success && File.Exists(Path.Combine(store.FilesDir, m.Groups[1].Value))) return Download(m.Groups[1].Value);
         return new Reply { Status = 404, ContentType = "text/plain", Body = Encoding.UTF8.GetBytes("not found"), Summary = "404 unknown path" };
     }
 
@@ -117,10 +98,7 @@ public static class Program
 
     static Reply Register(Form form)
     {
-        string deviceId = form.Get("device-id");
-        if (string.IsNullOrEmpty(deviceId))
-            return Error(BadField, "device-id missing");
-        var player = store.Register(deviceId);
+        var player = store.Register(form.Get("device-id"));
         var d = D();
         d["uid"] = player.Uid;
         d["pass"] = player.Pass;
@@ -129,29 +107,22 @@ public static class Program
 
     static Reply Activate(Form form)
     {
-        var player = FindPlayer(form, out var failure);
-        if (player == null)
+        if (FindPlayer(form, out var player) is Reply failure)
             return failure;
         if (player.DeviceId != form.Get("device-id"))
             return Error(BadCredentials, "device-id does not match uid " + player.Uid);
         store.Activate(player);
-        var d = D();
-        d["uid"] = player.Uid;
-        d["u"] = player.Uid;
-        return Answer(d, "activated", "activated uid=" + player.Uid);
+        return Answer(PlayerD(player), "activated", "activated uid=" + player.Uid);
     }
 
     static Reply Login(Form form)
     {
-        var player = FindPlayer(form, out var failure);
-        if (player == null)
+        if (FindPlayer(form, out var player) is Reply failure)
             return failure;
         if (!player.Activated)
             return Error(NotActivated, "player " + player.Uid + " is not activated");
         var session = store.Login(player);
-        var d = D();
-        d["uid"] = player.Uid;
-        d["u"] = player.Uid;
+        var d = PlayerD(player);
         d["sid"] = session.Sid;
         d["tkn"] = session.Tkn;
         d["session"] = new JsonObject { ["key"] = session.Sid };
@@ -168,18 +139,14 @@ public static class Program
         return Answer(d, "logged in", "session valid for uid=" + session.Uid);
     }
 
-    static Player FindPlayer(Form form, out Reply failure)
+    // The player that uid and pass name, or else the error to answer.
+    static Reply FindPlayer(Form form, out Player player)
     {
-        failure = null;
+        player = null;
         if (!int.TryParse(form.Get("uid"), out int uid) || string.IsNullOrEmpty(form.Get("pass")))
-        {
-            failure = Error(BadField, "uid or pass missing");
-            return null;
-        }
-        var player = store.FindPlayer(uid, form.Get("pass"));
-        if (player == null)
-            failure = Error(BadCredentials, "unknown uid " + uid + " or wrong pass");
-        return player;
+            return Error(BadField, "uid or pass missing");
+        player = store.FindPlayer(uid, form.Get("pass"));
+        return player == null ? Error(BadCredentials, "unknown uid " + uid + " or wrong pass") : null;
     }
 
     static Session SessionOf(HttpListenerRequest request)
@@ -203,43 +170,16 @@ public static class Program
         if (SessionOf(request) == null)
             return Error(NoSession, "no valid session");
 
-        int.TryParse(request.QueryString["page"] ?? form.Get("page"), out int page);
-        if (page < 1)
-            page = 1;
+        int page = int.Parse(form.Get("page"));
 
         IEnumerable<LevelFile> files = store.Files;
-        string search = (form.Get("search") ?? string.Empty).Trim();
+        string search = form.Get("search") ?? string.Empty;
         if (search.Length > 0)
             files = files.Where(f => f.LevelName.Contains(search, StringComparison.OrdinalIgnoreCase));
 
-        // order_by[N][column] = asc|desc, applied by N; newest first breaks ties.
-        var orders = new List<(int n, string column, bool desc)>();
-        foreach (var pair in form.Fields)
-        {
-            var m = Regex.Match(pair.Key, @"^order_by\[(\d+)\]\[(\w+)\]$");
-            if (m.Success)
-                orders.Add((int.Parse(m.Groups[1].Value), m.Groups[2].Value, !pair.Value.Equals("asc", StringComparison.OrdinalIgnoreCase)));
-        }
-        orders.Sort((a, b) => a.n.CompareTo(b.n));
-        IOrderedEnumerable<LevelFile> sorted = null;
-        foreach (var (_, column, desc) in orders)
-        {
-            Func<LevelFile, IComparable> key = column switch
-            {
-                "created" => f => f.Created,
-                "vote" => f => f.Vote,
-                "vote_qty" => f => f.VoteQty,
-                "id" => f => f.Id,
-                "level_name" => f => f.LevelName,
-                _ => null,
-            };
-            if (key == null)
-                continue;
-            sorted = sorted == null
-                ? (desc ? files.OrderByDescending(key) : files.OrderBy(key))
-                : (desc ? sorted.ThenByDescending(key) : sorted.ThenBy(key));
-        }
-        var list = (sorted == null ? files.OrderByDescending(f => f.Id) : sorted.ThenByDescending(f => f.Id)).ToList();
+        // The game asks order_by[N][created] or order_by[N][vote], always desc; newest first breaks ties.
+        bool byVote = form.Fields.Keys.Any(k => Regex.IsMatch(k, @"^order_by\[\d+\]\[vote\]$"));
+        var list = (byVote ? files.OrderByDescending(f => f.Vote) : files.OrderByDescending(f => f.Created)).ThenByDescending(f => f.Id).ToList();
 
         int count = list.Count;
         int pages = (count + PageSize - 1) / PageSize;
@@ -251,9 +191,8 @@ public static class Program
         d["limit"] = PageSize;
         d["count"] = count;
         d["files"] = FileArray(pageFiles);
-        string order = string.Join(", ", orders.Select(o => o.column + (o.desc ? " desc" : " asc")));
         return Answer(d, "catalog", "page " + page + "/" + pages + ": " + pageFiles.Count + " of " + count + " files (order " +
-            (order.Length == 0 ? "default" : order) + (search.Length > 0 ? ", search \"" + search + "\"" : string.Empty) + ")");
+            (byVote ? "vote" : "created") + (search.Length > 0 ? ", search \"" + search + "\"" : string.Empty) + ")");
     }
 
     static Reply Upload(HttpListenerRequest request, Form form)
@@ -261,11 +200,8 @@ public static class Program
         var session = SessionOf(request);
         if (session == null)
             return Error(NoSession, "no valid session");
-        if (!form.Parts.TryGetValue("new-level", out var data) || data.Length == 0)
-            return Error(BadField, "new-level file missing");
+        var data = form.Parts["new-level"];
         string name = form.Get("level-name");
-        if (string.IsNullOrWhiteSpace(name))
-            name = form.Get("save_as");
         if (string.IsNullOrWhiteSpace(name))
             return Error(BadField, "level-name missing");
         var file = store.AddFile(session.Uid, name.Trim(), data);
@@ -280,10 +216,7 @@ public static class Program
         var session = SessionOf(request);
         if (session == null)
             return Error(NoSession, "no valid session");
-        if (!int.TryParse(form.Get("file_id"), out int id) || !int.TryParse(form.Get("vote"), out int vote))
-            return Error(BadField, "file_id or vote missing");
-        if (vote < 1 || vote > 5)
-            return Error(BadField, "vote must be 1..5");
+        int id = int.Parse(form.Get("file_id")), vote = int.Parse(form.Get("vote"));
         var file = store.FindFile(id);
         if (file == null)
             return Error(NoSuchFile, "no file " + id);
@@ -296,17 +229,16 @@ public static class Program
 
     static Reply Download(string storedName)
     {
-        var file = store.FindFileByStoredName(storedName);
-        string path = file == null ? null : Path.Combine(store.FilesDir, file.StoredName);
-        if (path == null || !File.Exists(path))
-            return new Reply { Status = 404, ContentType = "text/plain", Body = Encoding.UTF8.GetBytes("no such file"), Summary = "404 no file " + storedName };
-        var bytes = File.ReadAllBytes(path);
-        return new Reply { ContentType = "application/octet-stream", Body = bytes, Summary = "200 file " + file.Id + " (" + bytes.Length + " bytes)" };
+        var bytes = File.ReadAllBytes(Path.Combine(store.FilesDir, storedName));
+        return new Reply { ContentType = "application/octet-stream", Body = bytes, Summary = "200 file " + storedName + " (" + bytes.Length + " bytes)" };
     }
 
     // ---- JSON of LevelFileManager.ServerData ----
 
     static JsonObject D() => new JsonObject { ["fuckingUnity"] = 0 };
+
+    // d of an activated or logged-in player.
+    static JsonObject PlayerD(Player player) => new JsonObject { ["fuckingUnity"] = 0, ["uid"] = player.Uid, ["u"] = player.Uid };
 
     static JsonArray FileArray(IEnumerable<LevelFile> files)
     {
@@ -342,7 +274,7 @@ public static class Program
             ["d"] = d,
             ["m"] = new JsonObject { ["fuckingUnity"] = 0, ["e"] = e, ["s"] = new JsonArray(message) },
         };
-        return new Reply { Body = Encoding.UTF8.GetBytes(root.ToJsonString(JsonOptions)), Summary = summary };
+        return new Reply { Body = Encoding.UTF8.GetBytes(root.ToJsonString()), Summary = summary };
     }
 
     static Reply Answer(JsonObject d, string message, string summary) => Json(d, new int[0], message, "ok: " + summary);

@@ -55,16 +55,14 @@ public sealed class Store
         Directory.CreateDirectory(FilesDir);
         dbPath = Path.Combine(dataDir, "db.json");
         if (File.Exists(dbPath))
-            db = JsonSerializer.Deserialize<Db>(File.ReadAllText(dbPath)) ?? new Db();
+            db = JsonSerializer.Deserialize<Db>(File.ReadAllText(dbPath));
     }
 
     public IReadOnlyList<LevelFile> Files => db.Files;
 
     void Save()
     {
-        string tmp = dbPath + ".tmp";
-        File.WriteAllText(tmp, JsonSerializer.Serialize(db, new JsonSerializerOptions { WriteIndented = true }));
-        File.Move(tmp, dbPath, true);
+        File.WriteAllText(dbPath, JsonSerializer.Serialize(db, new JsonSerializerOptions { WriteIndented = true }));
     }
 
     static string RandomHex(int bytes) => Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
@@ -113,8 +111,6 @@ public sealed class Store
     }
 
     public LevelFile FindFile(int id) => db.Files.FirstOrDefault(f => f.Id == id);
-
-    public LevelFile FindFileByStoredName(string name) => db.Files.FirstOrDefault(f => f.StoredName == name);
 
     public void Vote(LevelFile file, int uid, int vote)
     {
