@@ -3,12 +3,9 @@ namespace UnityEngine.Audio
 {
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; private set; }
-
         public AudioMixerGroup(string name, AudioMixer audioMixer)
         {
             this.name = name;
-            this.audioMixer = audioMixer;
         }
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in for Unity's Component, Behaviour and MonoBehaviour: component lookups, enabled state, coroutines, Invoke.
-using System;
+// Stand-in for Unity's Component, Behaviour and MonoBehaviour: component lookups, enabled state, coroutines.
 using System.Collections;
 using System.Linq;
 
@@ -12,7 +11,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return owner; } internal set { owner = value; } }
         public Transform transform { get { return owner.transform; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
 
         internal virtual void EngineUpdate() { }
@@ -20,7 +18,6 @@ namespace UnityEngine
 
         public bool CompareTag(string t) { return owner.tag == t; }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
@@ -60,27 +57,18 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return Coroutines.Start(this, routine, null);
+            return Coroutines.Start(this, routine);
         }
 
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
             var method = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
             var routine = (IEnumerator)method.Invoke(this, value == null ? null : new[] { value });
-            return gameObject.activeInHierarchy ? Coroutines.Start(this, routine, methodName) : StartCoroutine(routine);
+            return StartCoroutine(routine);
         }
 
         public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.root == routine); }
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
         public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
-
-        public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time)); }
-
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.FindMethod(GetType(), methodName, 0).Invoke(this, null);
-        }
     }
 }

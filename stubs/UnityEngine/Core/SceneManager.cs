@@ -10,16 +10,14 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         static int nextHandle;
-        internal static readonly Scene DontDestroy = new Scene("DontDestroyOnLoad", -1);
+        internal static readonly Scene DontDestroy = new Scene("DontDestroyOnLoad");
 
         public string name { get; private set; }
-        public int buildIndex { get; private set; }
         internal int handle { get; private set; }
 
-        internal Scene(string name, int buildIndex) : this()
+        internal Scene(string name) : this()
         {
             this.name = name;
-            this.buildIndex = buildIndex;
             handle = ++nextHandle;
         }
 
@@ -68,7 +66,7 @@ namespace UnityEngine.SceneManagement
             {
                 var request = requests[0];
                 requests.RemoveAt(0);
-                var scene = new Scene(request.Key.name, request.Key.index);
+                var scene = new Scene(request.Key.name);
                 if (request.Value == LoadSceneMode.Single)
                 {
                     Engine.UnloadAllBut(Scene.DontDestroy);

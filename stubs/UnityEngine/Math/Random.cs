@@ -1,11 +1,9 @@
-// Stand-in for Unity's UnityEngine.Random: one shared seeded System.Random (InitState reseeds it).
+// Stand-in for Unity's UnityEngine.Random: one shared System.Random.
 namespace UnityEngine
 {
     public static class Random
     {
         static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) => rng = new System.Random(seed);
 
         // A float in [0, 1], both ends included.
         public static float value => rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);

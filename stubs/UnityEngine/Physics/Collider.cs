@@ -1,4 +1,4 @@
-// Stand-in for Unity's Collider, BoxCollider, SphereCollider, CapsuleCollider and MeshCollider: shapes placed by their transform, for bounds and Physics queries.
+// Stand-in for Unity's Collider, BoxCollider, SphereCollider and CapsuleCollider: shapes placed by their transform, for bounds and Physics queries.
 namespace UnityEngine
 {
     public abstract class Collider : Component
@@ -7,6 +7,13 @@ namespace UnityEngine
         public bool isTrigger;
 
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+
+        // The attached body's transform, else the collider's: what a hit or a collision reports, as in Unity.
+        internal Transform BodyTransform()
+        {
+            Rigidbody body = attachedRigidbody;
+            return body != null ? body.transform : transform;
+        }
 
         // Empty while the collider is disabled or its object inactive, as in Unity.
         public Bounds bounds
@@ -60,19 +67,6 @@ namespace UnityEngine
             Vector3 c = transform.TransformPoint(center);
             Vector3 a = transform.rotation * axis * halfSegment;
             return PhysicsShape.Capsule(c - a, c + a, worldRadius);
-        }
-    }
-
-    // Answers as the box of its mesh's bounds (a unit box without a mesh).
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-
-        internal override PhysicsShape WorldShape()
-        {
-            if (sharedMesh == null) return PhysicsShape.Box(transform, Vector3.zero, Vector3.one);
-            Bounds b = sharedMesh.bounds;
-            return PhysicsShape.Box(transform, b.center, b.size);
         }
     }
 }

@@ -7,13 +7,11 @@ namespace UnityEngine
         {
             this.point = point;
             this.normal = normal;
-            this.thisCollider = thisCollider;
             this.otherCollider = otherCollider;
         }
 
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Collider thisCollider { get; set; }
         public Collider otherCollider { get; set; }
     }
 
@@ -28,15 +26,7 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 
         // The hit body's transform and object, else the collider's, as in Unity.
-        public Transform transform
-        {
-            get
-            {
-                if (collider == null) return null;
-                Rigidbody body = rigidbody;
-                return body != null ? body.transform : collider.transform;
-            }
-        }
+        public Transform transform { get { return collider != null ? collider.BodyTransform() : null; } }
 
         public GameObject gameObject { get { Transform t = transform; return t != null ? t.gameObject : null; } }
     }

@@ -9,18 +9,9 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 
         // The hit body's transform, else the collider's, as in Unity.
-        public Transform transform
-        {
-            get
-            {
-                if (collider == null) return null;
-                Rigidbody body = rigidbody;
-                return body != null ? body.transform : collider.transform;
-            }
-        }
+        public Transform transform { get { return collider != null ? collider.BodyTransform() : null; } }
     }
 
     public static class Physics

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public static Color color = Color.white;
 
-        public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }

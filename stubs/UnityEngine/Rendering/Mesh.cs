@@ -1,4 +1,4 @@
-// Stand-in for Unity's Mesh and MeshFilter: real vertex, triangle and normal arrays with bounds; MeshFilter.mesh gives an own copy the first time, as Unity does.
+// Stand-in for Unity's Mesh and MeshFilter: real vertex and triangle arrays with bounds (normals are not kept); MeshFilter.mesh gives an own copy the first time, as Unity does.
 using System;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         Vector3[] vertexArray = new Vector3[0];
         int[] triangleArray = new int[0];
-        Vector3[] normalArray = new Vector3[0];
 
         public Bounds bounds { get; set; }
 
@@ -24,12 +23,6 @@ namespace UnityEngine
             set { triangleArray = (int[])(value ?? new int[0]).Clone(); RecalculateBounds(); }
         }
 
-        public Vector3[] normals
-        {
-            get { return (Vector3[])normalArray.Clone(); }
-            set { normalArray = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        }
-
         public void RecalculateBounds()
         {
             if (vertexArray.Length == 0) { bounds = new Bounds(Vector3.zero, Vector3.zero); return; }
@@ -38,21 +31,8 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        // Each vertex's normal is the area-weighted sum of the normals of the triangles that use it.
-        public void RecalculateNormals()
-        {
-            var sums = new Vector3[vertexArray.Length];
-            for (int i = 0; i + 2 < triangleArray.Length; i += 3)
-            {
-                int a = triangleArray[i], b = triangleArray[i + 1], c = triangleArray[i + 2];
-                Vector3 n = Vector3.Cross(vertexArray[b] - vertexArray[a], vertexArray[c] - vertexArray[a]);
-                sums[a] += n;
-                sums[b] += n;
-                sums[c] += n;
-            }
-            for (int i = 0; i < sums.Length; i++) sums[i] = sums[i].normalized;
-            normalArray = sums;
-        }
+        // Nothing reads normals, so there are none to recalculate.
+        public void RecalculateNormals() { }
 
         internal Mesh Copy()
         {
@@ -61,7 +41,6 @@ namespace UnityEngine
                 name = name + " Instance",
                 vertexArray = (Vector3[])vertexArray.Clone(),
                 triangleArray = (int[])triangleArray.Clone(),
-                normalArray = (Vector3[])normalArray.Clone(),
                 bounds = bounds
             };
         }
@@ -81,7 +60,6 @@ namespace UnityEngine
                     sharedMesh = ownMesh = sharedMesh.Copy();
                 return ownMesh;
             }
-            set { sharedMesh = ownMesh = value; }
         }
     }
 }

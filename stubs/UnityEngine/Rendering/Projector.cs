@@ -4,6 +4,5 @@ namespace UnityEngine
     public class Projector : Behaviour
     {
         public float orthographicSize = 10f;
-        public Material material;
     }
 }

@@ -13,14 +13,7 @@ namespace UnityEngine
         public float mipMapBias;
     }
 
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-    }
+    public class Texture2D : Texture { }
 
     public class RenderTexture : Texture
     {

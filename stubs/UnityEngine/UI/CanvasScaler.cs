@@ -8,6 +8,6 @@ namespace UnityEngine.UI
 
         [SerializeField] ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
 
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
+        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } }
     }
 }

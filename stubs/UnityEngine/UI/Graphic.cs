@@ -7,13 +7,12 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : MonoBehaviour
     {
-        [SerializeField] protected Material m_Material;
         [SerializeField] Color m_Color = Color.white;
         [NonSerialized] RectTransform m_RectTransform;
         [NonSerialized] List<UIVertex> m_Vbo;
         static Material s_DefaultGraphicMaterial;
 
-        // Shared by every graphic without a material of its own, as in Unity.
+        // Shared by every graphic, as Unity's is by those without a material of their own.
         public static Material defaultGraphicMaterial
         {
             get
@@ -25,7 +24,7 @@ namespace UnityEngine.UI
         }
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public virtual Material material { get { return m_Material != null ? m_Material : defaultGraphicMaterial; } set { m_Material = value; } }
+        public virtual Material material { get { return defaultGraphicMaterial; } }
 
         public RectTransform rectTransform
         {

@@ -12,7 +12,7 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = "";
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
 
         public string text
         {

@@ -36,18 +36,6 @@ namespace UnityEngine
             }
         }
 
-        // Lower left corner relative to the lower left anchor.
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - new Vector2(m_SizeDelta.x * m_Pivot.x, m_SizeDelta.y * m_Pivot.y); }
-            set
-            {
-                var offset = value - offsetMin;
-                sizeDelta = m_SizeDelta - offset;
-                anchoredPosition += new Vector2(offset.x * (1f - m_Pivot.x), offset.y * (1f - m_Pivot.y));
-            }
-        }
-
         // Upper right corner relative to the upper right anchor.
         public Vector2 offsetMax
         {
