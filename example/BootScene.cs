@@ -1,6 +1,5 @@
 // Stands in for Unity's saved scene 0 "Boot": the persistent LevelFileManager (it loads the main menu itself).
 using System;
-using UnityEngine;
 using UnityEngine.Audio;
 using B = Build;
 

@@ -128,8 +128,8 @@ public static class Build
         var sound = Go("SoundManager", null, typeof(SoundManager)).GetComponent<SoundManager>();
         sound.masterMixer = BootScene.masterMixer;
         sound.engineMixer = BootScene.engineMixer;
-        sound.musicMixerGroup = new AudioMixerGroup("Music", BootScene.masterMixer);
-        sound.sfxMixerGroup = new AudioMixerGroup("SFX", BootScene.masterMixer);
+        sound.musicMixerGroup = new AudioMixerGroup("Music");
+        sound.sfxMixerGroup = new AudioMixerGroup("SFX");
         foreach (var name in new[] { "Default", "SoundOff", "MusicLowpass", "MusicLowpass2" })
             sound.snapshots.Add(BootScene.masterMixer.FindSnapshot(name));
         sound.music.AddRange(music);

@@ -1,8 +1,6 @@
 // Stands in for Unity's saved "Editor" scene (build index 3): the level editor over the Game scene's level, camera, sound and HUD (its test play).
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Make = Build;
 
@@ -24,19 +22,9 @@ public static class EditorScene
             minimapMarker = Host.Asset(() => Make.UI("MinimapObject", null, typeof(Image)));
         minimapMarker.GetComponent<RectTransform>().sizeDelta = new Vector2(6f, 6f);
         editor.minimapObjectPrefab = minimapMarker;
-        editor.minimapCamImage = Icon("MinimapCamera");
-        editor.zoom1 = Icon("Zoom1");
-        editor.zoom2 = Icon("Zoom2");
-        editor.zoom3 = Icon("Zoom3");
-        editor.snapOff = Icon("SnapOff");
-        editor.snapOn = Icon("SnapOn");
-        editor.objectGravityOff = Icon("ObjectGravityOff");
-        editor.objectGravityOn = Icon("ObjectGravityOn");
-        editor.gravityOff = Icon("GravityOff");
-        editor.gravityOn = Icon("GravityOn");
-        editor.objectMaterialStandard = Icon("MaterialStandard");
-        editor.objectMaterialBreakable = Icon("MaterialBreakable");
-        editor.objectMaterialTimeBreakable = Icon("MaterialTimeBreakable");
+        foreach (var field in typeof(LevelEditor).GetFields())  // each icon a blank sprite named after its field
+            if (field.FieldType == typeof(Sprite))
+                field.SetValue(editor, Icon(field.Name));
 
         BuildTestPlay(game, editor, inGame);
         BuildEditorCanvas(editor);

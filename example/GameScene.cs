@@ -1,9 +1,7 @@
 // Stand-in for the saved "Game" scene (build index 2): the level with its bikes and finish, camera, sound, the run's controller and the in-game HUD.
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using Make = Build;
 

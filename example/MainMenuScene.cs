@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 using B = Build;
 
@@ -158,26 +157,14 @@ public static class MainMenuScene
 
     static void Panels(Transform canvas)
     {
-        var home = B.UI("HomePanel", canvas).transform;
-        Btn(home, "PlayButton", "Play", "Play");
-        Btn(home, "EditorButton", "Editor", "Editor");
-        Btn(home, "SettingsButton", "Settings", "Settings");
-        Btn(home, "ExitButton", "Back", "Exit");
-        var exit = B.UI("ExitPanel", canvas).transform;
-        Btn(exit, "YesButton", "Exit", "Yes");
-        Btn(exit, "NoButton", "Back", "No");
-
-        var play = B.UI("PlayPanel", canvas).transform;
-        Btn(play, "LevelsButton", "Levels", "Levels");
-        Btn(play, "UserCreatedButton", "UserCreated", "UserCreated");
-        Btn(play, "CustomizeButton", "Customization", "Customize");
-        Btn(play, "BackButton", "Back", "Back");
-
-        var levels = B.UI("LevelsPanel", canvas).transform;
-        Btn(levels, "EasyButton", "Easy", "Easy");
-        Btn(levels, "MediumButton", "Medium", "Medium");
-        Btn(levels, "HardButton", "Hard", "Hard");
-        Btn(levels, "BackButton", "Back", "Back");
+        // Each button: its name, its Menu handler and its label's key.
+        Buttons(canvas, "HomePanel", ("PlayButton", "Play", "Play"), ("EditorButton", "Editor", "Editor"),
+            ("SettingsButton", "Settings", "Settings"), ("ExitButton", "Back", "Exit"));
+        Buttons(canvas, "ExitPanel", ("YesButton", "Exit", "Yes"), ("NoButton", "Back", "No"));
+        Buttons(canvas, "PlayPanel", ("LevelsButton", "Levels", "Levels"), ("UserCreatedButton", "UserCreated", "UserCreated"),
+            ("CustomizeButton", "Customization", "Customize"), ("BackButton", "Back", "Back"));
+        Buttons(canvas, "LevelsPanel", ("EasyButton", "Easy", "Easy"), ("MediumButton", "Medium", "Medium"),
+            ("HardButton", "Hard", "Hard"), ("BackButton", "Back", "Back"));
         var levelElement = LevelElement();
         menu.levelLists.Add(LevelList(canvas, "EasyPanel", LevelsList.LevelDifficulty.Easy, 1, levelElement));
         menu.levelLists.Add(LevelList(canvas, "MediumPanel", LevelsList.LevelDifficulty.Medium, 3, levelElement));
@@ -190,9 +177,7 @@ public static class MainMenuScene
         editorList.elementPrefab = EditorLevelElement();
         menu.levelsEditorList = editorList;
         Btn(editor, "BackButton", "Back", "Back");
-        var delete = B.UI("DeletePanel", canvas).transform;
-        Btn(delete, "YesButton", "DeleteYes", "Yes");
-        Btn(delete, "NoButton", "DeleteNo", "No");
+        Buttons(canvas, "DeletePanel", ("YesButton", "DeleteYes", "Yes"), ("NoButton", "DeleteNo", "No"));
 
         var settings = B.UI("SettingsPanel", canvas).transform;
         SettingsToggle(settings, "HandToggle", "ToogleHand", "LeftOrRight", true);
@@ -201,9 +186,7 @@ public static class MainMenuScene
         Btn(settings, "AboutButton", "About", "About");
         Btn(settings, "ResetButton", "Reset", null);
         Btn(settings, "BackButton", "Back", "Back");
-        var reset = B.UI("ResetPanel", canvas).transform;
-        Btn(reset, "YesButton", "ResetYes", "Yes");
-        Btn(reset, "NoButton", "ResetNo", "No");
+        Buttons(canvas, "ResetPanel", ("YesButton", "ResetYes", "Yes"), ("NoButton", "ResetNo", "No"));
 
         var about = B.UI("AboutPanel", canvas).transform;
         Btn(about, "BackButton", "Back", "Back");
@@ -386,6 +369,13 @@ public static class MainMenuScene
         hide.obj2[0].SetActive(isOn);
         hide.playerPrefProperty = prefKey;
         B.Call(go, menu, method);
+    }
+
+    static void Buttons(Transform canvas, string panel, params (string path, string method, string key)[] buttons)
+    {
+        var parent = B.UI(panel, canvas).transform;
+        foreach (var button in buttons)
+            Btn(parent, button.path, button.method, button.key);
     }
 
     static GameObject Btn(Transform parent, string path, string method, string key, UnityEngine.Object argument = null)

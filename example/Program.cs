@@ -67,10 +67,11 @@ public static class Program
                         SendMessageOptions.DontRequireReceiver);
                     break;
                 case "hold":  // the contact stays for that long: OnCollisionStay each frame
-                    var held = Contact(Host.Find(words[1]), Host.Find(words[2]), 0f);
+                    var self = Host.Find(words[1]);
+                    var held = Contact(self, Host.Find(words[2]), 0f);
                     for (float t = 0f; t < (words.Length > 3 ? Number(words[3]) : Frame); t += Frame)
                     {
-                        Host.Find(words[1]).SendMessage("OnCollisionStay", held, SendMessageOptions.DontRequireReceiver);
+                        self.SendMessage("OnCollisionStay", held, SendMessageOptions.DontRequireReceiver);
                         Host.Step(Frame);
                     }
                     break;
@@ -106,7 +107,7 @@ public static class Program
             collider = otherCollider,
             relativeVelocity = normal * -speed,
             impulse = normal * speed * (body != null ? body.mass : 1f),
-            contacts = new[] { new ContactPoint(point, normal, self.GetComponentInChildren<Collider>(), otherCollider) }
+            contacts = new[] { new ContactPoint(point, normal, otherCollider) }
         };
     }
 

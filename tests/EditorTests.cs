@@ -140,8 +140,8 @@ public class EditorTests
         Assert.Equal("Glass", editor.selectedObject.name);
         Press(Tools + "GravityToggle");
         Press(Tools + "TypeToggle");
-        Assert.Equal("ObjectGravityOn", World.Get<Image>(Tools + "GravityToggle").sprite.name);
-        Assert.Equal("MaterialTimeBreakable", World.Get<Image>(Tools + "TypeToggle").sprite.name);
+        Assert.Equal("objectGravityOn", World.Get<Image>(Tools + "GravityToggle").sprite.name);
+        Assert.Equal("objectMaterialTimeBreakable", World.Get<Image>(Tools + "TypeToggle").sprite.name);
 
         var moved = block.localPosition;
         Exit();
@@ -162,7 +162,7 @@ public class EditorTests
         var block = Level.Instance.levelGameObjects[1].transform;
         if (snap)
             Press(Panel + "SnapButton");
-        Assert.Equal(snap ? "SnapOn" : "SnapOff", World.Get<Image>(Panel + "SnapButton").sprite.name);
+        Assert.Equal(snap ? "snapOn" : "snapOff", World.Get<Image>(Panel + "SnapButton").sprite.name);
         TapAt(block.position);
         Assert.Equal(snap, block.Find("SnapPoint").GetComponent<Renderer>().enabled);
         Drag("RotateButton", Turn(36f), "Rotate");
@@ -197,7 +197,7 @@ public class EditorTests
         NewLevel();
         var camera = Camera.main.transform;
         var zoom = World.Get<Image>(Panel + "ZoomButton");
-        foreach (var (distance, icon) in new[] { (20f, "Zoom2"), (30f, "Zoom3"), (10f, "Zoom1") })
+        foreach (var (distance, icon) in new[] { (20f, "zoom2"), (30f, "zoom3"), (10f, "zoom1") })
         {
             Press(Panel + "ZoomButton");
             Host.Run(1f);
@@ -245,7 +245,7 @@ public class EditorTests
         block.position += Vector3.down;  // as the preview's physics would move it
         Press(Panel + "GravityButton");
         Assert.Equal(start, block.position);
-        Assert.Equal("GravityOff", World.Get<Image>(Panel + "GravityButton").sprite.name);
+        Assert.Equal("gravityOff", World.Get<Image>(Panel + "GravityButton").sprite.name);
 
         Press(Panel + "MenuButton");
         Press(Menu + "TestButton");

@@ -6,9 +6,7 @@ using Xunit;
 // Jobs 7-10: playing a built-in level, checkpoints and crashes, the finish and its objectives, the level pieces.
 public class GameTests
 {
-    const string HUD = "InGameCanvas/InGame/";
-    const string Pieces = "Level/LevelObjects/";
-    const string Frame = "Level/Bikes/Bike0/Frame";
+    const string HUD = "InGameCanvas/InGame/", Pieces = "Level/LevelObjects/", Frame = "Level/Bikes/Bike0/Frame";
 
     // A level of the list, played from the menu as its element's button does.
     static InGameController FromMenu(string panel)

@@ -3,7 +3,7 @@ namespace UnityEngine.Audio
 {
     public class AudioMixerGroup : Object
     {
-        public AudioMixerGroup(string name, AudioMixer audioMixer)
+        public AudioMixerGroup(string name)
         {
             this.name = name;
         }

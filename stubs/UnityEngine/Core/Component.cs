@@ -1,6 +1,5 @@
 // Stand-in for Unity's Component, Behaviour and MonoBehaviour: component lookups, enabled state, coroutines.
 using System.Collections;
-using System.Linq;
 
 namespace UnityEngine
 {

@@ -308,7 +308,6 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             SceneManager.ProcessLoads();
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.frameCount++;

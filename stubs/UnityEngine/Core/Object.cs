@@ -1,9 +1,6 @@
 // Stand-in for Unity's UnityEngine.Object: names, Unity's null semantics, Instantiate as a deep copy, Destroy, Find.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Resources and TextAsset: files under the Resources/ folder beside the built program.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Ray: an origin and a normalized direction.
-using System;
 using System.Globalization;
 
 namespace UnityEngine

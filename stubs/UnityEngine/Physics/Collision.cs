@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public struct ContactPoint
     {
-        public ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider)
+        public ContactPoint(Vector3 point, Vector3 normal, Collider otherCollider)
         {
             this.point = point;
             this.normal = normal;
