@@ -134,6 +134,7 @@ public static class GameScene
         {
             var star = Make.UI("Stars/Star" + i, finished, typeof(Image), typeof(Animator)).GetComponent<Animator>();
             star.AddState("Star ShowUp", 0.5f);
+            star.keepAnimatorStateOnDisable = true;
             starAnimators.Add(star);
         }
         game.starAnimator = starAnimators.ToArray();

@@ -252,9 +252,17 @@ public class GameTests
     [Fact]
     public void AnObjectiveMetBeforeGivesNoStarAgain()
     {
-        Play("Easy/easy2-F");
+        Play("Easy/easy1-D").GetComponent<Tutorial>().enabled = false;
+        World.Ride(0f);
+        Assert.Equal("2", Text("StarsScore/StarsText"));
+        Click("FinishedPanel/RetryButton");
+        Press("Accelerate");
+        Line("stay " + Pieces + "Star " + Frame);
+        Line("stay " + Pieces + "Checkpoint " + Frame);
         World.Ride(0f);
         Assert.Equal("3", Text("StarsScore/StarsText"));
+        for (int i = 1; i <= 3; i++)
+            Assert.Equal("Star ShowUp", World.Get<Animator>(HUD + "FinishedPanel/Stars/Star" + i).GetCurrentAnimatorClipInfo(0)[0].clip.name);
         SceneManager.LoadScene("Game");
         Host.Run(1f);
         Assert.Equal("Star ShowUp", World.Get<Animator>(HUD + "FinishedPanel/Stars/Star2").GetCurrentAnimatorClipInfo(0)[0].clip.name);

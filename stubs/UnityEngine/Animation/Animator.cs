@@ -8,6 +8,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public float speed = 1f;
+        public bool keepAnimatorStateOnDisable;
 
         List<AnimationClip> states = new List<AnimationClip>();
         List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
@@ -100,10 +101,11 @@ namespace UnityEngine
                 Enter(defaultState, float.NegativeInfinity);
         }
 
-        // As in Unity, a disabled animator goes back to its default state.
+        // As in Unity, a disabled animator goes back to its default state unless it keeps its state.
         void OnDisable()
         {
-            current = null;
+            if (!keepAnimatorStateOnDisable)
+                current = null;
         }
 
         AnimationClip FindState(string name)
