@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 /// <summary>
@@ -38,7 +39,26 @@ public static class BinarySaver {
 
 	public static object GetObject(byte[] data) {
 		using (MemoryStream stream = new MemoryStream(data)) {
-			return new BinaryFormatter().Deserialize(stream);
+			return new BinaryFormatter { Binder = new GameDataBinder() }.Deserialize(stream);
+		}
+	}
+
+	// Lets the formatter build only the game's own data classes and the lists, arrays and plain
+	// values they hold, so a downloaded file can't make it create any other object.
+	class GameDataBinder : SerializationBinder {
+		public override System.Type BindToType(string assemblyName, string typeName) {
+			System.Type type = System.Type.GetType(typeName + ", " + assemblyName);
+			if (type == null || !IsGameData(type))
+				throw new SerializationException("Not a game data type: " + typeName);
+			return type;
+		}
+
+		static bool IsGameData(System.Type type) {
+			if (type.IsArray)
+				return IsGameData(type.GetElementType());
+			if (type.IsGenericType)
+				return type.GetGenericTypeDefinition() == typeof(List<>) && IsGameData(type.GetGenericArguments()[0]);
+			return type.Assembly == typeof(BinarySaver).Assembly || type.IsPrimitive || type == typeof(string);
 		}
 	}
 

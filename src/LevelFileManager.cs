@@ -13,7 +13,7 @@ public class LevelFileManager : MonoBehaviour
 
 	public static LevelFileManager Instance;
 
-	public string url = "http://api.levels.example/";
+	public string url = "https://api.levels.example/";
 
 	//////////////////////////////////////////////////////////////////////////////////////
 
@@ -219,6 +219,7 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("Not Registered");
 			PlayerRegister();
+			return;
 		}
 		else
 		{
@@ -247,6 +248,7 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("Not Registered");
 			PlayerRegister();
+			return;
 		}
 		else
 		{
@@ -274,6 +276,8 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("No Login");
 			PlayerLogin();
+			StartCoroutine(AfterLogin(() => LevelList(page, searchWord)));
+			return;
 		}
 		else
 		{
@@ -354,6 +358,8 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("No Login");
 			PlayerLogin();
+			StartCoroutine(AfterLogin(() => UploadLevel(levelName)));
+			return;
 		}
 		else
 		{
@@ -388,7 +394,7 @@ public class LevelFileManager : MonoBehaviour
 
 		WWW temp = new WWW(url + link);
 
-		var cr = WaitForDownload(temp, link, levelIndex, id, levelName, vote, voteCount);
+		var cr = WaitForDownload(temp, link, levelIndex, id, levelName, vote, voteCount, userLevelsList.currentList);
 
 		downloadCoroutines.Add(cr);
 
@@ -402,6 +408,8 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("No Login");
 			PlayerLogin();
+			StartCoroutine(AfterLogin(() => VoteLevel(vote, id)));
+			return;
 		}
 		else
 		{
@@ -426,6 +434,15 @@ public class LevelFileManager : MonoBehaviour
 		StartCoroutine(WaitForRequest(temp, "vote"));
 	}
 
+	// Sends a request again once a login has given the session it needs.
+	private System.Collections.IEnumerator AfterLogin(Action request)
+	{
+		while (string.IsNullOrEmpty(dataRecieved.d.sid))
+			yield return null;
+
+		request();
+	}
+
 	private System.Collections.IEnumerator WaitForRequest
 	(WWW www, string request, int levelIndex = 0)
 	{
@@ -436,6 +453,9 @@ public class LevelFileManager : MonoBehaviour
 		if (!string.IsNullOrEmpty(www.error))
 		{
 			Debug.LogError("WWW Error: " + www.error);
+			// Register, activate and login try again after a pause, not in a tight loop.
+			if (request == "register" || request == "activate" || request == "login")
+				yield return new WaitForSeconds(5f);
 			switch (request)
 			{
 				case "register":
@@ -474,6 +494,9 @@ public class LevelFileManager : MonoBehaviour
 				catch (Exception e)
 				{
 					Debug.Log("This damn error : " + e);
+					if (request == "upload")
+						LevelEditor.Instance.LevelNotUploaded();
+					yield break;
 				}
 
 				if (tempData.m.e.Length != 0)
@@ -646,7 +669,7 @@ public class LevelFileManager : MonoBehaviour
 	}
 
 	private System.Collections.IEnumerator WaitForDownload
-	(WWW www, string link, int levelIndex, int id, string levelName, float vote, int voteCount)
+	(WWW www, string link, int levelIndex, int id, string levelName, float vote, int voteCount, UserLevelsList.CurrentList list)
 	{
 
 		// Wait for download to complete
@@ -663,10 +686,12 @@ public class LevelFileManager : MonoBehaviour
 			Level.LevelClass newLevel = new Level.LevelClass();
 
 			newLevel = (Level.LevelClass)BinarySaver.GetObject(www.bytes);
+			// The name from the download becomes a file name: no folders in it.
+			newLevel.name = System.IO.Path.GetFileName(newLevel.name);
 
 			SaveLevel(newLevel, "Download/");
 
-			userLevelsList.DownloadFinished(levelIndex, "Download/" + newLevel.name);
+			userLevelsList.DownloadFinished(levelIndex, "Download/" + newLevel.name, list);
 
 			files loadingFile = new files();
 

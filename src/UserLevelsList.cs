@@ -12,8 +12,7 @@ public class UserLevelsList : MonoBehaviour
     #region ListElement Struct
 
     /// <summary>
-    /// Data for one level in a list. The same instance can be held by two lists at once, because
-    /// DownloadFinished inserts it into listFavourite without copying.
+    /// Data for one level in a list.
     /// </summary>
     [System.Serializable]
     public class ListElement
@@ -771,19 +770,24 @@ public class UserLevelsList : MonoBehaviour
     /// <summary>
     /// Changing the downloading status of element to completed.
     /// </summary>
-    public void DownloadFinished (int levelElementIndex, string fileName)
+    public void DownloadFinished (int levelElementIndex, string fileName, CurrentList list)
     {
-        ListElement levelElement = GetCurrentList(currentList)[levelElementIndex];
+        ListElement levelElement = GetCurrentList(list)[levelElementIndex];
 
         levelElement.isDownloading = false;
         levelElement.isReady = true;
         levelElement.fileName = fileName;
 
-        //Add element to the favourite list
-        listFavourite.Insert(0, levelElement);
+        //Add a copy of the element to the favourite list, numbered first
+        ListElement favourite = new ListElement(1, levelElement.id, levelElement.levelName, levelElement.vote, levelElement.voteCount,
+            levelElement.link, fileName, levelElement.bestTime, levelElement.date);
+        favourite.isReady = true;
+        for (int i = 0; i < listFavourite.Count; i++)
+            listFavourite[i].indexNumber = i + 2;
+        listFavourite.Insert(0, favourite);
 
         //Update status of downloading all over lists
-        if (GetCurrentList(currentList) == listNew)
+        if (GetCurrentList(list) == listNew)
         {
             foreach (ListElement listElement in listTop)
             {
@@ -796,7 +800,7 @@ public class UserLevelsList : MonoBehaviour
                 }
             }
         }
-        else if (GetCurrentList(currentList) == listTop)
+        else if (GetCurrentList(list) == listTop)
         {
             foreach (ListElement listElement in listNew)
             {

@@ -134,7 +134,11 @@ public class SharedTests
         var dir = World.NewFolder();
         Browser(dir);
         Download(Shared() + "3");
-        Download(Shared() + "4");
+        Search(Shared() + "4");
+        World.Tap("MainCanvas", "Menu", "DownloadUserLevel", Rows + "0");
+        World.TapMenu("OrderFavourite");  // another list before the download ends
+        World.RunUntil(() => World.Get<UserLevelsList>(List).listFavourite.Count == 2);
+        Assert.Equal(Shared() + "4", Text("0/NameText"));
         var saved = (LevelFileManager.d)BinarySaver.Load(System.IO.Path.Combine(dir, "player.dat"));
         Assert.Equal(new[] { Shared() + "4", Shared() + "3" }, saved.loadedUserLevels.ConvertAll(f => f.level_name));
 
