@@ -197,9 +197,9 @@ public class Menu : MonoBehaviour {
 		menuAnimator.Play("MainMenu Loading");
 		StarsScore.Instance.AnimateHide();
 		SoundManager.Instance.ChangeSnapshot("SoundOff", 1);
-		// The clip info is read in the same frame Play was called, so the length passed here comes
-		// from whatever clip the animator reports at that moment.
-		StartCoroutine(Loading(menuAnimator.GetCurrentAnimatorClipInfo(0).Length, sceneName));
+		// The clip info is read in the same frame Play was called, so the length in seconds passed
+		// here comes from whatever clip the animator reports at that moment.
+		StartCoroutine(Loading(menuAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.length, sceneName));
 	}
 
 	IEnumerator Loading(float time, string sceneName) {
@@ -472,8 +472,8 @@ public class Menu : MonoBehaviour {
 	public void CustomizationStateSwitch() {
 		SoundManager.Instance.PlaySfx("UI Click");
 		// Passing state true switches between the bike and helmet pages without a material fade;
-		// the index argument is unused on that path. Because nothing in that path resets
-		// matPropertyCoroutine, it stays non-null after this call.
+		// the index argument is unused on that path. That path never yields, so StartCoroutine
+		// returns null and matPropertyCoroutine takes no lock.
 		matPropertyCoroutine = StartCoroutine(SwitchItem(helmetIndex, true));
 	}
 

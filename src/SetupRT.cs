@@ -85,6 +85,12 @@ public class SetupRT : MonoBehaviour {
 
     }
 
+    void OnDestroy()
+    {
+        // Frees the texture made in Start when the scene unloads.
+        Destroy(rt);
+    }
+
     public void BlurOut(float time)
     {
         StartCoroutine(Blur(time));
@@ -111,9 +117,9 @@ public class SetupRT : MonoBehaviour {
         while(time > 0)
         {
             rawImage.color = new Color(rawImage.color.r, rawImage.color.g, rawImage.color.b, 1f - (time / initialTime));
-            // Dividing by timeScale turns scaled frame time back into real seconds, so slowing the
-            // game does not lengthen the fade.
-            time -= Time.deltaTime / Time.timeScale;
+            // Unscaled frame time counts real seconds, so slowing or pausing the game does not
+            // lengthen or skip the fade.
+            time -= Time.unscaledDeltaTime;
             yield return null;
         }
 

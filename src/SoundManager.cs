@@ -123,6 +123,10 @@ public class SoundManager : MonoBehaviour {
     /// </summary>
     public void PlayMusic(string mus = "wtf", bool blend = true) {
         if (music.Count < 1) return;
+        if (mus != "wtf" && !music.Exists(clip => clip.name == mus)) {
+            Debug.Log("SoundManager ERROR : There's no such sound. Check the name of the sound!");
+            return;
+        }
 
         // Flips to the other slot first, so the new track plays on the idle source while Blend
         // fades the old one out.
@@ -144,9 +148,8 @@ public class SoundManager : MonoBehaviour {
                 StartCoroutine(Blend(musicBlendTime));
             
             int m = UnityEngine.Random.Range(0, music.Count);
-            // Avoids repeating the last track; with only one clip and previousMusic already 0 this
-            // loop never ends.
-            while (m == previousMusic)
+            // Avoids repeating the last track; a single clip repeats.
+            while (m == previousMusic && music.Count > 1)
                 m = UnityEngine.Random.Range(0, music.Count);
             
             songSlots[currentSongSlot].clip = music[m];
@@ -208,23 +211,23 @@ public class SoundManager : MonoBehaviour {
         }
 
         /// <summary>
-        /// Picks the last source that is idle or has played more than 0.05 s, so a sound is only
-        /// cut off once it has started. With none free it adds sources up to 5 in total, after that
-        /// reuses index 0.
+        /// Picks the first idle source, else the last that has played more than 0.05 s, so a sound is
+        /// only cut off once it has started. With none free it adds sources up to 5 in total, after
+        /// that reuses index 0.
         /// </summary>
         public int GetFreeAudioSource() {
             int freeSource = -1;
             for (int i = 0; i < aSources.Count; i++) {
                 if (aSources[i] == null) {
                     // Removing here skips the next element for this pass; a source created later
-                    // has no mixer group or distance settings until PlaySfx sets distance.
+                    // has no distance settings until PlaySfx sets them.
                     aSources.RemoveAt(i);
                     continue;
                 }
 
                 if (!aSources[i].isPlaying) {
                     freeSource = i;
-                    continue;
+                    break;
                 } else if (aSources[i].time > 0.05f) {
                     freeSource = i;
                     continue;
@@ -236,8 +239,9 @@ public class SoundManager : MonoBehaviour {
                     string objName = "sfx-" + name;
                     GameObject newObj = new GameObject(objName);
                     AudioSource newSource = newObj.AddComponent<AudioSource>();
-                    // Assumes aSources[0] still exists to copy the clip from.
+                    // Assumes aSources[0] still exists to copy the clip and mixer group from.
                     newSource.clip = aSources[0].clip;
+                    newSource.outputAudioMixerGroup = aSources[0].outputAudioMixerGroup;
                     aSources.Add(newSource);
                     freeSource = aSources.Count - 1;
                 } else

@@ -14,8 +14,9 @@ public class SoundManagerCall : MonoBehaviour {
     }
 
     public void Stop() {
-        // Throws if no fade has ever been started, since fadeCoroutine is then null.
-        StopCoroutine(fadeCoroutine);
+        // Does nothing if no fade has ever been started.
+        if (fadeCoroutine != null)
+            StopCoroutine(fadeCoroutine);
     }
 
     public void Fade(AudioSource audio, float fadeTime = 1f, float fadeTo = 1f) {

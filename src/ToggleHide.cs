@@ -45,7 +45,7 @@ public class ToggleHide : MonoBehaviour {
               go.SetActive(false);
             }
         } else
-          PlayerPrefs.SetInt(playerPrefProperty, 0);
+          PlayerPrefs.SetInt(playerPrefProperty, toggle.isOn ? 0 : 1);
       } else {
         if(toggle.isOn) {
           foreach(GameObject go in obj1)

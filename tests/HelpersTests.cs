@@ -74,6 +74,11 @@ public class HelpersTests
         Assert.Equal(0, sound.currentSongSlot);
         Assert.True(slots[0].isPlaying);
         Assert.NotEqual(track, slots[0].clip.name);
+
+        sound.music.RemoveAt(1);  // a single track: the next picks repeat it, without hanging
+        var picks = new System.Threading.Thread(() => { sound.PlayMusic(); sound.PlayMusic(); }) { IsBackground = true };
+        picks.Start();
+        Assert.True(picks.Join(2000));
     }
 
     [Fact]
@@ -85,7 +90,7 @@ public class HelpersTests
             sound.PlaySfx("UI Purchase");
         var pool = Pool("UI Purchase");
         Assert.Equal(5, pool.aSources.Count);
-        Assert.All(pool.aSources, source => Assert.True(source.isPlaying && source.transform.parent == sound.transform && source.clip.name == "UI Purchase"));
+        Assert.All(pool.aSources, source => Assert.True(source.isPlaying && source.transform.parent == sound.transform && source.clip.name == "UI Purchase" && source.outputAudioMixerGroup == sound.sfxMixerGroup));
         Host.Run(0.1f);  // a source that has played 0.05 s may be taken again
         sound.PlaySfx("UI Purchase");
         Assert.Equal(5, pool.aSources.Count);
@@ -122,6 +127,12 @@ public class HelpersTests
         Assert.Equal(9.95f, touch.position.z, 2);
         Host.Run(1f);
         Assert.InRange(touch.localPosition.z, 0.1f, 0.9f);  // easing back behind the banner
+
+        Time.timeScale = 0f;  // game time stopped: the blur still fades in over real seconds
+        SetupRT.Instance.BlurOut(2f);
+        Host.Run(1f);
+        Assert.InRange(World.Get<RawImage>("MainCanvas/BlurImage").color.a, 0.4f, 0.6f);
+        Time.timeScale = 1f;
 
         var game = World.PlayLevel("EasyPanel");
         var line = World.Get<RectTransform>("InGameCanvas/InGame/Tutorials/Easy1/Line");

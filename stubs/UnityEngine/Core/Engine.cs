@@ -308,6 +308,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             SceneManager.ProcessLoads();
+            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.frameCount++;
