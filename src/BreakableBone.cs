@@ -20,11 +20,14 @@ public class BreakableBone : MonoBehaviour {
 	private JointDrive angularXDrive = new JointDrive();
 	private JointDrive angularYZDrive = new JointDrive();
 
+	private ConfigurableJointMotion angularXMotion, angularYMotion, angularZMotion;
+
 	void Awake () {
 		joint = GetComponent<ConfigurableJoint>();
 		
-		// Captures the authored limits and drives once, so they can be restored after BreakBone
-		// zeroes the springs. Without a joint, only the mesh and the flag change.
+		// Captures the authored limits, drives and motions once, so they can be restored after
+		// BreakBone zeroes the springs and limits the motions. Without a joint, only the mesh and the
+		// flag change.
 		if(joint != null){
 			lowAngularXLimit = joint.lowAngularXLimit;
 			highAngularXLimit = joint.highAngularXLimit;
@@ -33,6 +36,10 @@ public class BreakableBone : MonoBehaviour {
 			
 			angularXDrive = joint.angularXDrive;
 			angularYZDrive = joint.angularYZDrive;
+
+			angularXMotion = joint.angularXMotion;
+			angularYMotion = joint.angularYMotion;
+			angularZMotion = joint.angularZMotion;
 		}
 
 		// Every bone starts unbroken with its mesh hidden.
@@ -51,6 +58,10 @@ public class BreakableBone : MonoBehaviour {
 			
 			joint.angularXDrive = angularXDrive;
 			joint.angularYZDrive = angularYZDrive;
+
+			joint.angularXMotion = angularXMotion;
+			joint.angularYMotion = angularYMotion;
+			joint.angularZMotion = angularZMotion;
 		}
 	}
 

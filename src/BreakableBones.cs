@@ -44,7 +44,7 @@ public class BreakableBones : MonoBehaviour {
 		
 		float volume = 1f;
 		// With force 10 and hitMax 20, volume is 0.5 before the random 0.4 to 0.9 scaling.
-		volume = Mathf.Clamp(volume, force, hitMax) / hitMax;
+		volume = Mathf.Clamp(force, hitMin, hitMax) / hitMax;
 		
 		float pitch = 1f;
 		if(randomizeVolume){
@@ -73,6 +73,7 @@ public class BreakableBones : MonoBehaviour {
 		foreach(BreakableBone bone in brokenBones){
 			bone.FixBone();
 		}
+		brokenBones.Clear();
 		broken = false;
 	}
 }

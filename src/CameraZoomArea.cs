@@ -65,18 +65,18 @@ public class CameraZoomArea : MonoBehaviour {
 
     void ToggleTriggerVisibility()
     {
-        // Passes if either mesh is set, but both are then dereferenced.
+        // Passes if either mesh is set; each is toggled only when it is set.
         if (triggerMesh != null || signMesh != null)
         {
             if (InGameController.Instance.gameState == InGameController.GameState.Editor)
             {
-                triggerMesh.enabled = true;
-                signMesh.enabled = true;
+                if (triggerMesh != null) triggerMesh.enabled = true;
+                if (signMesh != null) signMesh.enabled = true;
             }
             else if (InGameController.Instance.gameState == InGameController.GameState.Game)
             {
-                triggerMesh.enabled = false;
-                signMesh.enabled = false;
+                if (triggerMesh != null) triggerMesh.enabled = false;
+                if (signMesh != null) signMesh.enabled = false;
             }
         }
         else

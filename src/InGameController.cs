@@ -424,7 +424,8 @@ public class InGameController : MonoBehaviour
 
     /// <summary>
     /// Freeze and Unfreeze both fire the same toggle event, so calls must alternate. Two Freeze
-    /// calls in a row would flip gravity back on. BackToEditor checks freezed for this reason.
+    /// calls in a row would flip gravity back on. Pause, Retry and BackToEditor check freezed for
+    /// this reason.
     /// </summary>
     public void Freeze()
     {
@@ -595,7 +596,7 @@ public class InGameController : MonoBehaviour
         SoundManager.Instance.PlaySfx("UI Click");
 
         CameraFollow.Instance.cameraFreezed = true;
-        Freeze();
+        if (!freezed) Freeze();
         
         if (levelEditor == null)
         {
@@ -789,7 +790,7 @@ public class InGameController : MonoBehaviour
         inGameAnimator.Play("InGame Loading");
         SoundManager.Instance.ChangeSnapshot("SoundOff", 1f);
         // The current clip length sets how long time is slowed before the scene changes.
-        StartCoroutine(Loading(inGameAnimator.GetCurrentAnimatorClipInfo(0).Length, sceneName));
+        StartCoroutine(Loading(inGameAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.length, sceneName));
     }
 
     /// <summary>
@@ -809,7 +810,7 @@ public class InGameController : MonoBehaviour
         blockHWButtons = false;
 
         CameraFollow.Instance.ResetZoom();
-        Freeze();
+        if (!freezed) Freeze();
         
         EventManager.TriggerEvent("RebuildLevel");
         Timer.Instance.StopTimer();
@@ -877,7 +878,7 @@ public class InGameController : MonoBehaviour
         
         inGameAnimator.Play("InGame Loading");
         SoundManager.Instance.ChangeSnapshot("SoundOff", 1f);
-        StartCoroutine(Loading(inGameAnimator.GetCurrentAnimatorClipInfo(0).Length, "MainMenu"));
+        StartCoroutine(Loading(inGameAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.length, "MainMenu"));
     }    
 
     /// <summary>

@@ -164,6 +164,7 @@ public class Ragdoll : MonoBehaviour {
 			physicIK.enabled = false;
 		}
 
+		characterRigidbody.isKinematic = false;
 		characterPelvisJoint.connectedBody = frame;
 
 		characterCollider.enabled = true;
@@ -249,9 +250,9 @@ public class Ragdoll : MonoBehaviour {
 	private void DeathSound(float hitForce)
 	{
 		float volume = 1f;
-		// Volume scales with hit strength: clamping 1 between hitForce and hitMax then dividing by
-		// hitMax gives 5/20 = 0.25 for a force of 5, while forces of 1 or less give 1/20 = 0.05.
-		volume = Mathf.Clamp(volume, hitForce, hitMax) / hitMax;
+		// Volume scales with hit strength: clamping hitForce between hitMin and hitMax then dividing
+		// by hitMax gives 5/20 = 0.25 for a force of 5, never more than 1 nor less than hitMin/hitMax.
+		volume = Mathf.Clamp(hitForce, hitMin, hitMax) / hitMax;
         float pitch = 1f;
 
         if (randomizeVolume)

@@ -67,9 +67,11 @@ public class VisualTrack : MonoBehaviour {
 			}
 		}
 
-		// Zero when start, finish and all checkpoints share one z; then the divisions below give
-		// NaN.
+		// Zero when start, finish and all checkpoints share one z; a unit length then keeps the
+		// divisions below from giving NaN (every distance is 0).
 		realDist = Mathf.Abs (lower - higher);
+		if (realDist == 0)
+			realDist = 1f;
 
 		float startDist = Mathf.Abs (lower - startPosZ);
 		if (startDist == 0) {
@@ -95,11 +97,12 @@ public class VisualTrack : MonoBehaviour {
 		if (InGameController.Instance.checkpoints.Count > 0) {
 			checkpoint.gameObject.SetActive (true);
 			for (int i = 0; i < InGameController.Instance.checkpoints.Count; i++) {
+				if (InGameController.Instance.checkpoints [i] == null)
+					continue;
 				if (i == 0) {
 					// The first checkpoint reuses the template marker; the rest are clones of it.
 					checkpoint.anchoredPosition = new Vector2 (Mathf.Abs (lower - InGameController.Instance.checkpoints [i].position.z) / realDist * pathLength, checkpoint.anchoredPosition.y);
 				} else {
-					// Unlike the loop above, a null checkpoint entry is not skipped here.
 					RectTransform cp = Instantiate (checkpoint);
 					cp.SetParent (path);
 					cp.anchoredPosition = new Vector2 (Mathf.Abs (lower - InGameController.Instance.checkpoints [i].position.z) / realDist * pathLength, checkpoint.anchoredPosition.y);

@@ -52,8 +52,8 @@ public class WindArea : MonoBehaviour {
 			affectedRigidbodies.Clear ();
 
 		for (int i = 0; i < affectedColliders.Count; i++) {
-			if((affectedColliders[i] == null) || !affectedColliders[i].enabled || !affectedColliders[i].gameObject.activeInHierarchy || affectedColliders[i].attachedRigidbody.isKinematic)
-				affectedColliders.RemoveAt(i);
+			if((affectedColliders[i] == null) || !affectedColliders[i].enabled || !affectedColliders[i].gameObject.activeInHierarchy || (affectedColliders[i].attachedRigidbody != null && affectedColliders[i].attachedRigidbody.isKinematic))
+				affectedColliders.RemoveAt(i--);
 			else{
 				if(affectedColliders[i].attachedRigidbody == null)
 					continue;

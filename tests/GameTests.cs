@@ -34,6 +34,8 @@ public class GameTests
     static string Text(string path) { return World.Get<Text>(HUD + path).text; }
     static string State() { return World.Get<Animator>("InGameCanvas/InGame").GetCurrentAnimatorClipInfo(0)[0].clip.name; }
     static Rigidbody Body(string path) { return World.Get<Rigidbody>(path); }
+    // Gravity toggles from now on: Freeze and Unfreeze each fire one, so they must alternate.
+    static System.Func<int> Toggles() { int n = 0; EventManager.StartListening("ToggleGravity", () => n++); return () => n; }
 
     static void Key(KeyCode key, bool down)
     {
@@ -78,7 +80,9 @@ public class GameTests
         Host.Run(0.5f);
         Assert.True(Shown("PausePanel"));
         Assert.Equal(time, Timer.Instance.time);
+        var toggles = Toggles();
         Click("PausePanel/RetryButton");
+        Assert.Equal(0, toggles());  // already frozen by the pause
         Assert.False(Shown("PausePanel"));
         Assert.Equal("00:00:00", Text("InGamePanel/Timer"));
         Click("PausePanel/QuitButton");
@@ -92,9 +96,13 @@ public class GameTests
     public void PauseByEscapeOrFocusLossAndContinueByEscape(string how)
     {
         var game = Play("Easy/easy2-F");
+        void Pause() { if (how == "Escape") { Key(KeyCode.Escape, true); Key(KeyCode.Escape, false); } else Line("focus off"); }
+        var toggles = Toggles();
+        Pause();  // before the first press, still frozen from the start
+        Key(KeyCode.Escape, true); Key(KeyCode.Escape, false);
+        Assert.Equal(0, toggles());
         Press("Accelerate");
-        if (how == "Escape") { Key(KeyCode.Escape, true); Key(KeyCode.Escape, false); }
-        else Line("focus off");
+        Pause();
         Host.Run(0.5f);
         Assert.True(game.paused && game.freezed);
         Assert.Equal("Reach the finish", Text("ObjectivesPanel/Objective1"));
@@ -140,6 +148,7 @@ public class GameTests
         Host.Run(1.1f);
         Press("Brake");
         Assert.False(game.dead || game.ragdoll.ragdoll);
+        Assert.False(game.ragdoll.characterRigidbody.isKinematic);
         Assert.Equal(Host.Find(Pieces + "Checkpoint").transform.position, game.currentBike.position);
         Assert.Equal(retries + 1, game.retries);
         Assert.Equal(1, game.collectedStars);
@@ -334,6 +343,7 @@ public class GameTests
         Line("stay " + Pieces + "JumpOff " + Frame);
         Assert.True(game.ragdoll.ragdoll);
 
+        World.Get<CameraZoomArea>(Pieces + "CameraZoomArea").signMesh = null;  // a zoom area with its trigger mesh only
         Click("InGamePanel/PauseButton");
         Click("PausePanel/RetryButton");
         Host.Run(0.1f);

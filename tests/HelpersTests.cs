@@ -141,6 +141,8 @@ public class HelpersTests
         Assert.Equal(cameraZ + ridden, Camera.main.transform.position.z, 0);
         float progress = World.Get<RectTransform>("InGameCanvas/InGame/InGamePanel/VisualTrack/Path/Bike").anchoredPosition.x;
         Assert.Equal(ridden / (game.finish.transform.position.z - bikeZ) * 400f, progress, 0);
+        game.checkpoints.Add(null);
+        VisualTrack.Instance.SetupTrack();  // a null entry is skipped, as when the range is widened
         foreach (var ik in game.frame.GetComponentsInChildren<IK>())
             Assert.Equal(0f, Vector3.Distance(ik.End.position, ik.EndIK.position), 3);
         Assert.Empty(Host.Errors);
