@@ -82,7 +82,7 @@ public static class Prefabs
                 Piece("Boost", Boost, new Vector3(1f, 1f, 2f)),
                 Piece("JumpOff", JumpOff, new Vector3(2f, 2f, 1f)),
                 Piece("WindArea", WindArea, new Vector3(2f, 4f, 2f))),
-            // ObjectsRTs skips "Star" and cannot have it first in a category.
+            // ObjectsRTs skips "Star" (it has no preview).
             Category("Track",
                 Piece("Checkpoint", () => Gate("Checkpoint", false), new Vector3(1f, 3f, 0.5f)),
                 Piece("Star", Star, new Vector3(1f, 1f, 0.2f)),

@@ -20,8 +20,8 @@ public class BoundingBox : MonoBehaviour {
 	void OnDrawGizmosSelected() {
 		Gizmos.color = Color.yellow;
 		Gizmos.DrawSphere(transform.position, 0.1f);
-		// Checks for a Renderer but reads the Collider bounds, so it needs both components.
-		if (transform.GetComponent<Renderer>() != null) {
+		// The box is the Collider's bounds, so it is drawn only where there is a Collider.
+		if (transform.GetComponent<Collider>() != null) {
 			Gizmos.DrawWireCube(transform.position, transform.GetComponent<Collider>().bounds.size);
 		}
 	}

@@ -384,7 +384,7 @@ public class LevelEditor : MonoBehaviour
                     }
 
                     // The hit collider may be a child; otherwise the search climbs at most 20
-                    // parents and stops at the root, leaving selectedObjectScript null if nothing
+                    // parents and stops after the root, leaving selectedObjectScript null if nothing
                     // is found.
                     if (hit.transform.GetComponent<LevelObjectSettings>() != null) //если в корне есть скрипт объекта (не у всех)
                     {
@@ -405,18 +405,22 @@ public class LevelEditor : MonoBehaviour
                                 break;
                             }
 
-                            if (t == hit.transform.root)
+                            if (t == null)
                             {
                                 break;
                             }
                         }
                     }
                     // By now the previous selection has already been restored and its script
-                    // cleared, so returning here leaves selectedObject pointing at the old object
-                    // without highlight.
+                    // cleared, so returning here also hides its tools and drops it.
                     if (selectedObjectScript == null) //если объект неверный, то предыдущие преобразования тоже отменяем
                     {
                         Debug.Log("ERROR: There's no access to LevelObjectSettings script!");
+                        if (selectedObject)
+                        {
+                            HideObjectTools();
+                        }
+                        selectedObject = null;
                         return;
                     }
                     // The transform that is moved and rotated is the script's parent, not
@@ -498,6 +502,7 @@ public class LevelEditor : MonoBehaviour
     {
         if (selectedObject) //если кликаем за пределы объекта, выключаем эффекты
         {
+            HideObjectTools();
             selectedObjectScript.rend.sharedMaterial = selectedObjectMaterial;
             if (selectedObjectScript.CheckSnap())
             {
@@ -505,6 +510,7 @@ public class LevelEditor : MonoBehaviour
             }
 
             selectedObjectScript = null;
+            selectedObject = null;
             StopCoroutine(colorBlink);
         }
         if (testingGravity)
@@ -652,6 +658,11 @@ public class LevelEditor : MonoBehaviour
 
     public void ShowObjectTools() //анимация появления кнопок
     {
+        // An object without LevelObjectSettings has no settings for its tools, so none are shown.
+        if (selectedObjectScript == null)
+        {
+            return;
+        }
         objectToolsAnimator.Play("ObjectTools.Show");
 
         // Each tool is shown only when the selected object's settings allow it; hidden states from
@@ -1433,7 +1444,13 @@ public class LevelEditor : MonoBehaviour
             {
                 EventManager.TriggerEvent("SnapON");
             }
+            if (gravityButtonBlink != null)
+            {
+                StopCoroutine(gravityButtonBlink);
+                toggleGravityImage.color = Color.white;
+            }
             testingGravity = false;
+            toggleGravityImage.sprite = gravityOff;
             EventManager.TriggerEvent("RebuildLevel");
             EventManager.TriggerEvent("ToggleGravity");
         }
@@ -1472,9 +1489,8 @@ public class LevelEditor : MonoBehaviour
 
         SoundManager.Instance.ChangeSnapshot("SoundOff");
 
-        // GetCurrentAnimatorClipInfo returns an array, so its Length is the clip count, not a
-        // duration in seconds.
-        StartCoroutine(Loading(EditorCanvasAnimator.GetCurrentAnimatorClipInfo(0).Length, "MainMenu"));
+        // The loading wait lasts as long as the playing clip.
+        StartCoroutine(Loading(EditorCanvasAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.length, "MainMenu"));
     }
 
     IEnumerator Loading(float time, string sceneName)

@@ -75,6 +75,9 @@ public class LevelsEditorList : MonoBehaviour
 	{
 		LevelFileManager.Instance.DeleteLevel(t.name);
 		Destroy(t.gameObject); // destroy object
+		// The elements after it move one place left, so no gap stays and a new element goes after the last.
+		for (int i = t.GetSiblingIndex() + 1; i < content.childCount; i++)
+			content.GetChild(i).localPosition -= new Vector3(elementPrefab.rect.width, 0f, 0f);
 
 		// The width is set before the count goes down, so it uses the old count, one less than the
 		// count plus one used in AddLevelElement.

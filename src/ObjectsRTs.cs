@@ -88,9 +88,9 @@ public class ObjectsRTs : MonoBehaviour
                 maxBounds[j].list.Add(maxBound);
 
                 // Pieces are spaced by the sum of the previous and current half-extents plus 5, so
-                // neighbours never overlap on x. Skipping a "Star" at index 0 means the next piece
-                // gets this gap added relative to an entry that does not exist yet.
-                if (i > 0)
+                // neighbours never overlap on x; the first piece stored (a skipped "Star" does not
+                // count) has none before it.
+                if (maxBounds[j].list.Count > 1)
                 {
                     pos.x += maxBounds[j].list[maxBounds[j].list.Count - 2] + maxBounds[j].list[maxBounds[j].list.Count - 1] + 5f;
                 }

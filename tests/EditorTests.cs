@@ -15,9 +15,10 @@ public class EditorTests
     const string Share = "InGameCanvas/InGame/FinishedPanel/Share/";
 
     // From the start to the editor on a new level, as the editor list's New level button opens it.
-    static LevelEditor NewLevel(string dir = null)
+    static LevelEditor NewLevel(string dir = null, Action menu = null)
     {
         MenuTests.Menu(dir);
+        menu?.Invoke();
         World.TapMenu("Editor");
         World.TapMenu("AddLevel");
         World.RunUntil(() => SceneManager.GetActiveScene().name == "Editor");
@@ -96,6 +97,7 @@ public class EditorTests
         Press(List + file + ".lvl/EditButton");
         World.RunUntil(() => SceneManager.GetActiveScene().name == "Editor");
         Assert.Equal(file, Level.Instance.level.name);
+        File.Copy(Path.Combine(dir, file + ".lvl"), Path.Combine(dir, "Z" + file + ".lvl"));  // a second level, listed after it
         Exit();
         Press(List + file + ".lvl/DeleteButton");
         Assert.Equal("MainMenu Editor Delete", MenuTests.State("MainCanvas"));
@@ -103,7 +105,8 @@ public class EditorTests
         Press("MainCanvas/DeletePanel/YesButton");
         Host.Step();
         Assert.False(File.Exists(Path.Combine(dir, file + ".lvl")));
-        Assert.Equal(1, Host.Find(List.TrimEnd('/')).transform.childCount);
+        Assert.Equal(2, Host.Find(List.TrimEnd('/')).transform.childCount);
+        Assert.Equal(0f, Host.Find(List + "Z" + file + ".lvl").transform.localPosition.x);  // moved into the deleted one's place
         Assert.Empty(Host.Errors);
     }
 
@@ -111,10 +114,20 @@ public class EditorTests
     public void PiecesAreTappedMovedTurnedDuplicatedDeletedAddedAndToggledAndTheLevelFileKeepsThem()
     {
         var dir = World.NewFolder();
-        var editor = NewLevel(dir);
+        var editor = NewLevel(dir, () => Prefabs.Categories[2].prefabs.Reverse(0, 2));  // the Track row starts with the Star, which has no preview
+        Assert.Equal(3, Host.Find(Panel + "AddPanel/ThirdCategory/Viewport/Content").transform.childCount);
         var pieces = Level.Instance.levelGameObjects;
         int count = pieces.Count;
         var block = pieces[1].transform;
+        var rock = new GameObject("Rock") { tag = "Selectable" };  // no LevelObjectSettings: a tap on it drops the selection
+        rock.AddComponent<BoxCollider>();
+        rock.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        rock.transform.SetParent(Host.Find("Level/LevelObjects").transform, false);
+        rock.transform.position = block.position + Vector3.up * 3f;
+        TapAt(block.position);
+        TapAt(rock.transform.position);
+        Assert.Null(editor.selectedObject);
+        Assert.False(Host.Find(Tools + "MoveButton").activeSelf);
         TapAt(block.position);
         Assert.Same(block, editor.selectedObject);
         Assert.True(Host.Find(Tools + "MoveButton").activeSelf);
@@ -142,6 +155,14 @@ public class EditorTests
         Press(Tools + "TypeToggle");
         Assert.Equal("objectGravityOn", World.Get<Image>(Tools + "GravityToggle").sprite.name);
         Assert.Equal("objectMaterialTimeBreakable", World.Get<Image>(Tools + "TypeToggle").sprite.name);
+
+        // New objects that are no pieces: one not tagged Selectable drops the selection; one without
+        // LevelObjectSettings is selected without tools.
+        editor.SelectCreatedObject(new GameObject("Marker").transform);
+        Assert.Null(editor.selectedObject);
+        Assert.False(Host.Find(Tools + "TypeToggle").activeSelf);
+        editor.SelectCreatedObject(rock.transform);
+        Assert.Same(rock.transform, editor.selectedObject);
 
         var moved = block.localPosition;
         Exit();
@@ -225,12 +246,16 @@ public class EditorTests
         var editor = NewLevel(dir);
         int count = Level.Instance.levelGameObjects.Count;
         Press(Panel + "AddPanel/FirstCategory/Viewport/Content/Crate");
+        Press(Panel + "GravityButton");  // the reset below ends the preview
         Press(Panel + "MenuButton");
         NameField().text = "Red:Hill";
         Assert.Equal("RedHill", World.Get<InputField>(Share + "NameField").text);
         Assert.Equal("RedHill", World.Get<Text>(Panel + "LevelName").text);
         Press(Menu + "ResetButton");
         Press("EditorCanvas/ResetPanel/YesButton");
+        Host.Run(0.3f);
+        Assert.Equal("gravityOff", World.Get<Image>(Panel + "GravityButton").sprite.name);
+        Assert.Equal(Color.white, World.Get<Image>(Panel + "GravityButton").color);
         Assert.Equal(count, Level.Instance.levelGameObjects.Count);
         Assert.Equal("RedHill", Level.Instance.GetShownName());
         Press(Menu + "LevelsSelect/ForestRaycastMask/ForestButton");
